@@ -1,0 +1,10 @@
+namespace Zendelix.Enums
+{
+    public enum EditorUIMode
+    {
+        Song,
+        Style,
+        Drumset,
+        Solo
+    }
+}

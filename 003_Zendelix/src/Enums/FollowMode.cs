@@ -1,0 +1,10 @@
+namespace Zendelix.Enums
+{
+    public enum FollowMode
+    {
+        Follows,
+        Followed,
+        VotedUsers,
+        UsersTop
+    }
+}

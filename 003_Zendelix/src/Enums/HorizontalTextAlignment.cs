@@ -1,0 +1,9 @@
+namespace Zendelix.Enums
+{
+    public enum HorizontalTextAlignment
+    {
+        Left,
+        Center,
+        Right,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Zendelix.Enums
+{
+    public enum MiddleButtonMode
+    {
+        Save,
+        Remix,
+        SaveRemix,
+        Clear
+    }
+}

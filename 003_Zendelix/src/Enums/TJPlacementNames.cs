@@ -1,0 +1,8 @@
+namespace Zendelix.Enums
+{
+    public enum TJPlacementNames
+    {
+        ProThroughOffer,
+        Placement1
+    }
+}

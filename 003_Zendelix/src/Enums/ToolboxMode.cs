@@ -1,0 +1,8 @@
+namespace Zendelix.Enums
+{
+    public enum ToolboxMode
+    {
+        Relative,
+        Chords
+    }
+}

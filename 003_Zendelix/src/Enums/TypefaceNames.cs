@@ -1,0 +1,9 @@
+namespace Zendelix.Enums
+{
+    public enum TypefaceNames
+    {
+        RobotoCondensed,
+        RhythmsDownstem,
+        LatoLight
+    }
+}

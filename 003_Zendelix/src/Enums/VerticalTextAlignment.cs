@@ -1,0 +1,9 @@
+namespace Zendelix.Enums
+{
+    public enum VerticalTextAlignment
+    {
+        Top,
+        Center,
+        Bottom,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Zendelix.Helper
+{
+    public enum StringMode
+    {
+        Normal,
+        Closed,
+        Root
+    }
+}

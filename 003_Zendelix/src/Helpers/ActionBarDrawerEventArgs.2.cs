@@ -1,0 +1,4 @@
+namespace Zendelix.Helpers
+{
+    public delegate void ActionBarDrawerChangedEventHandler(object s, ActionBarDrawerEventArgs e);
+}

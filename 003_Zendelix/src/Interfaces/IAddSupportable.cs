@@ -1,0 +1,7 @@
+namespace Zendelix.Interfaces
+{
+    public interface IAddSupportable
+    {
+        void OpenEditor();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Zendelix.Views
+{
+    public interface IControlButton
+    {
+        bool Enabled { get; set; }
+        bool Visible { get; set; }
+    }
+}
