@@ -3,10 +3,8 @@ using Android.OS;
 using Android.Text;
 using Android.Views;
 using Android.Widget;
-using Zendelix.Logic;
 using Zendelix.Sequencer;
 using Zendelix.Services;
-using Zendelix.Sequencer.Modifiers;
 
 namespace Zendelix
 {

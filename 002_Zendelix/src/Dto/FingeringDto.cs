@@ -1,5 +1,4 @@
 using System;
-using Zendelix.Sequencer.Fingerings;
 
 namespace Zendelix.Dto
 {

@@ -1,4 +1,3 @@
-using Zendelix.Sequencer.Fingerings;
 
 namespace Zendelix.Dto
 {

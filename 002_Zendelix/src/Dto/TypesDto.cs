@@ -13,7 +13,21 @@ namespace Zendelix.Dto
 		TrackCommentAdded,
 		SongRemixed,
 		NewSongAdded,
-		NewTrackAdded
+		NewTrackAdded,
+		FollowUser = Follow,
+		UserFollow = Follow,
+		CreateSong = NewSongAdded,
+		CreateSongTrack = NewTrackAdded,
+		ReceivedLike = 8,
+		SongLike = ReceivedLike,
+		SongView,
+		SongDownload,
+		TrackView,
+		TrackDownload,
+		UserProfilePageView,
+		ApproveSong,
+		RejectSong,
+		RejectSongTrack
 	}
 		
 	/// <summary>
@@ -32,7 +46,17 @@ namespace Zendelix.Dto
 		ElectricGuitar = 1 << 5,
 		Bass = 1 << 6,
 		Piano = 1 << 7,
-		Solo = 1 << 8
+		Solo = 1 << 8,
+		NOINSTR = None,
+		DRUMSET = Drumset,
+		AGUITAR = AcousticGuitar,
+		VIOLIN = Violine,
+		SAX = Sax,
+		FLUTE = Flute,
+		EGUITAR = ElectricGuitar,
+		BASS = Bass,
+		PIANO = Piano,
+		SOLO = Solo
 	}
 }
 
@@ -44,6 +68,9 @@ namespace Zendelix.Engine
 		Google,
 		Twitter,
 		Local,
+		DebugLogin,
+		GooglePlus = Google,
+		ZendelixUser = Local,
 		/// <summary>
 		/// Given 10 rather than the next value, so the stored number stays apart from the login
 		/// providers if more are added.
@@ -58,7 +85,8 @@ namespace Zendelix.Engine.AndroidEx
 		ExternalAlternative,
 		External,
 		Internal,
-		Auto
+		Auto,
+		EXTERNAL_WRITABLE = External
 	}
 }
 
@@ -81,8 +109,21 @@ namespace Zendelix.Sequencer
 	public enum TrackType 
 	{
 		Default,
+		Style = Default,
+		Styles = Default,
+		Lyrics = Default,
+		Chord = Default,
+		DrumKit = Default,
 		Drumset = 10,
-		Solo = 20
+		Drums = Drumset,
+		Drumskit = Drumset,
+		PercussionTemplate = Drumset,
+		Solo = 20,
+		Melody = Solo,
+		CustomDrums = 30,
+		Harmony = CustomDrums,
+		Guitar = 40,
+		Bass = 50
 	}
 
 	public enum TrackItemType 
@@ -95,6 +136,18 @@ namespace Zendelix.Sequencer
 	public enum EventType 
 	{ 
 		Chord = 1
+	}
+
+	public enum SectionType
+	{
+		Default = 0,
+		Intro,
+		SectionStart,
+		A,
+		Main,
+		SectionEnd,
+		Outro,
+		Empty
 	}
 
 	public enum PercussionSet 
@@ -120,7 +173,14 @@ namespace Zendelix.Sequencer
 		Triplet2 = 2,
 		Triplet4 = 4,
 		Triplet8 = 8,
-		Triplet16 = 16
+		Triplet16 = 16,
+		None = Default,
+		Normal = Default,
+		normal = Default,
+		TripletHalf = Triplet2,
+		TripletQuarter = Triplet4,
+		TripletEighth = Triplet8,
+		TripletSixteenth = Triplet16
 	}
 
 	/// <summary>
@@ -184,7 +244,8 @@ namespace Zendelix.UI
   public enum ColorMode
   {
     Value,
-    Clear
+    Clear,
+    ARGB
   }
 }
 namespace Zendelix.Services
@@ -241,7 +302,10 @@ namespace Zendelix.Services
   {
     Stopped = 0,
     Playing,
-    Paused
+    Paused,
+    Stopping,
+    Loading,
+    Preloading
   }
 }
 namespace Zendelix.Services
@@ -271,7 +335,16 @@ namespace Zendelix.Services
     UserNotFoundOrPasswordInvalid = 800,
     EmailActivationIsRequired = 801,
     UsernameExists = 901,
-    EmailExists = 909
+    EmailExists = 909,
+
+    Undefined = Default,
+    Success = Default,
+    GenericError = 1,
+    InternalServerError = 600,
+    ExpiredCredentials = 700,
+    EmailNotConfirmed = EmailActivationIsRequired,
+    SubscriptionDeclined = 1000,
+    Captcha_Needed = 1100
   }
 }
 namespace Zendelix.Services
@@ -322,7 +395,14 @@ namespace Zendelix.Services
   public enum SubForm 
   {
     Default = 0,
-    InfoTab
+    InfoTab,
+    None = Default,
+    Notes = Default,
+    Info = InfoTab,
+    Project = InfoTab,
+    Comments = InfoTab,
+    Page,
+    Combinator
   }
 }
 namespace Zendelix.Services 
@@ -332,7 +412,12 @@ namespace Zendelix.Services
     Top = 0,
     Hot,
     Week,
-    Month
+    Month,
+    Recent,
+    MostDownloadedSongs,
+    RecentlyRatedSongs,
+    Favourites,
+    New = Recent
   }
 }
 namespace Zendelix.Services
@@ -384,7 +469,11 @@ namespace Zendelix.Services
   public enum TrackPreviewMode 
   {
     Realtime = 0,
-    Midi
+    Midi,
+    None,
+    NotePlayer,
+    OneShotPreview,
+    PlayPause
   }
 }
 namespace Zendelix.Services
@@ -402,7 +491,11 @@ namespace Zendelix.Services
   {
     Off = 0,
     PrimaryRelated,
-    PrimaryChordType
+    PrimaryChordType,
+    Disabled = Off,
+    Full = PrimaryRelated,
+    Root = PrimaryChordType,
+    Single = PrimaryChordType
   }
 }
 namespace Zendelix.Services
@@ -434,7 +527,10 @@ namespace Zendelix.Services
   {
     None = 0,
     Guitar = 1,
-    Piano = 2
+    Piano = 2,
+    Off = None,
+    GuitarChords = Guitar,
+    PianoChords = Piano
   }
 }
 namespace Zendelix.Services
@@ -456,7 +552,9 @@ namespace Zendelix.Services
     Sus24 = Sus2 | Sus4,
     SeventhSus2 = Seventh | Sus2,
     SeventhSus4 = Seventh | Sus4,
-    SeventhSus24 = Seventh | Sus2 | Sus4
+    SeventhSus24 = Seventh | Sus2 | Sus4,
+    Main = Common,
+    D7 = Seventh
   }
 }
 namespace Zendelix.Services 
@@ -464,7 +562,8 @@ namespace Zendelix.Services
 	public enum ChordEditorScheme 
 	{
 		Color = 1,
-		Green = 2
+		Green = 2,
+		ByRoot = 3
 	}
 }
 namespace Zendelix.Services

@@ -8,7 +8,7 @@ namespace Zendelix.Engine
 		/// <summary>
 		/// Null sorts before any value and two nulls are equal, e.g. Compare(null, 5) is -1.
 		/// </summary>
-		public static int Compare<T>(Nullable<T> n1, Nullable<T> n2) where T : struct
+		public static int Compare<T>(this Nullable<T> n1, Nullable<T> n2) where T : struct
 		{
 			if (!n1.HasValue)
 			{

@@ -82,7 +82,7 @@ namespace Zendelix.Helper
             }
         }
 
-        public static void TrackEvent(object screen, string action, int? number = null, string customString = null)
+        public static void TrackEvent(this object screen, string action, int? number = null, string customString = null)
         {
             var d = new Dictionary<string, object>();
             if (number != null) d["number"] = number;

@@ -10,6 +10,7 @@ namespace Zendelix.Sequencer {
         public const int QUOTER = 32;
         public const int EIGHTH = 16;
         public const int SIXTEENTH = 8;
+        public const int QuarterNoteInt = QUOTER;
 
         public int Bar { get; set; }
         public int Start { get; set; }

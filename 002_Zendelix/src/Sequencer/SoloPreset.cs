@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Zendelix.Midi;
-using Zendelix.Resources;
 
 namespace Zendelix.Sequencer
 {

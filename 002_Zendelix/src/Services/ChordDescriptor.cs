@@ -137,7 +137,7 @@ namespace Zendelix.Services
             return ToEventChord(evt.Root, evt.SplitBass, evt.Inversion, maxFormulaLength);
         }
 
-        public EventChord ToEventChord(Semitone root, Semitone slashRoot, int? inversion, int? maxFormulaLength = null) {
+        public EventChord ToEventChord(Semitone root, Semitone slashRoot = null, int? inversion = null, int? maxFormulaLength = null) {
 			var formula = ToFormula (root, slashRoot, 0, maxFormulaLength);
             if (inversion.HasValue)
             {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Novus.FileTypes;
 
 namespace Zendelix.Services {
     public class ChordService {

@@ -273,7 +273,7 @@ namespace Zendelix.Services
 			return OffsetToAccidental(diff);
 		}
 		public static AccidentalType GetAccidentalForNote(Semitone currentNote,
-			Semitone previousNote, int intervals, bool isDescending)
+			Semitone previousNote, int intervals, bool isDescending = false)
 		{
 			var rawDiff = currentNote.Value - previousNote.Value;
 			intervals = isDescending ? -intervals : intervals;

@@ -2,7 +2,6 @@ using System;
 using System.Text.RegularExpressions;
 using System.Linq;
 using Zendelix.Engine;
-using Zendelix.Engine.Util;
 
 namespace Zendelix.Services
 {
@@ -226,7 +225,7 @@ namespace Zendelix.Services
             throw new ArgumentException("Unsupported accidental:" + Accidental);
         }
 
-        public static Semitone ParseNote(int semitoneNumber, AccidentalType resolveAmbiguityWith)
+        public static Semitone ParseNote(int semitoneNumber, AccidentalType resolveAmbiguityWith = AccidentalType.Sharp)
         {
             // C# % keeps the sign, so negative input is folded into 0-11 here.
             semitoneNumber %= 12;

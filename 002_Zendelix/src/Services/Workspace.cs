@@ -10,12 +10,10 @@ using Android.Views;
 using Java.IO;
 using Zendelix.Commands;
 using Zendelix.Engine;
-using Zendelix.Clients;
-using Zendelix.Forms;
 using Zendelix.Helper;
-using Form = Zendelix.Helper.Form;
+using Form = Zendelix.Services.Form;
 using Zendelix.Sequencer;
-using SubForm = Zendelix.Helper.SubForm;
+using SubForm = Zendelix.Services.SubForm;
 using View = Android.Views.View;
 
 namespace Zendelix.Services
@@ -236,12 +234,12 @@ namespace Zendelix.Services
         /// </summary>
         public string GetDiagnosticInfo (bool isDetailed = false)
         {
-            string text = "Device: " + AndroidEx.Compatibility.Device + "\r\nOS: " + AndroidEx.Compatibility.GetVersion ().ToString () +
+            string text = "Device: " + Engine.AndroidEx.Compatibility.Device + "\r\nOS: " + Engine.AndroidEx.Compatibility.GetVersion ().ToString () +
                           "\r\nLanguage: " + Container.Instance.Resolve<Settings> ().Locale +
                           "\r\nApp: " + AppName + " " + AppVersion;
 
             if (isDetailed) {
-                text += "\r\nAppRater: " + Container.Instance.Resolve<Engine.AppRater> ().GetStats ();
+                text += "\r\nAppRater: " + Container.Instance.Resolve<AppRater> ().GetStats ();
             }
 
             return text;
@@ -285,7 +283,7 @@ namespace Zendelix.Services
         public void Rate ()
         {
             Intent intent; 
-            if (AndroidEx.Compatibility.IsForAmazon())
+            if (Engine.AndroidEx.Compatibility.IsForAmazon())
                 intent = new Intent (Intent.ActionView, Android.Net.Uri.Parse ("amzn://apps/android?p=" + AppId));
             else
                 intent = new Intent (Intent.ActionView, Android.Net.Uri.Parse ("market://details?id=" + AppId + "&referrer=utm_source%3Dzendelix-android"));
@@ -295,7 +293,7 @@ namespace Zendelix.Services
             try {
                 Context.StartActivity (intent);
             } catch (ActivityNotFoundException) {
-                if (AndroidEx.Compatibility.IsForAmazon())
+                if (Engine.AndroidEx.Compatibility.IsForAmazon())
                     intent = new Intent (Intent.ActionView, Android.Net.Uri.Parse ("http://www.amazon.com/gp/mas/dl/android?p=" + AppId));
                 else 
                     intent = new Intent (Intent.ActionView, Android.Net.Uri.Parse ("https://play.google.com/store/apps/details?id=" + AppId + "&referrer=utm_source%3Dzendelix-android"));

@@ -3,7 +3,6 @@ using Android.OS;
 using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
-using Zendelix.Logic;
 using Zendelix.Services;
 
 namespace Zendelix.UI

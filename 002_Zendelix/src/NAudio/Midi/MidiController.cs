@@ -1,4 +1,4 @@
-namespace NAudio.Midi
+namespace Zendelix.Midi.Controllers
 {
     /// <summary>
     /// Standard MIDI controller numbers

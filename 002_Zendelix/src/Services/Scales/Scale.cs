@@ -152,7 +152,7 @@ namespace Zendelix.Services.Scales
             {
                 var accType = getAccidentalType(i);
                 // The accidental is looked up by the note's index in the scale, not by its pitch.
-                var semitone = Semitone.Notes[notes[i]].ReplaceAccidental(accType != AccidentalType.Default ? accType : (AccidentalType?)null, allowOctave: true);
+                var semitone = Semitone.Notes[notes[i]].ReplaceAccidental(accType != AccidentalType.Default ? accType : (AccidentalType?)null, simplify: false);
                 
                 int interval = Math.Abs(semitonePrev.Value - semitone.Value);
                 
