@@ -16,7 +16,6 @@ using Zendelix.Engine.AndroidEx;
 using Zendelix.Helper;
 using Zendelix.Helpers;
 using Zendelix.Services;
-using Zendelix.Services.Commands;
 using Java.Lang;
 using Android.Support.Design.Widget;
 using Zendelix.Fragments;

@@ -9,7 +9,6 @@ using Android.Support.V4.App;
 using Android.Content;
 using Android.Net;
 using Android.Text;
-using Android.Webkit;
 
 using Zendelix.Services;
 using Zendelix.Helpers;

@@ -7,7 +7,6 @@ using Android.Content;
 using Android.Views;
 
 using Zendelix.Commands.TrackEditor;
-using Zendelix.Core;
 using Zendelix.Enums;
 using Zendelix.EngineElements;
 using Zendelix.Helpers;

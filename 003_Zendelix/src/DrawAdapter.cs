@@ -6,7 +6,6 @@ using Resources = Android.Content.Res.Resources;
 using PointF = System.Drawing.PointF;
 using System.Drawing.Drawing2D;
 using Zendelix.UI;
-using Android.Opengl;
 using Java.Lang;
 using Android.Graphics.Drawables;
 using Zendelix.Views;

@@ -16,7 +16,6 @@ using Android.Text;
 using Android.Support.V7.Widget;
 using Android.Support.V4.Widget;
 
-using Zendelix.Billing;
 using Zendelix.Dto;
 using Zendelix.Adapters;
 using Zendelix.Sequencer;
@@ -28,7 +27,6 @@ using Zendelix.Views;
 
 using Xamarin.Auth;
 
-using DK.Ostebaronen.Droid.ViewPagerIndicator;
 using Zendelix.Graphics;
 using Android.Graphics;
 

@@ -1,6 +1,5 @@
 using System;
 using Zendelix.Controls;
-using Zendelix.Controls.Editor;
 using Zendelix.Engine;
 using Zendelix.EngineElements;
 using Zendelix.Enums;
@@ -8,6 +7,7 @@ using Zendelix.Helpers;
 using Zendelix.Renderers;
 using Zendelix.Sequencer;
 using Zendelix.UI;
+using Zendelix.Views;
 
 namespace Zendelix
 {

@@ -5,10 +5,9 @@ using Android.Views;
 using Android.Content;
 using Android.Widget;
 using Zendelix.Sequencer;
-using Zendelix.Services.Fluidsynth;
-using FS = Zendelix.Sequencer.FluidSynth;
+using FS = Zendelix.Engine.AndroidEx.AndroidSequencer;
 using System;
-using PatchesActivity = Zendelix.Activities.SongPatchesActivity;
+using PatchesActivity = Zendelix.Activities.SelectInstrumentActivity;
 using Zendelix.Fragments;
 
 namespace Zendelix.Activities

@@ -12,7 +12,6 @@ using Zendelix.Fragments;
 using Zendelix.Helper;
 using Zendelix.Helpers;
 using Zendelix.Logic;
-using Zendelix.Rest;
 using Zendelix.Sequencer;
 using Zendelix.Services;
 using Zendelix.Views;

@@ -9,9 +9,8 @@ using Zendelix.Engine.AndroidEx;
 using Android.Widget;
 using Android.Content;
 using Android.Views;
-using WorkspaceFactory = Zendelix.Services.Factory;
+using WorkspaceFactory = Zendelix.Services.Initializer;
 using System.Linq;
-using Zendelix.Exceptions;
 using Android.Net;
 using Android.Support.Design.Widget;
 

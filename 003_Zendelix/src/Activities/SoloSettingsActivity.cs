@@ -3,8 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Drawing;
 using Zendelix.Engine;
-using Zendelix.Data.Stores;
-using Zendelix.Data.Controllers;
 using Zendelix.Adapters;
 using Zendelix.Helpers;
 using Zendelix.Sequencer;

@@ -16,8 +16,6 @@ using Android.Views;
 using Android.Widget;
 using Java.Lang;
 using Zendelix.Adapters;
-using Zendelix.Auth;
-using Zendelix.BroadcastReceivers;
 using Zendelix.Commands;
 using Zendelix.Commands.Songs;
 using Zendelix.Commands.SongEditor;
@@ -30,7 +28,6 @@ using Zendelix.Services;
 using Zendelix.Sequencer;
 using Zendelix.UI;
 using Zendelix.Views;
-using Zendelix.Views.Toolbox;
 using ActionBar = Android.Support.V7.App.ActionBar;
 using Color = Android.Graphics.Color;
 

@@ -5,9 +5,8 @@ using Android.Views;
 using Android.Content;
 using Android.Widget;
 using Zendelix.Sequencer;
-using Zendelix.Services.Fluidsynth;
-using FS = Zendelix.Sequencer.FluidSynth;
-using PatchesActivity = Zendelix.Activities.SongPatchesActivity;
+using FS = Zendelix.Engine.AndroidEx.AndroidSequencer;
+using PatchesActivity = Zendelix.Activities.SelectInstrumentActivity;
 using Android.Support.Design.Widget;
 using Android.Graphics;
 

@@ -18,6 +18,7 @@ using Zendelix.Helpers;
 using Zendelix.Helper;
 using Zendelix.Sequencer;
 using Zendelix.Services;
+using DialogClickEventArgs = Android.Content.DialogClickEventArgs;
 using Zendelix.UI;
 using Zendelix.Views;
 using System;

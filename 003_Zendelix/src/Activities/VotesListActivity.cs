@@ -7,7 +7,6 @@ using Android.Views;
 using Android.Widget;
 using Zendelix.Fragments;
 using Zendelix.Helper;
-using Zendelix.Rest;
 
 namespace Zendelix.Activities
 {

@@ -7,7 +7,6 @@ using Android.Runtime;
 using Android.Text;
 using Java.Lang;
 using Zendelix.Services;
-using Zendelix.Composing;
 using Android.Graphics;
 
 using FontProvider = Zendelix.Helpers.FontProvider;

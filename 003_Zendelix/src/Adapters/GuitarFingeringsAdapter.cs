@@ -9,7 +9,7 @@ using Android.Views;
 using Android.Widget;
 
 using Zendelix.Extensions;
-using Zendelix.Services.GuitarChordsService;
+using static Zendelix.Services.GuitarChordsService;
 using Zendelix.Views;
 using Zendelix.Sequencer;
 

@@ -7,7 +7,6 @@ using Zendelix.Services;
 using Android.Support.V7.Widget;
 using Android.Support.V4.Widget;
 using Java.Lang;
-using Android.Support.V7.Content;
 
 namespace Zendelix.Adapters
 {

@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using PCLCrypto;
 using Zendelix;
 using Zendelix.Activities;
 using Zendelix.Dto;

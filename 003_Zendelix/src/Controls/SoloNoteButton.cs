@@ -2,7 +2,7 @@ using Zendelix.Enums;
 using Zendelix.Renderers;
 using Renderer = Zendelix.Renderers.Renderer;
 using Zendelix.UI;
-using Zendelix.Views.EditorToolbox;
+using static Zendelix.Views.EditorToolbox;
 using Drawing = System.Drawing;
 
 namespace Zendelix.Controls

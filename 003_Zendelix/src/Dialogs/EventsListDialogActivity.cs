@@ -15,15 +15,12 @@ using Zendelix.Adapters;
 using Zendelix.Engine.Services;
 using Zendelix.Fragments;
 using Zendelix.Helpers;
-using Zendelix.Presenters;
 using Zendelix.Services;
 using Zendelix.Views;
 using Android.Graphics;
-using Android.Support.V4.Content.Res;
 using Java.Lang;
-using Zendelix.Audio;
 using Zendelix.Sequencer;
-using Zendelix.Services.GuitarChordsService;
+using static Zendelix.Services.GuitarChordsService;
 using Toolbar = Android.Support.V7.Widget.Toolbar;
 
 namespace Zendelix.Dialogs

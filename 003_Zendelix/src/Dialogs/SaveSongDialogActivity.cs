@@ -10,7 +10,6 @@ using Zendelix.Dto;
 using Android.Support.V7.Widget;
 using static Android.Views.ViewGroup;
 using Zendelix.Graphics;
-using Zendelix.Web;
 using Android.Graphics.Drawables;
 using Zendelix.Helper;
 using Zendelix.Sequencer;

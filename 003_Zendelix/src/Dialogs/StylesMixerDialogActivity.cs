@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Timers;
-using Android.Animation;
 using Android.OS;
 using Android.Widget;
 using Android.Views;

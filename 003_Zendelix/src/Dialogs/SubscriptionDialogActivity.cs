@@ -17,7 +17,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Zendelix.Engine.Services;
-using Zendelix.Utils;
 
 namespace Zendelix.Dialogs
 {

@@ -2,7 +2,6 @@ using Zendelix.Enums;
 using Zendelix.Renderers;
 using Renderer = Zendelix.Renderers.Renderer;
 using Zendelix.UI;
-using Zendelix.Views.ScrollableViews;
 using Drawing = System.Drawing;
 
 namespace Zendelix.EngineElements

@@ -4,7 +4,7 @@ using Zendelix.Renderers;
 using Zendelix.Helpers;
 using Android.Graphics.Drawables;
 using Renderer = Zendelix.Renderers.Renderer;
-using Zendelix.Views.EditorToolbox;
+using static Zendelix.Views.EditorToolbox;
 using Drawing = System.Drawing;
 
 namespace Zendelix.EngineElements

@@ -18,7 +18,6 @@ using Zendelix.Enums;
 using Zendelix.Engine;
 using Zendelix.Services;
 using Zendelix.UI;
-using Zendelix.Utils.Extensions;
 using Zendelix.Graphics;
 using Zendelix.Helper;
 using Java.Lang;

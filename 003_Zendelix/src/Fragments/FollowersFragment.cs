@@ -11,7 +11,6 @@ using Android.Views;
 using Android.Widget;
 using Plugin.CurrentActivity;
 using Zendelix.Adapters;
-using Zendelix.Adapters.ViewHolder;
 using Zendelix.Commands;
 using Zendelix.Dto;
 using Zendelix.Enums;

@@ -17,7 +17,6 @@ using Zendelix.Commands;
 using Zendelix.Services;
 using Zendelix.Helpers;
 using Zendelix.Interfaces;
-using Zendelix.Utils.Extensions;
 using Android.Graphics;
 using Android.Support.V7.Widget;
 using Path = System.IO.Path;

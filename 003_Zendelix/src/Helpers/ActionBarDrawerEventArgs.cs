@@ -4,7 +4,6 @@ using Android.Net;
 using Android.Support.V4.App;
 using System.Net.Mime;
 using Zendelix.Activities;
-using Zendelix.AppCode;
 using Zendelix.Services;
 using Zendelix.Fragments;
 using Fragment = Android.Support.V4.App.Fragment;

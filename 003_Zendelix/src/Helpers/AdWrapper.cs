@@ -1,7 +1,5 @@
 using Android.Content;
 using Android.Gms.Ads;
-using Android.Gms.Ads.Doubleclick;
-using Android.Gms.Ads.Formats;
 using Android.Views;
 using Android.Views.Animations;
 using Java.Lang;

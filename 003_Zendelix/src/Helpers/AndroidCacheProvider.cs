@@ -2,10 +2,8 @@ using Android.App;
 using Android.Support.V4.Util;
 using Java.Lang;
 using Zendelix.Services;
-using Java.Lang.Reflect;
 using System;
 using Zendelix.Helper;
-using Java.Util.Concurrent;
 
 namespace Zendelix.Helpers
 {

@@ -7,6 +7,7 @@ using Android.Graphics;
 using Android.Runtime;
 using Android.Widget;
 using Zendelix.Services;
+using DialogClickEventArgs = Android.Content.DialogClickEventArgs;
 using Android.Support.V7.App;
 using Zendelix.Dto;
 using Zendelix.Extensions;

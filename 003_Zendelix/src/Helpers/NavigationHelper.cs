@@ -7,7 +7,6 @@ using Android.Widget;
 using Zendelix.Activities;
 using Zendelix.Dialogs;
 using Zendelix.Helper;
-using Zendelix.Persistence;
 using Zendelix.Fragments;
 using Zendelix.Sequencer;
 

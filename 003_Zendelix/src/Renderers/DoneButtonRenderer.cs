@@ -7,7 +7,7 @@ using Zendelix.Enums;
 using Zendelix.Helpers;
 using Zendelix.Services;
 using AndroidColor = Android.Graphics.Color; 
-using Zendelix.Views.EditorToolbox;
+using static Zendelix.Views.EditorToolbox;
 
 namespace Zendelix.Renderers
 {

@@ -3,7 +3,6 @@ using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Views;
 using Zendelix.Helpers;
-using Zendelix.Helpers.Android;
 
 using Color = Android.Graphics.Color;
 

@@ -1,20 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using Zendelix.Data.Threading;
 using Zendelix.Enums;
 using Zendelix.EngineElements;
 using Zendelix.Services;
 using Zendelix.Services.Scales;
-using Zendelix.Services.Iterators;
 using Android.Content;
 using Zendelix.Helpers;
 using Zendelix.UI;
 using Zendelix.Controls;
 using System.Linq;
 using Android.Views;
-using Zendelix.Preferences;
-using Zendelix.Translations;
 using Zendelix.Sequencer;
 using Zendelix.Engine;
 
@@ -397,7 +393,7 @@ namespace Zendelix.Views
                 {
                     // An event counts if it starts at or after the position or is still sounding
                     // across it.
-                    var eventsInBar = section.SectionBars[barIdx].BarEvents.Where(be => be.Event.Start >= posInBar || (be.Event.Start < posInBar && be.Event.Start + be.Event.Duration > posInBar)).OrderBy(be => be.Event.Start).Take(Zendelix.Services.Fingering.TabsCount - counter).ToList();
+                    var eventsInBar = section.SectionBars[barIdx].BarEvents.Where(be => be.Event.Start >= posInBar || (be.Event.Start < posInBar && be.Event.Start + be.Event.Duration > posInBar)).OrderBy(be => be.Event.Start).Take(Zendelix.Views.Fingering.TabsCount - counter).ToList();
                     counter += eventsInBar.Count;
                     eventsInBar.ForEach(be => events.Add(be.Event));
                     if (counter >= Fingering.TabsCount) return events;

@@ -5,7 +5,6 @@ using Android.Util;
 using Android.Widget;
 
 using Zendelix.Helpers;
-using Zendelix.Helpers.Android;
 using Zendelix.UI;
 
 namespace Zendelix.Views

@@ -4,7 +4,6 @@ using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Views;
 using Android.Widget;
-using Zendelix.Helpers.Android;
 
 namespace Zendelix.Views
 {

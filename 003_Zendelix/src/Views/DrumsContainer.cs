@@ -4,15 +4,12 @@ using System.Drawing;
 using Android.Content;
 using Zendelix.Activities;
 using Zendelix.Controls;
-using Zendelix.Engine.Android;
-using Zendelix.Engine.Android.Resources;
 using Zendelix.EngineElements;
 using Zendelix.Helpers;
 using Zendelix.Services;
 using Zendelix.Sequencer;
 using Zendelix.UI;
 using Zendelix.Enums;
-using Zendelix.Services.Licensing;
 using Zendelix.Views.Chords;
 
 namespace Zendelix.Views

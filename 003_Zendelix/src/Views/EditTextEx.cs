@@ -7,7 +7,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Zendelix.Helpers;
-using Zendelix.Helpers.Android;
 
 namespace Zendelix.Views
 {

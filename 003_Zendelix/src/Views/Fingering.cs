@@ -11,10 +11,8 @@ using Android.Views;
 using Android.Widget;
 using Android.Support.V4.Widget;
 using Zendelix.Helpers;
-using Zendelix.Helpers.ViewHelpers;
 using Zendelix.Services;
 using Zendelix.UI;
-using Zendelix.Dto.Events;
 
 namespace Zendelix.Views
 {

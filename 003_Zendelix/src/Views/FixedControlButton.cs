@@ -1,6 +1,5 @@
 using Android.Views;
 using Android.Graphics;
-using Zendelix.Helpers.Android;
 
 namespace Zendelix.Views
 {

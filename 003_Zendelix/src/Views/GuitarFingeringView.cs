@@ -8,7 +8,6 @@ using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Zendelix.Dto.Events;
 using Zendelix.Enums;
 using Zendelix.Sequencer;
 using Zendelix.Helpers;

@@ -4,6 +4,7 @@ using System.Drawing;
 using Zendelix.Enums;
 using Zendelix.Helpers;
 using Zendelix.UI;
+using Zendelix.EngineElements;
 
 namespace Zendelix.Views
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using Zendelix.UI.Graphics;
 using EngineColor = Zendelix.UI.EngineColor;
 
 using BaseElement = Zendelix.EngineElements.Element;

@@ -3,7 +3,6 @@ using System;
 using Android.Views;
 using Android.Graphics;
 using Android.Graphics.Drawables;
-using Zendelix.Helpers.Android;
 
 
 namespace Zendelix.Views

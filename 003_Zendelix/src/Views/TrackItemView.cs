@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using Zendelix.Data.Threading;
 using Zendelix.Enums;
 using Zendelix.Sequencer;
 using Zendelix.EngineElements;
@@ -17,8 +16,6 @@ using Android.OS;
 using Android.Support.V4.Content;
 using Zendelix.Services;
 using Zendelix.Services.Scales;
-using Zendelix.Services.Iterators;
-using Zendelix.Audio;
 
 namespace Zendelix.Views
 {

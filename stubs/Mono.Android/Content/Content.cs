@@ -94,14 +94,14 @@ namespace Android.Content
 
     public enum FileCreationMode { Private = 0, Append = 32768, WorldReadable = 1, WorldWriteable = 2 }
 
-    public class ContextWrapper : Context
+    public partial class ContextWrapper : Context
     {
         public ContextWrapper() { }
         public ContextWrapper(Context baseContext) { BaseContext = baseContext; }
         public Context BaseContext { get; protected set; }
     }
 
-    public class ActivityNotFoundException : Java.Lang.RuntimeException
+    public partial class ActivityNotFoundException : Java.Lang.RuntimeException
     {
         public ActivityNotFoundException() { }
         public ActivityNotFoundException(string message) : base(message) { }
@@ -116,7 +116,7 @@ namespace Android.Content
     }
 
     /// <summary>An intent: action, data, component class and extras.</summary>
-    public class Intent : Java.Lang.Object
+    public partial class Intent : Java.Lang.Object
     {
         public const string ActionView = "android.intent.action.VIEW";
         public const string ActionSend = "android.intent.action.SEND";
@@ -202,7 +202,7 @@ namespace Android.Content
         /// <summary>The intent a chooser carries.</summary>
         public Intent ChosenIntent => (Extras.GetParcelable(ExtraIntent) as ParcelableIntent)?.Intent;
 
-        sealed class ParcelableIntent : Java.Lang.Object, IParcelable
+        sealed partial class ParcelableIntent : Java.Lang.Object, IParcelable
         {
             public ParcelableIntent(Intent intent) { Intent = intent; }
             public Intent Intent { get; }
@@ -225,7 +225,7 @@ namespace Android.Content
         }
     }
 
-    public class IntentFilter : Java.Lang.Object
+    public partial class IntentFilter : Java.Lang.Object
     {
         public IntentFilter() { }
         public IntentFilter(string action) { AddAction(action); }
@@ -234,7 +234,7 @@ namespace Android.Content
         public bool HasAction(string action) => Actions.Contains(action);
     }
 
-    public abstract class BroadcastReceiver : Java.Lang.Object
+    public abstract partial class BroadcastReceiver : Java.Lang.Object
     {
         static readonly List<(Context context, BroadcastReceiver receiver, IntentFilter filter)> Registered =
             new List<(Context, BroadcastReceiver, IntentFilter)>();
@@ -266,26 +266,30 @@ namespace Android.Content
         }
     }
 
-    public interface IDialogInterface : Android.Runtime.IJavaObject
+    public partial interface IDialogInterface : Android.Runtime.IJavaObject
     {
         void Dismiss();
         void Cancel();
     }
 
-    public interface IDialogInterfaceOnClickListener : Android.Runtime.IJavaObject
+    public partial interface IDialogInterfaceOnClickListener : Android.Runtime.IJavaObject
     {
         void OnClick(IDialogInterface dialog, int which);
     }
 
+    public partial interface IDialogInterfaceOnCancelListener : Android.Runtime.IJavaObject { void OnCancel(IDialogInterface dialog); }
+    public partial interface IDialogInterfaceOnDismissListener : Android.Runtime.IJavaObject { void OnDismiss(IDialogInterface dialog); }
+    public partial interface IDialogInterfaceOnShowListener : Android.Runtime.IJavaObject { void OnShow(IDialogInterface dialog); }
+
     public enum DialogButtonType { Positive = -1, Negative = -2, Neutral = -3 }
 
-    public class DialogClickEventArgs : EventArgs
+    public partial class DialogClickEventArgs : EventArgs
     {
         public DialogClickEventArgs(int which) { Which = which; }
         public int Which { get; }
     }
 
-    public interface ISharedPreferences : Android.Runtime.IJavaObject
+    public partial interface ISharedPreferences : Android.Runtime.IJavaObject
     {
         string GetString(string key, string defValue);
         int GetInt(string key, int defValue);
@@ -297,7 +301,7 @@ namespace Android.Content
         ISharedPreferencesEditor Edit();
     }
 
-    public interface ISharedPreferencesEditor : Android.Runtime.IJavaObject
+    public partial interface ISharedPreferencesEditor : Android.Runtime.IJavaObject
     {
         ISharedPreferencesEditor PutString(string key, string value);
         ISharedPreferencesEditor PutInt(string key, int value);
@@ -311,7 +315,7 @@ namespace Android.Content
     }
 
     /// <summary>Preferences persisted as one JSON file; one instance per file in the process.</summary>
-    sealed class SharedPreferences : Java.Lang.Object, ISharedPreferences
+    sealed partial class SharedPreferences : Java.Lang.Object, ISharedPreferences
     {
         static readonly Dictionary<string, SharedPreferences> Open_ = new Dictionary<string, SharedPreferences>();
         readonly string _path;
@@ -377,7 +381,7 @@ namespace Android.Content
             }
         }
 
-        sealed class Editor : Java.Lang.Object, ISharedPreferencesEditor
+        sealed partial class Editor : Java.Lang.Object, ISharedPreferencesEditor
         {
             readonly SharedPreferences _owner;
             readonly Dictionary<string, object> _changes = new Dictionary<string, object>();
@@ -399,13 +403,13 @@ namespace Android.Content
 
 namespace Java.Lang
 {
-    public class IllegalArgumentException : RuntimeException
+    public partial class IllegalArgumentException : RuntimeException
     {
         public IllegalArgumentException() { }
         public IllegalArgumentException(string message) : base(message) { }
     }
 
-    public class IllegalStateException : RuntimeException
+    public partial class IllegalStateException : RuntimeException
     {
         public IllegalStateException() { }
         public IllegalStateException(string message) : base(message) { }

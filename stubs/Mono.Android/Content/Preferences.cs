@@ -3,7 +3,7 @@ using Android.Content;
 
 namespace Android.Preferences
 {
-    public static class PreferenceManager
+    public static partial class PreferenceManager
     {
         public static ISharedPreferences GetDefaultSharedPreferences(Context context)
             => (context ?? Android.App.Application.Context).GetSharedPreferences(Context.HostPackageName + "_preferences", FileCreationMode.Private);

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace AnswersKit
 {
-    public sealed class Answers
+    public sealed partial class Answers
     {
         public static Answers Instance { get; } = new Answers();
 

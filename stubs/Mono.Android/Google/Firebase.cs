@@ -7,12 +7,12 @@ using Android.OS;
 
 namespace Android.Gms.Tasks
 {
-    public interface IOnCompleteListener : Android.Runtime.IJavaObject
+    public partial interface IOnCompleteListener : Android.Runtime.IJavaObject
     {
         void OnComplete(Task task);
     }
 
-    public class Task : Java.Lang.Object
+    public partial class Task : Java.Lang.Object
     {
         public bool IsComplete { get; internal set; } = true;
         public bool IsSuccessful { get; internal set; } = true;
@@ -28,7 +28,7 @@ namespace Android.Gms.Tasks
 
 namespace Firebase.Analytics
 {
-    public sealed class FirebaseAnalytics : Java.Lang.Object
+    public sealed partial class FirebaseAnalytics : Java.Lang.Object
     {
         static FirebaseAnalytics _instance;
         public static FirebaseAnalytics GetInstance(Context context) => _instance ?? (_instance = new FirebaseAnalytics());
@@ -40,11 +40,11 @@ namespace Firebase.Analytics
 
 namespace Firebase.RemoteConfig
 {
-    public sealed class FirebaseRemoteConfigSettings : Java.Lang.Object
+    public sealed partial class FirebaseRemoteConfigSettings : Java.Lang.Object
     {
         public bool IsDeveloperModeEnabled { get; private set; }
 
-        public sealed class Builder : Java.Lang.Object
+        public sealed partial class Builder : Java.Lang.Object
         {
             bool _developerMode;
             public Builder SetDeveloperModeEnabled(bool enabled) { _developerMode = enabled; return this; }
@@ -52,7 +52,7 @@ namespace Firebase.RemoteConfig
         }
     }
 
-    public sealed class FirebaseRemoteConfig : Java.Lang.Object
+    public sealed partial class FirebaseRemoteConfig : Java.Lang.Object
     {
         public static FirebaseRemoteConfig Instance { get; } = new FirebaseRemoteConfig();
 
@@ -67,12 +67,12 @@ namespace Firebase.RemoteConfig
 
 namespace Com.Amplitude.Api
 {
-    public static class Amplitude
+    public static partial class Amplitude
     {
         public static AmplitudeClient Instance { get; } = new AmplitudeClient();
     }
 
-    public class AmplitudeClient : Java.Lang.Object
+    public partial class AmplitudeClient : Java.Lang.Object
     {
         public AmplitudeClient Initialize(Context context, string apiKey) => this;
         public AmplitudeClient EnableForegroundTracking(Android.App.Application app) => this;

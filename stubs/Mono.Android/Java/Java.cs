@@ -8,7 +8,7 @@ using Android.Runtime;
 namespace Java.Lang
 {
     /// <summary>Base of every bound object. Holds a fake JNI handle until disposed.</summary>
-    public class Object : IJavaObject, IDisposable
+    public partial class Object : IJavaObject, IDisposable
     {
         static readonly Dictionary<IntPtr, WeakReference> Peers = new Dictionary<IntPtr, WeakReference>();
 
@@ -69,10 +69,10 @@ namespace Java.Lang
         public static explicit operator float(Object value) => Convert.ToSingle(((IBoxed)value).Boxed);
     }
 
-    internal interface IBoxed { object Boxed { get; } }
+    internal partial interface IBoxed { object Boxed { get; } }
 
     /// <summary>Boxes a managed value the way Java.Lang wrappers do.</summary>
-    public class Boxed<T> : Object, IBoxed
+    public partial class Boxed<T> : Object, IBoxed
     {
         public Boxed(T value) { Value = value; }
         public T Value { get; }
@@ -82,34 +82,34 @@ namespace Java.Lang
         public override int GetHashCode() => Value?.GetHashCode() ?? 0;
     }
 
-    public sealed class String : Boxed<string>, ICharSequence
+    public sealed partial class String : Boxed<string>, ICharSequence
     {
         public String(string value) : base(value) { }
         public int Length() => Value.Length;
         public override string ToString() => Value;
     }
-    public sealed class Integer : Boxed<int> { public Integer(int v) : base(v) { } public int IntValue() => Value; }
-    public sealed class Long : Boxed<long> { public Long(long v) : base(v) { } public long LongValue() => Value; }
-    public sealed class Boolean : Boxed<bool> { public Boolean(bool v) : base(v) { } public bool BooleanValue() => Value; }
-    public sealed class Double : Boxed<double> { public Double(double v) : base(v) { } public double DoubleValue() => Value; }
-    public sealed class Float : Boxed<float> { public Float(float v) : base(v) { } public float FloatValue() => Value; }
+    public sealed partial class Integer : Boxed<int> { public Integer(int v) : base(v) { } public int IntValue() => Value; }
+    public sealed partial class Long : Boxed<long> { public Long(long v) : base(v) { } public long LongValue() => Value; }
+    public sealed partial class Boolean : Boxed<bool> { public Boolean(bool v) : base(v) { } public bool BooleanValue() => Value; }
+    public sealed partial class Double : Boxed<double> { public Double(double v) : base(v) { } public double DoubleValue() => Value; }
+    public sealed partial class Float : Boxed<float> { public Float(float v) : base(v) { } public float FloatValue() => Value; }
 
-    public interface ICharSequence : IJavaObject { }
+    public partial interface ICharSequence : IJavaObject { }
 
-    public interface IRunnable : IJavaObject
+    public partial interface IRunnable : IJavaObject
     {
         void Run();
     }
 
     /// <summary>Wraps an Action as a Runnable.</summary>
-    public sealed class Runnable : Object, IRunnable
+    public sealed partial class Runnable : Object, IRunnable
     {
         readonly Action _action;
         public Runnable(Action action) { _action = action; }
         public void Run() => _action?.Invoke();
     }
 
-    public class Throwable : System.Exception
+    public partial class Throwable : System.Exception
     {
         public Throwable() { }
         public Throwable(string message) : base(message) { }
@@ -117,26 +117,26 @@ namespace Java.Lang
         public IntPtr Handle => IntPtr.Zero;
     }
 
-    public class Exception : Throwable
+    public partial class Exception : Throwable
     {
         public Exception() { }
         public Exception(string message) : base(message) { }
     }
 
-    public class RuntimeException : Exception
+    public partial class RuntimeException : Exception
     {
         public RuntimeException() { }
         public RuntimeException(string message) : base(message) { }
     }
 
-    public static class JavaSystem
+    public static partial class JavaSystem
     {
         /// <summary>Native libraries are resolved by the .NET loader here; nothing to load.</summary>
         public static void LoadLibrary(string libName) { }
         public static long CurrentTimeMillis() => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
     }
 
-    public sealed class Runtime : Object
+    public sealed partial class Runtime : Object
     {
         static readonly Runtime Current = new Runtime();
         public static Runtime GetRuntime() => Current;
@@ -148,14 +148,14 @@ namespace Java.IO
 {
     using System.IO;
 
-    public class IOException : Java.Lang.Exception
+    public partial class IOException : Java.Lang.Exception
     {
         public IOException() { }
         public IOException(string message) : base(message) { }
     }
 
     /// <summary>java.io.File over the managed file system.</summary>
-    public class File : Java.Lang.Object
+    public partial class File : Java.Lang.Object
     {
         public File(string path) { Path = path; }
         public File(string parent, string child) { Path = System.IO.Path.Combine(parent, child); }
@@ -194,7 +194,7 @@ namespace Java.IO
         public override string ToString() => Path;
     }
 
-    public class OutputStream : Java.Lang.Object
+    public partial class OutputStream : Java.Lang.Object
     {
         protected Stream Stream;
         public virtual void Write(byte[] buffer, int offset, int count) => Stream.Write(buffer, offset, count);
@@ -208,7 +208,7 @@ namespace Java.IO
         }
     }
 
-    public class FileOutputStream : OutputStream
+    public partial class FileOutputStream : OutputStream
     {
         public FileOutputStream(string path, bool append = false)
         {
@@ -221,7 +221,7 @@ namespace Java.IO
 namespace Java.Util
 {
     /// <summary>java.util.Locale: language and country, printed as lang_COUNTRY.</summary>
-    public class Locale : Java.Lang.Object
+    public partial class Locale : Java.Lang.Object
     {
         public Locale(string language) : this(language, "") { }
         public Locale(string language, string country)
@@ -248,7 +248,7 @@ namespace Java.Util
 
 namespace Java.Util.Regex
 {
-    public sealed class Pattern : Java.Lang.Object
+    public sealed partial class Pattern : Java.Lang.Object
     {
         public static bool Matches(string regex, string input)
             => System.Text.RegularExpressions.Regex.IsMatch(input ?? "", "^(?:" + regex + ")$");
@@ -258,7 +258,7 @@ namespace Java.Util.Regex
 namespace Java.Net
 {
     /// <summary>An IP address found through the machine's resolver.</summary>
-    public class InetAddress : Java.Lang.Object
+    public partial class InetAddress : Java.Lang.Object
     {
         readonly System.Net.IPAddress _address;
         InetAddress(System.Net.IPAddress address) { _address = address; }
@@ -273,7 +273,7 @@ namespace Java.Net
         public override string ToString() => "/" + HostAddress;
     }
 
-    public class UnknownHostException : Java.IO.IOException
+    public partial class UnknownHostException : Java.IO.IOException
     {
         public UnknownHostException() { }
         public UnknownHostException(string message) : base(message) { }
@@ -282,13 +282,13 @@ namespace Java.Net
 
 namespace Java.Nio
 {
-    public class Buffer : Java.Lang.Object { }
+    public partial class Buffer : Java.Lang.Object { }
 }
 
 namespace Org.Json
 {
     /// <summary>org.json.JSONObject: an ordered name/value map printed as JSON.</summary>
-    public class JSONObject : Java.Lang.Object
+    public partial class JSONObject : Java.Lang.Object
     {
         readonly Dictionary<string, object> _values = new Dictionary<string, object>();
 

@@ -6,7 +6,7 @@ namespace Android.Media
     public enum Encoding { Default = 1, Pcm16Bit = 2, Pcm8Bit = 3, PcmFloat = 4 }
     public enum Stream { Music = 3, Ring = 2, Notification = 5 }
 
-    public class AudioManager : Java.Lang.Object
+    public partial class AudioManager : Java.Lang.Object
     {
         public const string PropertyOutputSampleRate = "android.media.property.OUTPUT_SAMPLE_RATE";
         public const string PropertyOutputFramesPerBuffer = "android.media.property.OUTPUT_FRAMES_PER_BUFFER";
@@ -22,7 +22,7 @@ namespace Android.Media
         }
     }
 
-    public class AudioTrack : Java.Lang.Object
+    public partial class AudioTrack : Java.Lang.Object
     {
         /// <summary>Bytes for about 20 ms of audio, as a device would report.</summary>
         public static int GetMinBufferSize(int sampleRateInHz, ChannelOut channelConfig, Encoding audioFormat)

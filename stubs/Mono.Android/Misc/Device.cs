@@ -2,7 +2,7 @@
 // phone or location service.
 namespace Android.Telephony
 {
-    public class TelephonyManager : Java.Lang.Object
+    public partial class TelephonyManager : Java.Lang.Object
     {
         public string NetworkCountryIso => "";
     }
@@ -10,7 +10,7 @@ namespace Android.Telephony
 
 namespace Android.Locations
 {
-    public class LocationManager : Java.Lang.Object
+    public partial class LocationManager : Java.Lang.Object
     {
     }
 }

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace Android.Net
 {
-    public abstract class Uri : Java.Lang.Object, Android.OS.IParcelable
+    public abstract partial class Uri : Java.Lang.Object, Android.OS.IParcelable
     {
         public static readonly Uri Empty = Parse("");
 
@@ -35,7 +35,7 @@ namespace Android.Net
         public override bool Equals(object obj) => obj is Uri u && u.ToString() == ToString();
         public override int GetHashCode() => ToString().GetHashCode();
 
-        sealed class StringUri : Uri
+        sealed partial class StringUri : Uri
         {
             readonly string _text;
             readonly string _scheme, _ssp, _fragment, _authority, _path, _query;
@@ -82,14 +82,14 @@ namespace Android.Net
         }
     }
 
-    public class NetworkInfo : Java.Lang.Object
+    public partial class NetworkInfo : Java.Lang.Object
     {
         public bool IsConnected { get; internal set; }
         public bool IsConnectedOrConnecting => IsConnected;
         public bool IsAvailable => IsConnected;
     }
 
-    public class ConnectivityManager : Java.Lang.Object
+    public partial class ConnectivityManager : Java.Lang.Object
     {
         public const string ConnectivityAction = "android.net.conn.CONNECTIVITY_CHANGE";
 

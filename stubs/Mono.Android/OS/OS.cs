@@ -9,17 +9,17 @@ namespace Android.OS
     public enum BuildVersionCodes
     {
         Base = 1, Cupcake = 3, Donut = 4, Eclair = 5, Froyo = 8, Gingerbread = 9, Honeycomb = 11,
-        IceCreamSandwich = 14, JellyBean = 16, JellyBeanMr1 = 17, JellyBeanMr2 = 18, Kitkat = 19,
+        IceCreamSandwich = 14, JellyBean = 16, JellyBeanMr1 = 17, JellyBeanMr2 = 18, Kitkat = 19, KitKat = 19,
         Lollipop = 21, LollipopMr1 = 22, M = 23, N = 24, NMr1 = 25, O = 26, OMr1 = 27, P = 28, Q = 29
     }
 
-    public static class Build
+    public static partial class Build
     {
         public static string Model { get; set; } = "Stand-in";
         public static string Manufacturer { get; set; } = "Zendelix host";
         public static string Brand => Manufacturer;
 
-        public static class VERSION
+        public static partial class VERSION
         {
             public static BuildVersionCodes SdkInt { get; set; } = BuildVersionCodes.P;
             public static string Sdk => ((int)SdkInt).ToString();
@@ -28,7 +28,7 @@ namespace Android.OS
     }
 
     /// <summary>A string-keyed bag of values, as Android's Bundle.</summary>
-    public class Bundle : Java.Lang.Object
+    public partial class Bundle : Java.Lang.Object
     {
         readonly Dictionary<string, object> _values = new Dictionary<string, object>();
 
@@ -82,9 +82,9 @@ namespace Android.OS
         public IParcelable GetParcelable(string key) => Get(key) as IParcelable;
     }
 
-    public interface IParcelable : Android.Runtime.IJavaObject { }
+    public partial interface IParcelable : Android.Runtime.IJavaObject { }
 
-    public static class Environment
+    public static partial class Environment
     {
         public const string MediaMounted = "mounted";
         public static string DirectoryMusic = "Music";
@@ -100,7 +100,7 @@ namespace Android.OS
     }
 
     /// <summary>File-system statistics of the volume that holds the path.</summary>
-    public class StatFs : Java.Lang.Object
+    public partial class StatFs : Java.Lang.Object
     {
         readonly System.IO.DriveInfo _drive;
         public StatFs(string path)
@@ -126,7 +126,7 @@ namespace Android.OS
         public int AvailableBlocks => (int)Math.Min(int.MaxValue, AvailableBlocksLong);
     }
 
-    public static class SystemClock
+    public static partial class SystemClock
     {
         static readonly System.Diagnostics.Stopwatch Clock = System.Diagnostics.Stopwatch.StartNew();
         public static long UptimeMillis() => Clock.ElapsedMilliseconds;
@@ -138,7 +138,7 @@ namespace Android.OS
     /// A message queue bound to one thread. The main looper belongs to the thread that pumps it
     /// (the host, or a test); work posted from any thread runs there, in order, when due.
     /// </summary>
-    public sealed class Looper : Java.Lang.Object
+    public sealed partial class Looper : Java.Lang.Object
     {
         public static Looper MainLooper { get; } = new Looper();
 
@@ -219,7 +219,7 @@ namespace Android.OS
         public bool IsCurrentThread => Thread == Thread.CurrentThread;
     }
 
-    sealed class LooperSynchronizationContext : SynchronizationContext
+    sealed partial class LooperSynchronizationContext : SynchronizationContext
     {
         readonly Looper _looper;
         public LooperSynchronizationContext(Looper looper) { _looper = looper; }
@@ -236,7 +236,7 @@ namespace Android.OS
         public override SynchronizationContext CreateCopy() => this;
     }
 
-    public class Handler : Java.Lang.Object
+    public partial class Handler : Java.Lang.Object
     {
         readonly Looper _looper;
         public Handler() : this(Looper.MyLooper() ?? Looper.MainLooper) { }

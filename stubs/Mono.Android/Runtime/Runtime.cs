@@ -7,13 +7,13 @@ namespace Android.Runtime
 {
     public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
 
-    public interface IJavaObject : IDisposable
+    public partial interface IJavaObject : IDisposable
     {
         IntPtr Handle { get; }
     }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
-    public sealed class RegisterAttribute : Attribute
+    public sealed partial class RegisterAttribute : Attribute
     {
         public RegisterAttribute(string name) { Name = name; }
         public RegisterAttribute(string name, string signature, string connector) { Name = name; Signature = signature; Connector = connector; }
@@ -25,16 +25,16 @@ namespace Android.Runtime
     }
 
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
-    public sealed class GeneratedEnumAttribute : Attribute { }
+    public sealed partial class GeneratedEnumAttribute : Attribute { }
 
     [AttributeUsage(AttributeTargets.All)]
-    public sealed class PreserveAttribute : Attribute
+    public sealed partial class PreserveAttribute : Attribute
     {
         public bool AllMembers;
         public bool Conditional;
     }
 
-    public struct JValue
+    public partial struct JValue
     {
         public static JValue Zero = new JValue();
         readonly object _value;
@@ -51,18 +51,18 @@ namespace Android.Runtime
         public object Value => _value;
     }
 
-    public static class JNINativeWrapper
+    public static partial class JNINativeWrapper
     {
         public static Delegate CreateDelegate(Delegate dlg) => dlg;
     }
 
-    public static class AndroidEnvironment
+    public static partial class AndroidEnvironment
     {
         public static event EventHandler<RaiseThrowableEventArgs> UnhandledExceptionRaiser;
         internal static void Raise(Exception e) => UnhandledExceptionRaiser?.Invoke(null, new RaiseThrowableEventArgs(e));
     }
 
-    public class RaiseThrowableEventArgs : EventArgs
+    public partial class RaiseThrowableEventArgs : EventArgs
     {
         public RaiseThrowableEventArgs(Exception e) { Exception = e; }
         public Exception Exception { get; }
@@ -70,7 +70,7 @@ namespace Android.Runtime
     }
 
     /// <summary>No VM: every call does nothing and returns the type's default.</summary>
-    public static class JNIEnv
+    public static partial class JNIEnv
     {
         static long _nextHandle = 0x10000;
         internal static IntPtr NewHandle() => new IntPtr(System.Threading.Interlocked.Increment(ref _nextHandle));
@@ -121,7 +121,7 @@ namespace Java.Interop
     using Android.Runtime;
 
     /// <summary>Event to listener plumbing of generated bindings, as the runtime does it.</summary>
-    public static class EventHelper
+    public static partial class EventHelper
     {
         public static void AddEventHandler<TInterface, TImplementor>(ref WeakReference implementor,
             Func<TImplementor> creator, Action<TInterface> setListener, Action<TImplementor> add)
@@ -153,7 +153,7 @@ namespace Java.Interop
         }
     }
 
-    public static class JavaObjectExtensions
+    public static partial class JavaObjectExtensions
     {
         public static T JavaCast<T>(this IJavaObject instance) where T : class => instance as T;
     }

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace Android.Util
 {
-    public static class Log
+    public static partial class Log
     {
         /// <summary>Set ZENDELIX_LOG=1 to see the app's log.</summary>
         static readonly bool Enabled = System.Environment.GetEnvironmentVariable("ZENDELIX_LOG") == "1";
@@ -23,7 +23,7 @@ namespace Android.Util
         public static int Verbose(string tag, string msg) => Write("V", tag, msg);
     }
 
-    public class DisplayMetrics : Java.Lang.Object
+    public partial class DisplayMetrics : Java.Lang.Object
     {
         public float Density { get; set; } = 2f;
         public float ScaledDensity { get; set; } = 2f;
@@ -34,7 +34,7 @@ namespace Android.Util
         public float Ydpi { get; set; } = 320;
     }
 
-    public interface IAttributeSet : Android.Runtime.IJavaObject
+    public partial interface IAttributeSet : Android.Runtime.IJavaObject
     {
         int AttributeCount { get; }
         string GetAttributeName(int index);
@@ -43,7 +43,7 @@ namespace Android.Util
     }
 
     /// <summary>Java's format (%s, %d, %1$s ...) on .NET strings.</summary>
-    public static class JavaFormat
+    public static partial class JavaFormat
     {
         public static string Format(string format, params object[] args)
         {

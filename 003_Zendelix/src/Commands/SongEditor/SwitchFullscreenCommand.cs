@@ -1,4 +1,4 @@
-using Zendelix.Views.CEditorContainer;
+using static Zendelix.Views.CEditorContainer;
 using System;
 using System.Threading.Tasks;
 

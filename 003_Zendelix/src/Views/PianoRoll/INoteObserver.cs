@@ -5,7 +5,6 @@ using Android.Support.V7.Widget;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using DK.Ostebaronen.Droid.ViewPagerIndicator;
 using IWindowManager = Android.Views.IWindowManager;
 
 namespace Zendelix.Views.PianoRoll
