@@ -59,7 +59,8 @@ namespace Zendelix
 		                float kerning = 0,
 		                string superScriptedTail = null,
 		                bool isChord = false,
-		                bool forceNoSpan = false);
+		                bool forceNoSpan = false,
+		                bool isVertical = false);
         void DrawIcon(RectangleF rect, BitmapDrawable image);
         void DrawTempoAndSignature(RectangleF frame, int? tempo, int numerator, int denumerator);
         /// <summary>

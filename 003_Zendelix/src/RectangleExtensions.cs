@@ -41,5 +41,10 @@ namespace Zendelix
 		{
 			return rect.Y + rect.Height / 2;
 		}
+
+		public static RectF ToAndroidRectF (this RectangleF rect)
+		{
+			return new RectF (rect.Left, rect.Top, rect.Right, rect.Bottom);
+		}
 	}
 }

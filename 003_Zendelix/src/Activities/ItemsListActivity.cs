@@ -11,7 +11,6 @@ using Zendelix.Dto;
 using Zendelix.Fragments;
 using Zendelix.Helper;
 using Zendelix.Helpers;
-using Zendelix.Logic;
 using Zendelix.Sequencer;
 using Zendelix.Services;
 using Zendelix.Views;

@@ -5,7 +5,6 @@ using Android.Support.V4.App;
 using Android.Views;
 using Zendelix.Activities;
 using Zendelix.Enums;
-using Zendelix.EventArguments;
 using Zendelix.Helpers;
 using Zendelix.Sequencer;
 using Zendelix.Views.PianoRoll;

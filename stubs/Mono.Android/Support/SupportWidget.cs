@@ -154,6 +154,17 @@ namespace Android.Support.V7.Widget
             public virtual bool CanScrollVertically() => true;
             public virtual bool CanScrollHorizontally() => false;
             public virtual void OnLayoutChildren(Recycler recycler, State state) { }
+            public virtual void OnMeasure(Recycler recycler, State state, int widthSpec, int heightSpec) => SetMeasuredDimension(MeasureSpec.GetSize(widthSpec), MeasureSpec.GetSize(heightSpec));
+            public void SetMeasuredDimension(int widthSize, int heightSize) { MeasuredWidth = widthSize; MeasuredHeight = heightSize; }
+            internal int MeasuredWidth, MeasuredHeight;
+            public int Width => RecyclerView?.Width ?? 0;
+            public int Height => RecyclerView?.Height ?? 0;
+            public int PaddingLeft => RecyclerView?.PaddingLeft ?? 0;
+            public int PaddingRight => RecyclerView?.PaddingRight ?? 0;
+            public int PaddingTop => RecyclerView?.PaddingTop ?? 0;
+            public int PaddingBottom => RecyclerView?.PaddingBottom ?? 0;
+            public void MeasureChildWithMargins(Android.Views.View child, int widthUsed, int heightUsed) => child.Measure(MeasureSpec.MakeMeasureSpec(Width, MeasureSpecMode.AtMost), MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
+            public virtual bool AutoMeasureEnabled { get; set; }
             public virtual bool SupportsPredictiveItemAnimations() => false;
             public virtual void ScrollToPosition(int position) { }
         }

@@ -212,3 +212,8 @@ namespace Java.Lang
         public string SimpleName => Type.Name;
     }
 }
+
+namespace Android.Text.Style
+{
+    public partial class ScaleXSpan : CharacterStyle { public ScaleXSpan(float proportion) { ScaleX = proportion; } public float ScaleX { get; } }
+}

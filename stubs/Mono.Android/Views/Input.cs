@@ -392,7 +392,17 @@ namespace Android.Views.Animations
             _listener?.OnAnimationEnd(this);
         }
 
-        internal virtual void Apply(View view) { }
+        internal virtual void Apply(View view)
+        {
+            var t = new Transformation();
+            ApplyTransformation(1f, t);
+            view.Alpha = t.Alpha;
+        }
+
+        protected virtual void ApplyTransformation(float interpolatedTime, Transformation t) { }
+        public virtual void Initialize(int width, int height, int parentWidth, int parentHeight) { }
+        public void Cancel() { }
+        public void Reset() { }
 
         public partial interface IAnimationListener : Android.Runtime.IJavaObject
         {
@@ -406,4 +416,11 @@ namespace Android.Views.Animations
     }
 
     public partial interface IInterpolator : Android.Runtime.IJavaObject { }
+
+    public partial class Transformation : Java.Lang.Object
+    {
+        public float Alpha { get; set; } = 1f;
+        public Android.Graphics.Matrix Matrix { get; } = new Android.Graphics.Matrix();
+        public void Clear() { Alpha = 1f; Matrix.Reset(); }
+    }
 }

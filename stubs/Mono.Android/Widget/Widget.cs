@@ -250,6 +250,45 @@ namespace Android.Widget
         void Toggle();
     }
 
+    public partial class CheckedTextView : TextView, ICheckable
+    {
+        public CheckedTextView(Context context) : base(context) { }
+        public CheckedTextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public bool Checked { get; set; }
+        public void Toggle() => Checked = !Checked;
+        public void SetCheckMarkDrawable(int resid) { }
+    }
+
+    /// <summary>Scrolling physics: a fling ends at once at its final position.</summary>
+    public partial class Scroller : Java.Lang.Object
+    {
+        public Scroller(Context context) { }
+        public Scroller(Context context, Android.Views.Animations.IInterpolator interpolator) { }
+        public int CurrX { get; private set; }
+        public int CurrY { get; private set; }
+        public int FinalX { get; private set; }
+        public int FinalY { get; private set; }
+        public bool IsFinished { get; private set; } = true;
+        public void ForceFinished(bool finished) => IsFinished = finished;
+        public void AbortAnimation() { CurrX = FinalX; CurrY = FinalY; IsFinished = true; }
+        public void StartScroll(int startX, int startY, int dx, int dy) { FinalX = startX + dx; FinalY = startY + dy; CurrX = startX; CurrY = startY; IsFinished = false; }
+        public void StartScroll(int startX, int startY, int dx, int dy, int duration) => StartScroll(startX, startY, dx, dy);
+        public void Fling(int startX, int startY, int velocityX, int velocityY, int minX, int maxX, int minY, int maxY)
+        {
+            CurrX = startX; CurrY = startY;
+            FinalX = Math.Max(minX, Math.Min(maxX, startX + velocityX / 4));
+            FinalY = Math.Max(minY, Math.Min(maxY, startY + velocityY / 4));
+            IsFinished = false;
+        }
+        /// <summary>One step brings the scroll to its end.</summary>
+        public bool ComputeScrollOffset()
+        {
+            if (IsFinished) return false;
+            CurrX = FinalX; CurrY = FinalY; IsFinished = true;
+            return true;
+        }
+    }
+
     public partial class CheckBox : CompoundButton
     {
         public CheckBox(Context context) : base(context) { }
