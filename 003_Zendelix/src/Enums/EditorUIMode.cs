@@ -5,6 +5,7 @@ namespace Zendelix.Enums
         Song,
         Style,
         Drumset,
-        Solo
+        Solo,
+        UserSong = Song
     }
 }

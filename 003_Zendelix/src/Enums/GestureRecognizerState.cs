@@ -9,6 +9,7 @@ namespace Zendelix.Enums
         Failed,
         Possible,
         Recognized,
-        Unknown
+        Unknown,
+        Started = Began
     }
 }

@@ -3,6 +3,7 @@ namespace Zendelix.Enums
     public enum ItemEditMode
     {
         Start,
-        Duration
+        Duration,
+        Position = Start
     }
 }

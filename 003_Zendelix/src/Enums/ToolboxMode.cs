@@ -3,6 +3,7 @@ namespace Zendelix.Enums
     public enum ToolboxMode
     {
         Relative,
-        Chords
+        Chords,
+        Chord = Chords
     }
 }
