@@ -1,0 +1,339 @@
+// The stand-in device: it starts the app as Android does (the [Application] class, then the
+// MainLauncher activity, or the activity whose intent filter takes the link), pumps the main looper,
+// and acts on the screen as a user would: taps, typing, list items, menus, dialog buttons, back.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+
+namespace AndroidHost
+{
+    public sealed class Device : IDisposable
+    {
+        /// <summary>Raised when a device stops, so what lives for the app's process can be reset.</summary>
+        public static event Action ProcessEnded;
+
+        Device(string dataFolder) { DataFolder = dataFolder; }
+
+        public string DataFolder { get; }
+        public Application App { get; private set; }
+        public Activity Current => ActivityManager.Current;
+
+        /// <summary>
+        /// Starts the app over the data folder. With a link, the intent is a VIEW of it, handled by the
+        /// activity whose intent filter takes it (the launcher's filters take the app's own links).
+        /// </summary>
+        public static Device Start(string dataFolder, string link = null, Bundle extras = null)
+        {
+            Directory.CreateDirectory(dataFolder);
+            Context.DataFolder = dataFolder;
+            // The app's personal folder (Environment.SpecialFolder.Personal) is its files folder.
+            System.Environment.SetEnvironmentVariable("HOME", Context.HostFolder("files").Path);
+            Looper.MainLooper.Attach();
+
+            var device = new Device(dataFolder);
+            Assembly.Load("Zendelix.Android");
+            var appType = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic)
+                .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); } })
+                .First(t => typeof(Application).IsAssignableFrom(t) && t.GetCustomAttribute<ApplicationAttribute>() != null);
+            var ctor = appType.GetConstructor(new[] { typeof(IntPtr), typeof(JniHandleOwnership) });
+            device.App = (Application)(ctor != null ? ctor.Invoke(new object[] { IntPtr.Zero, JniHandleOwnership.DoNotTransfer }) : Activator.CreateInstance(appType));
+            Application.Context = device.App;
+            device.App.OnCreate();
+
+            var launcher = ActivityManager.AppActivities().First(t => t.GetCustomAttribute<ActivityAttribute>().MainLauncher);
+            Intent intent;
+            if (link != null)
+            {
+                intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(link)).AddCategory(Intent.CategoryBrowsable);
+                intent.Component = ActivityManager.Resolve(intent) ?? launcher;
+            }
+            else
+                intent = new Intent(Intent.ActionMain) { Component = launcher }.AddCategory(Intent.CategoryLauncher);
+            if (extras != null)
+                intent.PutExtras(extras);
+            ActivityManager.StartActivity(device.App, intent, -1);
+            device.Settle();
+            return device;
+        }
+
+        /// <summary>Ends the app's activities and its process.</summary>
+        public void Dispose()
+        {
+            ActivityManager.Clear();
+            Looper.MainLooper.RunPending();
+            lock (Toast.Shown) Toast.Shown.Clear();
+            lock (Android.Support.Design.Widget.Snackbar.Shown) Android.Support.Design.Widget.Snackbar.Shown.Clear();
+            App?.OnTerminate();
+            Application.Context = null;
+            ProcessEnded?.Invoke();
+        }
+
+        // Time
+
+        /// <summary>Pumps the main looper until the condition holds; false when the time runs out.</summary>
+        public bool RunUntil(Func<bool> condition, int timeoutMs = 15000) => Looper.MainLooper.RunUntil(condition, timeoutMs);
+
+        public void Wait(int ms) => Looper.MainLooper.RunFor(ms);
+
+        /// <summary>Pumps until nothing has run for a while (background work may still answer later).</summary>
+        public void Settle(int quietMs = 150, int maxMs = 5000)
+        {
+            var end = SystemClock.UptimeMillis() + maxMs;
+            var quietSince = SystemClock.UptimeMillis();
+            while (SystemClock.UptimeMillis() < end)
+            {
+                if (Looper.MainLooper.RunPending() > 0) quietSince = SystemClock.UptimeMillis();
+                else if (SystemClock.UptimeMillis() - quietSince >= quietMs) return;
+                System.Threading.Thread.Sleep(5);
+            }
+        }
+
+        // Finding views
+
+        static int IdOf(string name)
+        {
+            if (name == "home") return Android.Resource.Id.Home;
+            var id = Android.Content.Res.Resources.System.GetIdentifier(name, "id", null);
+            if (id == 0) throw new ArgumentException("No id named " + name);
+            return id;
+        }
+
+        /// <summary>The windows on screen, top first: open dialogs, then the front activity.</summary>
+        public IEnumerable<ViewGroup> Windows
+        {
+            get
+            {
+                List<Dialog> dialogs;
+                lock (Dialog.Open) dialogs = Dialog.Open.ToList();
+                foreach (var d in Enumerable.Reverse(dialogs)) yield return d.Window.DecorView;
+                if (Current != null) yield return Current.Window.DecorView;
+            }
+        }
+
+        public Dialog TopDialog { get { lock (Dialog.Open) return Dialog.Open.LastOrDefault(); } }
+
+        /// <summary>The visible view with that id in the top-most window that has one.</summary>
+        public View Find(string idName)
+        {
+            var id = IdOf(idName);
+            foreach (var window in Windows)
+            {
+                var view = window.FindViewById(id);
+                if (view != null && view.IsShown) return view;
+            }
+            throw new ArgumentException("No visible view " + idName + " on " + Current?.GetType().Name);
+        }
+
+        public T Find<T>(string idName) where T : View => (T)Find(idName);
+
+        // Acting
+
+        /// <summary>A tap: the view's click, or a touch at its centre for views that handle touches themselves.</summary>
+        public void Tap(string idName) => Tap(Find(idName));
+
+        public void Tap(View view)
+        {
+            if (view.HasOnClickListeners || view is CompoundButton || view.Width == 0)
+                view.PerformClick();
+            else
+                Touch(view, view.Width / 2f, view.Height / 2f);
+            Settle();
+        }
+
+        public void LongPress(string idName)
+        {
+            var view = Find(idName);
+            if (!view.PerformLongClick())
+                Touch(view, view.Width / 2f, view.Height / 2f, 700);
+            Settle();
+        }
+
+        /// <summary>A touch at (x, y) in the view: down, a held move when long, up, sent through its window as the screen does.</summary>
+        public void Touch(string idName, float x, float y) { Touch(Find(idName), x, y); Settle(); }
+
+        public void Touch(View view, float x, float y, int holdMs = 0)
+        {
+            var location = new int[2];
+            view.GetLocationOnScreen(location);
+            var root = view.RootView;
+            var down = SystemClock.UptimeMillis();
+            float sx = location[0] + x, sy = location[1] + y;
+            root.DispatchTouchEvent(MotionEvent.Obtain(down, down, MotionEventActions.Down, sx, sy, 0));
+            if (holdMs > 0)
+            {
+                Wait(holdMs);
+                root.DispatchTouchEvent(MotionEvent.Obtain(down, SystemClock.UptimeMillis(), MotionEventActions.Move, sx, sy, 0));
+            }
+            root.DispatchTouchEvent(MotionEvent.Obtain(down, SystemClock.UptimeMillis(), MotionEventActions.Up, sx, sy, 0));
+        }
+
+        /// <summary>Types into an edit text: it takes the focus and the whole text.</summary>
+        public void Type(string idName, string text)
+        {
+            var edit = Find<TextView>(idName);
+            edit.RequestFocus();
+            edit.Text = text;
+            Settle();
+        }
+
+        /// <summary>Item N of a list, grid, recycler, spinner, pager, the top dialog's list ("dialog") or the action bar's tabs ("tabs").</summary>
+        public void TapItem(string idName, int n)
+        {
+            if (idName == "dialog")
+                ((AlertDialog)TopDialog).ChooseItem(n);
+            else if (idName == "tabs")
+                ((Android.Support.V7.App.AppCompatActivity)Current).SupportActionBar.SelectTab(((Android.Support.V7.App.AppCompatActivity)Current).SupportActionBar.GetTabAt(n));
+            else
+            {
+                var view = Find(idName);
+                switch (view)
+                {
+                    case AbsListView list: list.TapItem(n); break;
+                    case Spinner spinner: spinner.Choose(n); break;
+                    case Android.Support.V7.Widget.RecyclerView recycler: Tap(recycler.Holders[n].ItemView); break;
+                    case Android.Support.V4.View.ViewPager pager: pager.SetCurrentItem(n, true); break;
+                    default: throw new ArgumentException(idName + " is no list");
+                }
+            }
+            Settle();
+        }
+
+        /// <summary>An item of the open action mode, pop-up menu, or the activity's options menu.</summary>
+        public void Menu(string idName)
+        {
+            var id = IdOf(idName);
+            var pressed = (Current as Android.Support.V7.App.AppCompatActivity)?.CurrentActionMode?.PressItem(id) == true
+                || Android.Support.V7.Widget.PopupMenu.Shown?.PressItem(id) == true
+                || Current?.PressMenuItem(id) == true;
+            if (!pressed) throw new ArgumentException("No menu item " + idName);
+            Settle();
+        }
+
+        /// <summary>A button by its label: of the top dialog, a snackbar's action, or a visible button.</summary>
+        public void Button(string text)
+        {
+            if (TopDialog is AlertDialog alert && alert.Press(text)) { Settle(); return; }
+            Android.Support.Design.Widget.Snackbar snack;
+            lock (Android.Support.Design.Widget.Snackbar.Shown) snack = Android.Support.Design.Widget.Snackbar.Shown.LastOrDefault(s => s.ActionText != null && string.Equals(s.ActionText, text, StringComparison.OrdinalIgnoreCase));
+            if (snack != null) { snack.PressAction(); Settle(); return; }
+            foreach (var window in Windows)
+            {
+                var button = Views(window).OfType<TextView>().FirstOrDefault(v => v.IsShown && v.Clickable && string.Equals(v.Text, text, StringComparison.OrdinalIgnoreCase));
+                if (button != null) { Tap(button); return; }
+            }
+            throw new ArgumentException("No button " + text);
+        }
+
+        public void Back()
+        {
+            var top = TopDialog;
+            if (top != null) top.OnBackPressed();
+            else if ((Current as Android.Support.V7.App.AppCompatActivity)?.CurrentActionMode is Android.Support.V7.View.ActionMode mode) mode.Finish();
+            else ActivityManager.PressBack();
+            Settle();
+        }
+
+        // Reading the screen
+
+        static IEnumerable<View> Views(View root)
+        {
+            yield return root;
+            if (root is ViewGroup group)
+                for (var i = 0; i < group.ChildCount; i++)
+                    foreach (var v in Views(group.GetChildAt(i)))
+                        yield return v;
+        }
+
+        static string IdName(View v)
+        {
+            if (v.Id == View.NoId || v.Id == 0) return null;
+            try { return Android.Content.Res.Resources.System.GetResourceEntryName(v.Id); }
+            catch (Android.Content.Res.Resources.NotFoundException) { return null; }
+        }
+
+        /// <summary>The screen as text: the front activity, its visible views with ids and texts, dialogs, messages and outside intents.</summary>
+        public string Dump()
+        {
+            var sb = new StringBuilder();
+            var activity = Current;
+            sb.AppendLine("activity: " + (activity?.GetType().Name ?? "(none)") + (activity?.Title != null ? " \"" + activity.Title + "\"" : ""));
+            if (activity is Xamarin.Forms.Platform.Android.FormsAppCompatActivity forms && forms.CurrentPage != null)
+                DumpPage(sb, forms.CurrentPage);
+            if (activity != null) DumpViews(sb, activity.Window.DecorView, "  ");
+            if (activity?.OptionsMenu is IMenu menu)
+                for (var i = 0; i < menu.Size(); i++)
+                {
+                    var item = menu.GetItem(i);
+                    if (item.IsVisible) sb.AppendLine("  menu " + (IdNameOf(item.ItemId) ?? item.ItemId.ToString()) + " \"" + item.TitleFormatted + "\"");
+                }
+            List<Dialog> dialogs;
+            lock (Dialog.Open) dialogs = Dialog.Open.ToList();
+            foreach (var d in dialogs)
+            {
+                sb.AppendLine("dialog: " + d.GetType().Name + (d.TitleText != null ? " \"" + d.TitleText + "\"" : ""));
+                if (d is AlertDialog a)
+                {
+                    if (a.Message != null) sb.AppendLine("  message \"" + a.Message + "\"");
+                    if (a.Items != null) for (var i = 0; i < a.Items.Length; i++) sb.AppendLine("  item " + i + " \"" + a.Items[i] + "\"");
+                    foreach (var b in a.ButtonTexts) sb.AppendLine("  button \"" + b + "\"");
+                }
+                DumpViews(sb, d.Window.DecorView, "  ");
+            }
+            lock (Toast.Shown) { foreach (var t in Toast.Shown) sb.AppendLine("toast \"" + t + "\""); Toast.Shown.Clear(); }
+            lock (Android.Support.Design.Widget.Snackbar.Shown)
+                foreach (var s in Android.Support.Design.Widget.Snackbar.Shown)
+                    sb.AppendLine("snackbar \"" + s.Text + "\"" + (s.ActionText != null ? " [" + s.ActionText + "]" : ""));
+            lock (ActivityManager.OutsideIntents) foreach (var i in ActivityManager.OutsideIntents) sb.AppendLine("outside " + i);
+            if (SearchManager.Requested != null) sb.AppendLine("search box open");
+            return sb.ToString();
+        }
+
+        static string IdNameOf(int id)
+        {
+            if (id == Android.Resource.Id.Home) return "home";
+            try { return Android.Content.Res.Resources.System.GetResourceEntryName(id); }
+            catch (Android.Content.Res.Resources.NotFoundException) { return null; }
+        }
+
+        static void DumpViews(StringBuilder sb, View view, string indent)
+        {
+            if (view.Visibility != ViewStates.Visible) return;
+            var id = IdName(view);
+            var text = (view as TextView)?.Text;
+            var state = (view as ICheckable)?.Checked == true ? " checked" : "";
+            state += view.Enabled ? "" : " disabled";
+            if (view is ProgressBar bar && !bar.Indeterminate) state += " " + bar.Progress + "/" + bar.Max;
+            if (id != null || !string.IsNullOrEmpty(text))
+                sb.AppendLine(indent + view.GetType().Name + (id != null ? " #" + id : "") + (string.IsNullOrEmpty(text) ? "" : " \"" + text + "\"") + state);
+            if (view is ViewGroup g)
+                for (var i = 0; i < g.ChildCount; i++)
+                    DumpViews(sb, g.GetChildAt(i), id != null ? indent + "  " : indent);
+        }
+
+        static void DumpPage(StringBuilder sb, Xamarin.Forms.Element element, string indent = "  ")
+        {
+            if (element is Xamarin.Forms.VisualElement ve && !ve.IsVisible) return;
+            var name = element.AutomationId ?? element.StyleId;
+            var text = (element as Xamarin.Forms.Label)?.Text ?? (element as Xamarin.Forms.Button)?.Text ?? (element as Xamarin.Forms.Entry)?.Text
+                ?? (element as Xamarin.Forms.SearchBar)?.Text ?? (element as Xamarin.Forms.Page)?.Title;
+            if (name != null || !string.IsNullOrEmpty(text) || element is Xamarin.Forms.Page)
+                sb.AppendLine(indent + "forms " + element.GetType().Name + (name != null ? " #" + name : "") + (string.IsNullOrEmpty(text) ? "" : " \"" + text + "\""));
+            if (element is Xamarin.Forms.ListView list && list.ItemsSource != null)
+            {
+                var i = 0;
+                foreach (var item in list.ItemsSource) sb.AppendLine(indent + "  item " + i++ + " \"" + item + "\"");
+            }
+            foreach (var child in ((Xamarin.Forms.IElementController)element).LogicalChildren)
+                DumpPage(sb, child, indent + "  ");
+        }
+    }
+}

@@ -1,0 +1,81 @@
+// The stand-in device's console: `dotnet run --project stubs/AndroidHost -- [--data DIR] [link]`.
+// Unless ZENDELIX_SERVICE_URL and ZENDELIX_SF2_URL are set, it starts the backend replacement on
+// 127.0.0.1 and points the app at it. Then it starts the app and reads typed commands:
+// dump, tap ID, long ID, text ID TEXT, item ID N, menu ID, touch ID X Y, button TEXT, back, wait [MS], quit.
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Threading;
+
+namespace AndroidHost
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            var dataFolder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "zendelix-host");
+            string link = null;
+            for (var i = 0; i < args.Length; i++)
+            {
+                if (args[i] == "--data" && i + 1 < args.Length) dataFolder = Path.GetFullPath(args[++i]);
+                else link = args[i];
+            }
+
+            if (System.Environment.GetEnvironmentVariable("ZENDELIX_SERVICE_URL") == null || System.Environment.GetEnvironmentVariable("ZENDELIX_SF2_URL") == null)
+            {
+                var backend = Zendelix.Backend.BackendServer.Start();
+                System.Environment.SetEnvironmentVariable("ZENDELIX_SERVICE_URL", backend);
+                System.Environment.SetEnvironmentVariable("ZENDELIX_SF2_URL", Zendelix.Backend.BackendServer.SoundBankUrl);
+                Console.WriteLine("backend " + backend);
+            }
+
+            var commands = new BlockingCollection<string>();
+            var reader = new Thread(() =>
+            {
+                string line;
+                while ((line = Console.ReadLine()) != null) commands.Add(line);
+                commands.Add("quit");
+            }) { IsBackground = true };
+
+            using (var device = Device.Start(dataFolder, link))
+            {
+                Console.WriteLine("started " + device.Current?.GetType().Name);
+                reader.Start();
+                while (true)
+                {
+                    device.Settle(50, 200);
+                    if (!commands.TryTake(out var line, 20)) continue;
+                    var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+                    if (parts.Length == 0) continue;
+                    try
+                    {
+                        switch (parts[0])
+                        {
+                            case "quit": return 0;
+                            case "dump": Console.Write(device.Dump()); break;
+                            case "tap": device.Tap(parts[1]); break;
+                            case "long": device.LongPress(parts[1]); break;
+                            case "text": device.Type(parts[1], parts.Length > 2 ? parts[2] : ""); break;
+                            case "item": device.TapItem(parts[1], int.Parse(parts[2])); break;
+                            case "menu": device.Menu(parts[1]); break;
+                            case "touch":
+                                var xy = parts[2].Split(' ');
+                                device.Touch(parts[1], float.Parse(xy[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(xy[1], System.Globalization.CultureInfo.InvariantCulture));
+                                break;
+                            case "button": device.Button(line.Trim().Substring("button".Length).Trim()); break;
+                            case "back": device.Back(); break;
+                            case "wait": device.Wait(parts.Length > 1 ? int.Parse(parts[1]) : 1000); break;
+                            default: Console.WriteLine("unknown command: " + parts[0]); break;
+                        }
+                        Console.WriteLine("ok");
+                    }
+                    catch (Exception e)
+                    {
+                        Console.WriteLine("error: " + (e.InnerException ?? e).Message);
+                    }
+                }
+            }
+        }
+    }
+}
