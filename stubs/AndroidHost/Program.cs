@@ -26,7 +26,7 @@ namespace AndroidHost
             {
                 var backend = Zendelix.Backend.BackendServer.Start();
                 System.Environment.SetEnvironmentVariable("ZENDELIX_SERVICE_URL", backend);
-                System.Environment.SetEnvironmentVariable("ZENDELIX_SF2_URL", Zendelix.Backend.BackendServer.SoundBankUrl);
+                System.Environment.SetEnvironmentVariable("ZENDELIX_SF2_URL", backend + "/gs.sf2");
                 Console.WriteLine("backend " + backend);
             }
 

@@ -415,6 +415,6 @@ namespace Zendelix.Services
             }
         }
 
-        protected static readonly Uri UrlToSf2 = new Uri("https://sound-content.example/gs.sf2");
+        protected static readonly Uri UrlToSf2 = new Uri(Environment.GetEnvironmentVariable("ZENDELIX_SF2_URL") ?? "https://sound-content.example/gs.sf2");
     }
 }
