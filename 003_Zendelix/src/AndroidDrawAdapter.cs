@@ -250,7 +250,8 @@ namespace Zendelix
                                string superScriptedTail = null,
                                bool isChord = false,
                                bool forceNoSpan = false,
-                               bool isVertical = false)
+                               bool isVertical = false,
+                               bool useBoldTypeface = false)
         {
             if (string.IsNullOrEmpty(text))
                 return SizeF.Empty;
@@ -259,6 +260,9 @@ namespace Zendelix
             var inner = new RectangleF(rect.X + margins[0], rect.Y + margins[1],
                                        Math.Max(0, rect.Width - margins[0] - margins[2]), Math.Max(0, rect.Height - margins[1] - margins[3]));
             var paint = isChord ? _paintChord : (Paint)_paintFill;
+            var typeface = paint.Typeface;
+            if (useBoldTypeface)
+                paint.SetTypeface(Typeface.Create(typeface, TypefaceStyle.Bold));
             var full = isVertical || forceNoSpan ? text : text + superScriptedTail;
             var bounds = Measure(paint, full, inner, forcedFontSize);
 
@@ -312,6 +316,7 @@ namespace Zendelix
                 }
             }
 
+            paint.SetTypeface(typeface);
             return bounds;
         }
 

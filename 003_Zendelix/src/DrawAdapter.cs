@@ -60,7 +60,8 @@ namespace Zendelix
 		                string superScriptedTail = null,
 		                bool isChord = false,
 		                bool forceNoSpan = false,
-		                bool isVertical = false);
+		                bool isVertical = false,
+		                bool useBoldTypeface = false);
         void DrawIcon(RectangleF rect, BitmapDrawable image);
         void DrawTempoAndSignature(RectangleF frame, int? tempo, int numerator, int denumerator);
         /// <summary>

@@ -34,13 +34,20 @@ namespace Zendelix
         }
 
         /// <summary>
-        /// The first drawable with the second laid over it in the given rectangle.
+        /// A new bitmap of the first drawable's size with the first drawn on it and the second laid
+        /// over it in the given rectangle; the two drawables may be disposed afterwards.
         /// </summary>
-        public static Drawable CombineDrawables(Context context, Drawable first, Drawable second, int left, int top, int right, int bottom)
+        public static BitmapDrawable CombineDrawables(Context context, Drawable first, Drawable second, int left, int top, int right, int bottom)
         {
-            var layers = new LayerDrawable(new[] { first, second });
-            layers.SetLayerInset(1, left, top, Math.Max(0, first.IntrinsicWidth - right), Math.Max(0, first.IntrinsicHeight - bottom));
-            return layers;
+            var bitmap = Bitmap.CreateBitmap(Math.Max(1, first.IntrinsicWidth), Math.Max(1, first.IntrinsicHeight), Bitmap.Config.Argb8888);
+            using (var canvas = new Canvas(bitmap))
+            {
+                first.SetBounds(0, 0, bitmap.Width, bitmap.Height);
+                first.Draw(canvas);
+                second.SetBounds(left, top, right, bottom);
+                second.Draw(canvas);
+            }
+            return new BitmapDrawable(context.Resources, bitmap);
         }
 
         /// <summary>

@@ -353,6 +353,30 @@ namespace Zendelix.EngineElements
             NativeView.RemoveFromScreen();
         }
 
+        /// <summary>
+        /// Adds the view's native view to this element's native view, at index or, with -1, on top.
+        /// </summary>
+        public void AddSubview(Element view, int index = -1)
+        {
+            NativeView.AddView(view.NativeView, index);
+        }
+
+        /// <summary>
+        /// Changes only the given parts of the frame.
+        /// </summary>
+        public void AdjustFrame(float? x = null, float? y = null, float? width = null, float? height = null)
+        {
+            Frame = new Drawing.RectangleF(x ?? _location.X, y ?? _location.Y, width ?? _size.Width, height ?? _size.Height);
+        }
+
+        /// <summary>
+        /// Runs the action on the UI thread of the element's activity.
+        /// </summary>
+        public void RunOnMainTread(Action action)
+        {
+            ((Android.App.Activity)Context).RunOnUiThread(action);
+        }
+
         #region Events
 
         public virtual void OnTapped(Drawing.PointF position, GestureRecognizerState state)

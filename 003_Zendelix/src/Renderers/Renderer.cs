@@ -197,7 +197,7 @@ namespace Zendelix.Renderers
         public void DestroyCustomDrawingCache()
         {
             if (_cachedBitmap != null)
-                Helpers.ImageHelper.DestroyBitmap(ref _cachedBitmap);
+                ImageHelper.DestroyBitmap(ref _cachedBitmap);
             _isDirty = true;
         }
 

@@ -63,7 +63,7 @@ namespace Zendelix.Views
 					? TripletHelper.GetTripletItem(itemBehavior.Value).ActualDenumerator : 0;
 			// Step is the snap size in ticks, chosen from the zoom-dependent segment widths and
 			// any triplet division.
-			var step = GetStep(section.Track.Numerator, trackSegments, subsegementedSectionWidth, subsegementationDenumerator, divider);
+			var step = ContainerGridBase.GetStep(section.Track.Numerator, trackSegments, subsegementedSectionWidth, subsegementationDenumerator, divider);
 
 			switch (_editMode)
 			{

@@ -500,7 +500,7 @@ namespace Zendelix.Views
 				{
 					foreach (var eventItemView in soloChords.SectionItem.SectionBars[i].BarEvents)
 					{
-						var eventFrame = BarItemView.GetEventFrame(eventItemView.Event, new RectangleF(i * width, 0, width, 0), Track);
+						var eventFrame = Chords.BarItemView.GetEventFrame(eventItemView.Event, new RectangleF(i * width, 0, width, 0), Track);
 
 						// Brings chord intervals into 0..11: -1 becomes 11 and 14 becomes 2.
 						// Adding 12 only handles values down to -12.

@@ -92,6 +92,15 @@ namespace Zendelix.Views
 			SetOnTouchListener(this);
 		}
 
+		/// <summary>
+		/// Adds the element's view as the scrolled child, whose gestures this view then feeds.
+		/// </summary>
+		internal void AddElement(EngineElements.Element element)
+		{
+			AddView(element.NativeView);
+			SetChildScaleDetector(element.NativeView);
+		}
+
 		internal void SetChildScaleDetector(Renderer child)
 		{
 			// A child whose Java peer is gone is ignored; the detectors are only replaced when the

@@ -20,7 +20,7 @@ namespace Zendelix.Views
     class SoloChords : Element
     {
         public static EngineColor ipBorderColor = new EngineColor(222, 221, 217);
-        public SectionItemView SectionItem { get; set; }
+        public Zendelix.Views.Chords.SectionItemView SectionItem { get; set; }
         public Track Track { get; set; }
         public Section Section { get; set; }
         public Section TrackSection { get; set; }
@@ -60,7 +60,7 @@ namespace Zendelix.Views
             Track = track;
             Section = section;
             TrackSection = trackSection;
-            SectionItem = new SectionItemView(this);
+            SectionItem = new Zendelix.Views.Chords.SectionItemView(this);
             SectionItem.UpdateLayout(true);
             Redraw(true, false);
         }

@@ -62,7 +62,7 @@ namespace Zendelix.Views
 				var divider =
 					itemBehavior.HasValue && itemBehavior != BehaviorType.normal
 						? TripletHelper.GetTripletItem(itemBehavior.Value).ActualDenumerator : 0;
-				var step = GetStep(section.Track.Numerator, trackSegments, subsegementedSectionWidth, subsegementationDenumerator, divider);
+				var step = ContainerGridBase.GetStep(section.Track.Numerator, trackSegments, subsegementedSectionWidth, subsegementationDenumerator, divider);
 
 				switch (_editMode)
 				{

@@ -233,7 +233,7 @@ namespace Zendelix.Views
             // caller must set it before each Draw.
             context.DrawText(new RectangleF(Frame.X + ScreenHelper.DpToPx(2), Frame.Y + EditorEngine.TopRullerOffset,
                                             EditorEngine.BarNumberSize.Width, EditorEngine.BarNumberSize.Height),
-                             context.BarNumber.ToString(), fontSize: ScreenHelper.SpToPx(12));
+                             context.BarNumber.ToString(), forcedFontSize: ScreenHelper.SpToPx(12));
 
             float tick = Frame.X;
 

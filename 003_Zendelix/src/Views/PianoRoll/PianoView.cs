@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Collections.Generic;
+using System.Linq;
 
 using Android.Content;
 using Android.Graphics;
@@ -531,6 +532,34 @@ namespace Zendelix.Views.PianoRoll
         }
 
         #endregion
+
+        public bool Hidden
+        {
+            get { return Visibility != ViewStates.Visible; }
+            set { Visibility = value ? ViewStates.Invisible : ViewStates.Visible; }
+        }
+
+        /// <summary>
+        /// Lights only the keys of the chord's notes, in the octave the player sounds chords in,
+        /// and scrolls the lowest of them to the left edge.
+        /// </summary>
+        public void ShowChord(Zendelix.Sequencer.EventChord chord)
+        {
+            DeactivateAllKeys();
+
+            var notes = chord.Formula.Select(n => Zendelix.Services.Sf2ChannelWorker.DefaultOctave * 12 + n).ToArray();
+            foreach (var note in notes)
+            {
+                PlayNote(note, 100);
+            }
+
+            var whiteIdx = 0;
+            while (whiteIdx < _numberOfWhiteKeys - 1 && PianoKeyNoteHelper.GetWhiteNoteId(whiteIdx + 1) <= notes.Min())
+            {
+                whiteIdx++;
+            }
+            SetPianoFramePosition((float)whiteIdx / _numberOfWhiteKeys);
+        }
 
         private void DeactivateAllKeys()
 		{
