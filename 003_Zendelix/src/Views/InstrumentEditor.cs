@@ -17,7 +17,7 @@ namespace Zendelix.Views
         readonly StringInstrument _instrument;
         readonly bool _rightHanded;
         readonly bool _fullMode;
-        readonly HashSet<(int String, int Fret)> _selected = new HashSet<(int String, int Fret)>();
+        readonly HashSet<(int Str, int Fret)> _selected = new HashSet<(int Str, int Fret)>();
 
         public InstrumentEditor(StringInstrument instrument, bool rightHanded, object context, bool fullMode)
         {
@@ -62,7 +62,7 @@ namespace Zendelix.Views
             adapter.SetFillColor(GuitarChordFingering.SelectedColor);
             foreach (var note in _selected)
             {
-                adapter.AddArc(StringX(note.String), FretHeight * (note.Fret + 0.5f), StringWidth / 3, 0, (float)System.Math.PI * 2, true);
+                adapter.AddArc(StringX(note.Str), FretHeight * (note.Fret + 0.5f), StringWidth / 3, 0, (float)System.Math.PI * 2, true);
                 adapter.DrawPath(DrawPathMode.FillStroke);
             }
         }
@@ -70,10 +70,10 @@ namespace Zendelix.Views
         public override void OnTapped(PointF position, GestureRecognizerState state)
         {
             var column = System.Math.Max(0, System.Math.Min(_instrument.Strings - 1, (int)System.Math.Round(position.X / StringWidth) - 1));
-            var note = (String: _rightHanded ? _instrument.Strings - 1 - column : column,
+            var note = (Str: _rightHanded ? _instrument.Strings - 1 - column : column,
                         Fret: System.Math.Max(0, System.Math.Min(FretsToShow, (int)(position.Y / FretHeight))));
 
-            _selected.RemoveWhere(n => n != note && (SelectionMode == NoteSelectionMode.String ? n.String == note.String : n.Fret == note.Fret));
+            _selected.RemoveWhere(n => n != note && (SelectionMode == NoteSelectionMode.String ? n.Str == note.Str : n.Fret == note.Fret));
             if (!_selected.Remove(note))
                 _selected.Add(note);
 

@@ -80,7 +80,7 @@ namespace Zendelix.Views {
             var instrs = instrFlags.GetFlags().Where(f => (Instruments)f != Instruments.NOINSTR).ToList();
 
 
-            Orientation = Orientation.Horizontal;
+            Orientation = Android.Widget.Orientation.Horizontal;
 
             for (int i = 0; i < MaxInRow && i < instrs.Count; i++) {
                 var instrView = _instrumentIcons[(Instruments)instrs[i]];

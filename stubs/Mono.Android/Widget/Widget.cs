@@ -106,6 +106,8 @@ namespace Android.Widget
         public void SetTextColor(Color color) => _textColor = color;
         public void SetTextColor(Android.Content.Res.ColorStateList colors) => _textColor = new Color(colors.DefaultColor);
         public void SetHintTextColor(Color color) { }
+        /// <summary>Styles are not read by the stand-in: the text keeps its size and colour.</summary>
+        public void SetTextAppearance(Context context, int resId) { }
         public void SetLinkTextColor(Color color) { }
         public Typeface Typeface { get; set; } = Typeface.Default;
         public void SetTypeface(Typeface tf, TypefaceStyle style) => Typeface = tf;
