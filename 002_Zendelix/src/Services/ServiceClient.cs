@@ -455,11 +455,11 @@ namespace Zendelix.Services
 			return await SendRequest<string>(request);
 		}
 
-		public async Task<string> VoteTrack(string trackId, bool upDownToggle)
+		public async Task<VoteStatusDto> VoteTrack(string trackId, bool upDownToggle)
 		{
 			var request = PrepareRequest("/api/v1/tracks/" + (upDownToggle ? "voteup" : "voteundo") + "/" + trackId, Method.POST);
 
-			return await SendRequest<string>(request);
+			return await SendRequest<VoteStatusDto>(request);
 		}
 
 		public async Task<string> VoteSong(string songId, bool upDownToggle)

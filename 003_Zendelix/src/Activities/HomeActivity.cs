@@ -136,7 +136,7 @@ namespace Zendelix.Activities
                 {
                     if (Workspace.EnsureUserId(false))
                     {
-                        var yourSongs = new SongsListFragment(SongsListMode.Recent, Profile.Id, isOwner:true);
+                        var yourSongs = new SongsListFragment(SongsListMode.Recent, Profile.Id, isMyStuff:true);
                         yourSongs.NeedPlayTrack += NeedPlayTrackHandler;
                         yourSongs.NeedStopTrack += NeedStopTrackHandler;
                         ListItemClicked(idx, yourSongs, ct);
@@ -174,7 +174,7 @@ namespace Zendelix.Activities
                 {
                     if (Workspace.EnsureUserId(false))
                     {
-                        var yourFollowers = new FollowersFragment(Profile.Id);
+                        var yourFollowers = new FollowersFragment(Profile.Id, null, FollowMode.Followed);
                         ListItemClicked(idx, yourFollowers, ct);
                         return;
                     }
@@ -420,7 +420,7 @@ namespace Zendelix.Activities
             }
         }
 
-        public void RequestSearch(bool isSong, string userId, SongsListMode songMode, TrackType trackType)
+        public void RequestSearch(bool isSong, string userId, SongsListMode songMode, TrackType trackType = TrackType.Default)
         {
             _isSongSearch = isSong;
             _searchableUserId = userId;

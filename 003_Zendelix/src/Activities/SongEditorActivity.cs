@@ -209,7 +209,7 @@ namespace Zendelix.Activities
 			_song = GetObjectOnce<Song>("song");
 			_startWithEditMode = Intent.GetBooleanExtra("startWithEditMode", false);
 			_startWithEditMode = false;
-			SupportActionBar.NavigationMode = _startWithEditMode ? ActionBar.NavigationModeStandard : ActionBar.NavigationModeTabs;
+			SupportActionBar.NavigationMode = _startWithEditMode ? Android.Support.V7.App.ActionBar.NavigationModeStandard : Android.Support.V7.App.ActionBar.NavigationModeTabs;
 			_editEnabled = Intent.GetBooleanExtra("editEnabled", true);
 			// A caller can mark the song as already changed so that Back asks for confirmation
 			// before discarding.
@@ -549,7 +549,7 @@ namespace Zendelix.Activities
 			bool isEditMode = _tabAdapter.EditorFragment.EditorContainer.IsEditMode;
 
 			_viewPager.CanSwipe = !isEditMode;
-			SupportActionBar.NavigationMode = isEditMode ? ActionBar.NavigationModeStandard : ActionBar.NavigationModeTabs;
+			SupportActionBar.NavigationMode = isEditMode ? Android.Support.V7.App.ActionBar.NavigationModeStandard : Android.Support.V7.App.ActionBar.NavigationModeTabs;
 			_menuContainer.Visibility = isEditMode ? ViewStates.Gone : ViewStates.Visible;
 
 			// Scroller height depends on mode. In edit mode the menu is gone and the tab bar is
@@ -968,7 +968,7 @@ namespace Zendelix.Activities
 		{
 			// The action bar is synced only while tabs are shown. In edit mode the bar is standard
 			// and has no navigation items to select.
-			if (SupportActionBar.NavigationMode == ActionBar.NavigationModeTabs)
+			if (SupportActionBar.NavigationMode == Android.Support.V7.App.ActionBar.NavigationModeTabs)
 			{
 				SupportActionBar.SetSelectedNavigationItem(position);
 				SupportInvalidateOptionsMenu();

@@ -590,8 +590,8 @@ namespace Zendelix.Activities
 			this.Intent.ReplaceExtras(extras);
 			// The track and parent song are stored under the same keys PostOnCreate reads with
 			// GetObjectOnce.
-			this.SetOrReplaceObject<Track>("track", this._track, true);
-			this.SetOrReplaceObject<Song>("parentSong", this.ParentSong, true);
+			this.SetOrReplaceObject("track", this._track, true);
+			this.SetOrReplaceObject("parentSong", this.ParentSong, true);
 		}
 
 		protected override void OnStart()

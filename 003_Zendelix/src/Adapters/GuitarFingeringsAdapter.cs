@@ -55,7 +55,7 @@ namespace Zendelix.Adapters
             _chord = chord;
             _items.Value = items;
             // Starts on the service's default fingering for the chord formula.
-            _selectedIdx = this.Resolve<GuitarChordsService>().GetDefaultChord(chord.Formula);
+            _selectedIdx = this.Resolve<Services.GuitarChordsService>().GetDefaultChord(chord.Formula);
         }
 
         public GuitarFingeringsAdapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)

@@ -175,11 +175,11 @@ namespace Zendelix.Adapters
                                                track,
                                                Context.Song,
                                                Context.Song.IsNew,
-                                               groove: false,
-                                               isSharpDenied: false,
-                                               hasAutoplay: true,
-                                               dontAdjust: false,
-                                               hideStatistics: false,
+                                               isNew: false,
+                                               canSave: false,
+                                               isInSong: true,
+                                               isInfoTabFirst: false,
+                                               verifyBackNavigation: false,
                                                -1);
         }
 

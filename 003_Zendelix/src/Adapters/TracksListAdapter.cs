@@ -252,7 +252,7 @@ namespace Zendelix.Adapters
             if (item.CreatedBy != null)
             {
                 wrapper.CreatedBy.Text = item.CreatedBy.Username == null ? "..." : item.CreatedBy.Username;
-                wrapper.Avatar.IsPro = item.HasItemPro();
+                wrapper.Avatar.IsPro = UserHelper.HasItemPro(item);
                 wrapper.Avatar.Login = item.CreatedBy.Username;
                 wrapper.Avatar.AvatarUrl = item.CreatedBy.Picture;
             }

@@ -105,7 +105,7 @@ namespace Zendelix.Commands
             var activityGuid = Guid.NewGuid().ToString();
             // The song goes through the navigation repository under a fresh guid; the activity
             // gets only the guid, so the song object never has to fit in the intent.
-            NavigationRepository.SetOrReplaceObject("song", song, activityGuid, isPersistent: true);
+            NavigationRepository.SetOrReplaceObject("song", song, activityGuid);
 
             var intent = new Intent(Context, typeof(SongEditorActivity));
             intent.PutExtra("activityGuid", activityGuid);

@@ -309,7 +309,7 @@ namespace Zendelix.Dialogs
         {
             await NavigationHelper.WithProgress(async () =>
                                                 {
-                                                    UserDto dto = await Resolve<ServiceClient>().SaveUser(_user);
+                                                    var dto = await Resolve<ServiceClient>().SaveUser(_user);
                                                     if (dto != null)
                                                     {
                                                         SetResult(Result.Ok);

@@ -253,7 +253,7 @@ namespace Zendelix.Dialogs
             {
                 // Saving as new is offered only for a song already saved whose creator is the
                 // current user. A song with no creator passes a null id.
-                actionSaveSongAsNew.SetVisible(!this._song.IsNew && this.IsCurrentUserOwner(this._song.CreatedBy != null ? this._song.CreatedBy.Id : new int?()));
+                actionSaveSongAsNew.SetVisible(!this._song.IsNew && this.IsCurrentUserOwner(this._song.CreatedBy != null ? this._song.CreatedBy.Id : null));
             }
 
             return base.OnPrepareOptionsMenu(menu);

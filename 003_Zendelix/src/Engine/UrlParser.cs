@@ -123,7 +123,7 @@ namespace Zendelix.Engine
                     {
                         _workspace.PostponeCommand(new OpenTrackCommand(
                             uri.Segments[1],
-                            trackType: TrackType.Style,
+                            defaultType: TrackType.Style,
                             subform: uri.Segments.Length > 2 ? SubForm.Project : SubForm.Notes,
                             isDeepLink: true));
                         return true;
@@ -132,7 +132,7 @@ namespace Zendelix.Engine
                     {
                         _workspace.PostponeCommand(new OpenTrackCommand(
                             null,
-                            trackType: TrackType.Style,
+                            defaultType: TrackType.Style,
                             isDeepLink: false));
                         return true;
                     }
@@ -143,7 +143,7 @@ namespace Zendelix.Engine
                     {
                         _workspace.PostponeCommand(new OpenTrackCommand(
                             uri.Segments[1],
-                            trackType: TrackType.PercussionTemplate,
+                            defaultType: TrackType.PercussionTemplate,
                             subform: uri.Segments.Length > 2 ? SubForm.Project : SubForm.Notes,
                             isDeepLink: true));
                         return true;
@@ -152,7 +152,7 @@ namespace Zendelix.Engine
                     {
                         _workspace.PostponeCommand(new OpenTrackCommand(
                             null,
-                            trackType: TrackType.PercussionTemplate,
+                            defaultType: TrackType.PercussionTemplate,
                             isDeepLink: false));
                         return true;
                     }

@@ -105,7 +105,7 @@ namespace Zendelix.Helper
             if (_mode == StringMode.Closed)
             {
                 adapter.SetFillColor(ColorText, false);
-                adapter.DrawText(Bounds, "x", drawPath: true, drawText: true);
+                adapter.DrawText(Bounds, "x", true, true);
             }
         }
 

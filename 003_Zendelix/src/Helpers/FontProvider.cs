@@ -5,11 +5,12 @@ using Zendelix.Enums;
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography.X509Certificates;
-using App = Android.App.Application;
 using System.IO.IsolatedStorage;
 
 namespace Zendelix.Helpers
 {
+    using App = Android.App.Application;
+
     /// <summary>
     /// The instance is created on first access to Instance and loads three asset fonts once.
     /// CleanUp disposes it, so the next access reloads the fonts from assets.

@@ -85,7 +85,7 @@ namespace Zendelix.Helpers
         {           
             // A null note throws InvalidOperationException at note.Value.
             this._player.StartPlayer(false);
-            this._player.NoteOnOff(this.Channel, note.Value, 100, durationMs: 300);
+            this._player.NoteOnOff(this.Channel, note.Value, 100, 0, 300);
         }
 
         private void StopPlayTimer(int note)
@@ -109,7 +109,7 @@ namespace Zendelix.Helpers
             // any exception stays inside the task.
             Task.Factory.StartNew(() =>
             {
-                this._player.PlayChord(pianoChord, 0, 120, durationMs: 500, octaveOffset: octaveOffset);
+                this._player.PlayChord(pianoChord, 0, 120, duration: 500, octaveOffset: octaveOffset);
             });           
         }
 
@@ -140,7 +140,7 @@ namespace Zendelix.Helpers
                 }
 
                 chord.Notes = actualNotes.ToArray();
-                this._player.PlayChord(chord, 0, 120, durationMs: 1500, octaveOffset: octaveOffset);
+                this._player.PlayChord(chord, 0, 120, duration: 1500, octaveOffset: octaveOffset);
             });           
         }       
     }

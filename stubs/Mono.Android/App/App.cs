@@ -168,6 +168,9 @@ namespace Android.App
         public void SetButton(int whichButton, string text, EventHandler<DialogClickEventArgs> handler)
             => Buttons[(DialogButtonType)whichButton] = (text, handler);
 
+        /// <summary>The old single-button call: it sets the positive button.</summary>
+        public void SetButton(string text, EventHandler<DialogClickEventArgs> handler) => SetButton((int)DialogButtonType.Positive, text, handler);
+
         public Android.Widget.Button GetButton(int whichButton)
             => Buttons.TryGetValue((DialogButtonType)whichButton, out var b) ? new Android.Widget.Button(Context) { Text = b.text } : null;
 
@@ -232,6 +235,9 @@ namespace Android.App
             public Builder SetItems(int itemsId, EventHandler<DialogClickEventArgs> handler) => SetItems(_context.Resources.GetStringArray(itemsId), handler);
             public Builder SetSingleChoiceItems(string[] items, int checkedItem, EventHandler<DialogClickEventArgs> handler)
                 => Step(d => { d.Items = items; d.CheckedItem = checkedItem; d._itemHandler = handler; });
+            /// <summary>The items are the texts of the adapter's items.</summary>
+            public Builder SetSingleChoiceItems(Android.Widget.IListAdapter adapter, int checkedItem, EventHandler<DialogClickEventArgs> handler)
+                => SetSingleChoiceItems(Enumerable.Range(0, adapter.Count).Select(i => adapter.GetItem(i)?.ToString()).ToArray(), checkedItem, handler);
 
             protected virtual AlertDialog NewDialog(Context context) => new AlertDialog(context);
 
@@ -279,4 +285,6 @@ namespace Android.App
     }
 
     public enum ProgressDialogStyle { Spinner = 0, Horizontal = 1 }
+
+    public enum ActionBarNavigationMode { Standard = 0, List = 1, Tabs = 2 }
 }

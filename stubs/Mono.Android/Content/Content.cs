@@ -112,7 +112,8 @@ namespace Android.Content
     {
         NoAnimation = 0x10000, NewTask = 0x10000000, ClearTop = 0x4000000, SingleTop = 0x20000000,
         ClearTask = 0x8000, NoHistory = 0x40000000, ReorderToFront = 0x20000, GrantReadUriPermission = 1,
-        GrantWriteUriPermission = 2, ExcludeFromRecents = 0x800000, MultipleTask = 0x8000000
+        GrantWriteUriPermission = 2, ExcludeFromRecents = 0x800000, MultipleTask = 0x8000000,
+        BroughtToFront = 0x400000
     }
 
     /// <summary>An intent: action, data, component class and extras.</summary>
@@ -126,6 +127,7 @@ namespace Android.Content
         public const string ActionGetContent = "android.intent.action.GET_CONTENT";
         public const string ActionPick = "android.intent.action.PICK";
         public const string ActionSearch = "android.intent.action.SEARCH";
+        public const string ActionMediaScannerScanFile = "android.intent.action.MEDIA_SCANNER_SCAN_FILE";
         public const string CategoryLauncher = "android.intent.category.LAUNCHER";
         public const string CategoryDefault = "android.intent.category.DEFAULT";
         public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
@@ -171,6 +173,7 @@ namespace Android.Content
         public bool HasExtra(string name) => Extras.ContainsKey(name);
         public Intent PutExtra(string name, string value) { Extras.PutString(name, value); return this; }
         public Intent PutExtra(string name, int value) { Extras.PutInt(name, value); return this; }
+        public Intent PutExtra(string name, short value) { Extras.PutShort(name, value); return this; }
         public Intent PutExtra(string name, long value) { Extras.PutLong(name, value); return this; }
         public Intent PutExtra(string name, bool value) { Extras.PutBoolean(name, value); return this; }
         public Intent PutExtra(string name, double value) { Extras.PutDouble(name, value); return this; }
@@ -179,10 +182,12 @@ namespace Android.Content
         public Intent PutExtra(string name, Bundle value) { Extras.PutBundle(name, value); return this; }
         public Intent PutExtra(string name, IParcelable value) { Extras.PutParcelable(name, value); return this; }
         public Intent PutExtras(Bundle extras) { Extras.PutAll(extras); return this; }
+        public Intent ReplaceExtras(Bundle extras) { Extras = new Bundle(extras); return this; }
         public Intent RemoveExtra(string name) { Extras.Remove(name); return this; }
 
         public string GetStringExtra(string name) => Extras.GetString(name);
         public int GetIntExtra(string name, int defaultValue) => Extras.GetInt(name, defaultValue);
+        public short GetShortExtra(string name, short defaultValue) => Extras.GetShort(name, defaultValue);
         public long GetLongExtra(string name, long defaultValue) => Extras.GetLong(name, defaultValue);
         public bool GetBooleanExtra(string name, bool defaultValue) => Extras.GetBoolean(name, defaultValue);
         public double GetDoubleExtra(string name, double defaultValue) => Extras.GetDouble(name, defaultValue);

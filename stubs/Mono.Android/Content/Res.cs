@@ -337,7 +337,7 @@ namespace Android.Content.PM
     public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1, User = 2, Sensor = 4, Nosensor = 5, FullSensor = 10 }
 
     [Flags]
-    public enum PackageInfoFlags { Activities = 1, MetaData = 128, Signatures = 64 }
+    public enum PackageInfoFlags { Activities = 1, MetaData = 128, Signatures = 64, MatchDefaultOnly = 65536 }
 
     public partial class PackageInfo : Java.Lang.Object
     {

@@ -129,11 +129,27 @@ namespace Java.Lang
         public RuntimeException(string message) : base(message) { }
     }
 
+    public partial class IndexOutOfBoundsException : RuntimeException
+    {
+        public IndexOutOfBoundsException(string message) : base(message) { }
+    }
+
     public static partial class JavaSystem
     {
         /// <summary>Native libraries are resolved by the .NET loader here; nothing to load.</summary>
         public static void LoadLibrary(string libName) { }
         public static long CurrentTimeMillis() => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        public static void Gc() => GC.Collect();
+
+        /// <summary>The status the app exited with, or null while it runs.</summary>
+        public static int? ExitStatus { get; private set; }
+
+        /// <summary>The app ends: its activities are finished and the status is kept for the host.</summary>
+        public static void Exit(int status)
+        {
+            ExitStatus = status;
+            foreach (var a in Android.App.ActivityManager.BackStack.ToArray()) a.Finish();
+        }
     }
 
     public sealed partial class Runtime : Object
@@ -141,6 +157,7 @@ namespace Java.Lang
         static readonly Runtime Current = new Runtime();
         public static Runtime GetRuntime() => Current;
         public int AvailableProcessors() => System.Environment.ProcessorCount;
+        public long MaxMemory() => 256L * 1024 * 1024;
     }
 }
 

@@ -17,6 +17,10 @@ namespace Android.Net
 
         public static Uri FromFile(Java.IO.File file) => Parse("file://" + file.AbsolutePath);
 
+        /// <summary>Percent-encodes all but letters, digits and "_-!.~'()*".</summary>
+        public static string Encode(string s) => s == null ? null : string.Concat(System.Text.Encoding.UTF8.GetBytes(s)
+            .Select(b => char.IsAsciiLetterOrDigit((char)b) || "_-!.~'()*".IndexOf((char)b) >= 0 ? ((char)b).ToString() : "%" + b.ToString("X2")));
+
         public abstract string Scheme { get; }
         public abstract string Host { get; }
         public abstract string Path { get; }

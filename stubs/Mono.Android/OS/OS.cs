@@ -48,6 +48,7 @@ namespace Android.OS
 
         public void PutString(string key, string value) => _values[key] = value;
         public void PutInt(string key, int value) => _values[key] = value;
+        public void PutShort(string key, short value) => _values[key] = value;
         public void PutLong(string key, long value) => _values[key] = value;
         public void PutDouble(string key, double value) => _values[key] = value;
         public void PutFloat(string key, float value) => _values[key] = value;
@@ -64,6 +65,7 @@ namespace Android.OS
         public string GetString(string key, string defaultValue) => Read(key, defaultValue);
         public int GetInt(string key) => Read(key, 0);
         public int GetInt(string key, int defaultValue) => Read(key, defaultValue);
+        public short GetShort(string key, short defaultValue) => Read(key, defaultValue);
         public long GetLong(string key) => Read(key, 0L);
         public long GetLong(string key, long defaultValue) => Read(key, defaultValue);
         public double GetDouble(string key) => Read(key, 0d);

@@ -31,7 +31,8 @@ namespace Android.Support.V4.App
         public bool IsVisible => IsAdded && !IsHidden && View != null;
         public bool IsResumed => State == LifecycleState.Resumed;
         public bool IsInLayout => false;
-        public bool HasOptionsMenu { get; private set; }
+        bool _hasOptionsMenu;
+        public bool HasOptionsMenu { get => _hasOptionsMenu; set { _hasOptionsMenu = value; Activity?.SupportInvalidateOptionsMenu(); } }
         public bool RetainInstance { get; set; }
         public bool UserVisibleHint { get; set; } = true;
         public bool MenuVisibility { get; private set; } = true;
@@ -46,7 +47,7 @@ namespace Android.Support.V4.App
         internal LifecycleState State { get; set; } = (LifecycleState)(-1);
         internal int ContainerId { get; set; }
 
-        public void SetHasOptionsMenu(bool hasMenu) { HasOptionsMenu = hasMenu; Activity?.SupportInvalidateOptionsMenu(); }
+        public void SetHasOptionsMenu(bool hasMenu) => HasOptionsMenu = hasMenu;
         public void SetMenuVisibility(bool visible) => MenuVisibility = visible;
         public void SetTargetFragment(Fragment fragment, int requestCode) { TargetFragment = fragment; TargetRequestCode = requestCode; }
         public string GetString(int resId) => Resources.GetString(resId);
@@ -456,6 +457,18 @@ namespace Android.Support.V4.App
         public static void FinishAffinity(Android.App.Activity activity) => activity.FinishAffinity();
         public static void InvalidateOptionsMenu(Android.App.Activity activity) => activity.InvalidateOptionsMenu();
     }
+
+    /// <summary>The v4 drawer toggle, which also takes the drawer indicator image.</summary>
+    public partial class ActionBarDrawerToggle : Android.Support.V7.App.ActionBarDrawerToggle
+    {
+        public ActionBarDrawerToggle(Android.App.Activity activity, Android.Support.V4.Widget.DrawerLayout drawerLayout, int drawerImageRes, int openDrawerContentDescRes, int closeDrawerContentDescRes)
+            : base(activity, drawerLayout, openDrawerContentDescRes, closeDrawerContentDescRes)
+        {
+            DrawerImageResource = drawerImageRes;
+        }
+
+        public int DrawerImageResource { get; }
+    }
 }
 
 namespace Android.Support.V4.Content
@@ -491,6 +504,7 @@ namespace Android.Support.V4.Util
         int _size;
 
         public LruCache(int maxSize) { MaxSize = maxSize; }
+        protected LruCache(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public int MaxSize { get; private set; }
         public int Size() => _size;
@@ -592,8 +606,6 @@ namespace Android.Support.V7.App
         public virtual void OnSupportActionModeFinished(Android.Support.V7.View.ActionMode mode) { }
         public virtual bool OnSupportNavigateUp() { OnBackPressed(); return true; }
     }
-
-    public enum ActionBarNavigationMode { Standard = 0, List = 1, Tabs = 2 }
 
     /// <summary>The AppCompat action bar: title, home button, custom view and tabs.</summary>
     public partial class ActionBar : Java.Lang.Object

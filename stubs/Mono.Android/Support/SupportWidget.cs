@@ -29,7 +29,7 @@ namespace Android.Support.V7.Widget
         public LayoutManager GetLayoutManager() => _layoutManager;
         LayoutManager _layoutManager;
         public void SetLayoutManager(LayoutManager layout) { _layoutManager = layout; layout.RecyclerView = this; }
-        public bool HasFixedSize { get; private set; }
+        public bool HasFixedSize { get; set; }
         public void SetHasFixedSize(bool hasFixedSize) => HasFixedSize = hasFixedSize;
         public bool NestedScrollingEnabled { get; set; }
         public void AddItemDecoration(ItemDecoration decor) { }
@@ -169,7 +169,14 @@ namespace Android.Support.V7.Widget
             public virtual void ScrollToPosition(int position) { }
         }
 
-        public partial class Recycler : Java.Lang.Object { }
+        /// <summary>Hands out the bound item views of the recycler view it belongs to.</summary>
+        public partial class Recycler : Java.Lang.Object
+        {
+            internal RecyclerView RecyclerView { get; set; }
+            public View GetViewForPosition(int position) => RecyclerView?.FindViewHolderForAdapterPosition(position)?.ItemView
+                ?? throw new Java.Lang.IndexOutOfBoundsException("Invalid item position " + position);
+            public void RecycleView(View view) { }
+        }
         public partial class State : Java.Lang.Object { public int ItemCount { get; internal set; } }
         public abstract partial class ItemDecoration : Java.Lang.Object { }
         public abstract partial class ItemAnimator : Java.Lang.Object { }
@@ -208,6 +215,7 @@ namespace Android.Support.V7.Widget
         public GridLayoutManager(Context context, int spanCount, int orientation, bool reverseLayout) : base(context, orientation, reverseLayout) { SpanCount = spanCount; }
 
         public int SpanCount { get; set; }
+        public int GetColumnCountForAccessibility(RecyclerView.Recycler recycler, RecyclerView.State state) => Orientation == Vertical ? SpanCount : 1;
         public SpanSizeLookup GetSpanSizeLookup() => _lookup;
         SpanSizeLookup _lookup = new DefaultSpanSizeLookup();
         public void SetSpanSizeLookup(SpanSizeLookup spanSizeLookup) => _lookup = spanSizeLookup;

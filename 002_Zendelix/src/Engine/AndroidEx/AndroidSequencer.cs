@@ -377,9 +377,7 @@ namespace Zendelix.Engine.AndroidEx
             _lastTrack = track;
             _isTrackEnded = false;
             var data = _player.MidiService.SaveTrack(track, track.Tempo ?? 120, section);
-            // OpenWrite does not truncate the file. If the new MIDI data is shorter than the old
-            // file, old bytes remain at the end.
-            using (var outputFile = System.IO.File.OpenWrite(file))
+            using (var outputFile = System.IO.File.Create(file))
                 MidiFile.Export(outputFile, data);
             PlayMidi(file, _player.IsLoop, track.PlayerSettings.Time);
         }
@@ -430,7 +428,7 @@ namespace Zendelix.Engine.AndroidEx
             // Export midi
             var file = TempMidi();
             var data = _player.MidiService.SaveSong(song, false, true);
-            using (var outputFile = System.IO.File.OpenWrite(file))
+            using (var outputFile = System.IO.File.Create(file))
                 MidiFile.Export(outputFile, data);
             _song = song;
 
@@ -489,7 +487,7 @@ namespace Zendelix.Engine.AndroidEx
             try
             {
                 var data = _player.MidiService.SaveSong(song, false, true);
-                using (var midiStream = System.IO.File.OpenWrite(midi))
+                using (var midiStream = System.IO.File.Create(midi))
                     MidiFile.Export(midiStream, data);
 
                 player = EngineCreateMidiPlayer(_exportEngine, midi);

@@ -35,9 +35,7 @@ namespace Zendelix.Commands.Songs
 				var midiService = Resolve<MidiService>();
 				MidiEventCollection events = midiService.SaveSong(_song);
 
-				// OpenWrite does not truncate an existing file. A shorter export can therefore
-				// leave bytes from an earlier, longer file at the end.
-				using (var file = File.OpenWrite(externalFilePath))
+				using (var file = File.Create(externalFilePath))
 				{
 					MidiFile.Export(file, events);
 				}
