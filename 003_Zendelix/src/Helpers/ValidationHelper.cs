@@ -28,14 +28,15 @@ namespace Zendelix.Helpers
         }
 
         /// <summary>
-        /// 3 to 20 letters, digits, '_', '-' or '.'; with allowEndingChars the name may be followed
-        /// by NameEndingChars.
+        /// A user name: 3 to 20 letters, digits, '_' or '-', which may be followed by
+        /// NameEndingChars. Without the format check only the length is checked, so that a login
+        /// name can also be an e-mail address.
         /// </summary>
-        public static bool ValidateUsername(string username, bool allowEndingChars = false)
+        public static bool ValidateUsername(string username, bool checkFormat = true)
         {
-            if (allowEndingChars)
-                username = username.TrimEnd(NameEndingChars);
-            return Regex.IsMatch(username, @"^[A-Za-z0-9_.\-]{3,20}$");
+            if (!checkFormat)
+                return username.Length <= 254;
+            return Regex.IsMatch(username.TrimEnd(NameEndingChars), @"^[A-Za-z0-9_\-]{3,20}$");
         }
     }
 }

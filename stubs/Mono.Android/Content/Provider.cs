@@ -65,7 +65,18 @@ namespace Android.Content
         {
             if (uri == null) return null;
             lock (Files) if (Files.TryGetValue(uri.ToString(), out var path)) return path;
-            return uri.Scheme == "file" ? uri.Path : null;
+            return uri.Scheme == "file" ? uri.Path : ProviderPath(uri);
+        }
+
+        /// <summary>A content URI of one of the app's own providers: the file its OpenFile hands out.</summary>
+        static string ProviderPath(Android.Net.Uri uri)
+        {
+            if (uri.Scheme != "content") return null;
+            var type = AppDomain.CurrentDomain.GetAssemblies()
+                .SelectMany(a => { try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException) { return Type.EmptyTypes; } })
+                .FirstOrDefault(t => !t.IsAbstract && t.IsSubclassOf(typeof(ContentProvider))
+                    && (((ContentProviderAttribute)Attribute.GetCustomAttribute(t, typeof(ContentProviderAttribute)))?.Authorities.Contains(uri.Authority) ?? false));
+            return type == null ? null : ((ContentProvider)Activator.CreateInstance(type)).OpenFile(uri, "r")?.Path;
         }
 
         public Stream OpenInputStream(Android.Net.Uri uri)
