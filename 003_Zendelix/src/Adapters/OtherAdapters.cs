@@ -399,7 +399,7 @@ namespace Zendelix.Adapters
 			}
 
 			wrapper.Name.Text = _localization.GetString("section_" + section.Type.ToString());
-			wrapper.Bars.setValue(section.Bars, animateToValue: false);
+			wrapper.Bars.setValue(section.Bars, notify: false);
 
 			// A new listener is attached on every bind because a recycled view may now show a
 			// different position.
