@@ -37,6 +37,7 @@ namespace AndroidHost
             Context.DataFolder = dataFolder;
             // The app's personal folder (Environment.SpecialFolder.Personal) is its files folder.
             System.Environment.SetEnvironmentVariable("HOME", Context.HostFolder("files").Path);
+            System.Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Context.HostFolder("files").Path);
             Looper.MainLooper.Attach();
 
             var device = new Device(dataFolder);
@@ -225,6 +226,11 @@ namespace AndroidHost
             Android.Support.Design.Widget.Snackbar snack;
             lock (Android.Support.Design.Widget.Snackbar.Shown) snack = Android.Support.Design.Widget.Snackbar.Shown.LastOrDefault(s => s.ActionText != null && string.Equals(s.ActionText, text, StringComparison.OrdinalIgnoreCase));
             if (snack != null) { snack.PressAction(); Settle(); return; }
+            if (Current is Xamarin.Forms.Platform.Android.FormsAppCompatActivity forms && forms.CurrentPage is Xamarin.Forms.Page page)
+            {
+                var item = page.ToolbarItems.FirstOrDefault(t => string.Equals(t.Text, text, StringComparison.OrdinalIgnoreCase));
+                if (item != null) { ((Xamarin.Forms.IMenuItemController)item).Activate(); Settle(); return; }
+            }
             foreach (var window in Windows)
             {
                 var button = Views(window).OfType<TextView>().FirstOrDefault(v => v.IsShown && v.Clickable && string.Equals(v.Text, text, StringComparison.OrdinalIgnoreCase));
@@ -327,6 +333,10 @@ namespace AndroidHost
                 ?? (element as Xamarin.Forms.SearchBar)?.Text ?? (element as Xamarin.Forms.Page)?.Title;
             if (name != null || !string.IsNullOrEmpty(text) || element is Xamarin.Forms.Page)
                 sb.AppendLine(indent + "forms " + element.GetType().Name + (name != null ? " #" + name : "") + (string.IsNullOrEmpty(text) ? "" : " \"" + text + "\""));
+            if (element is Xamarin.Forms.Page p)
+                foreach (var item in p.ToolbarItems) sb.AppendLine(indent + "  button \"" + item.Text + "\"");
+            if (element is Xamarin.Forms.WebView web && web.Source is Xamarin.Forms.UrlWebViewSource url)
+                sb.AppendLine(indent + "  web " + url.Url);
             if (element is Xamarin.Forms.ListView list && list.ItemsSource != null)
             {
                 var i = 0;

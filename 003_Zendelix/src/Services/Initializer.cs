@@ -65,7 +65,7 @@ namespace Zendelix.Services
 
             Helper.Analytics.AddHandler(new Helper.FirebaseAnalyticsHandler());
 
-            container.Register<ServiceClient>(t => new ServiceClient("https://www.app-backend.example", t.Resolve<ISerializer>(), container.Resolve<Workspace>()));
+            container.Register<ServiceClient>(t => new ServiceClient(System.Environment.GetEnvironmentVariable("ZENDELIX_SERVICE_URL") ?? "https://www.app-backend.example", t.Resolve<ISerializer>(), container.Resolve<Workspace>()));
 
             container.Register<Player>(t => new Helper.PlatformPlayer(t.Resolve<Workspace>(), t.Resolve<MidiService>(), t.Resolve<Settings>()));
 

@@ -199,7 +199,7 @@ namespace Android.App
         }
 
         static List<Type> _activities;
-        internal static IEnumerable<Type> AppActivities()
+        public static IEnumerable<Type> AppActivities()
         {
             if (_activities == null)
             {

@@ -25,7 +25,7 @@ namespace Android.Content
         public static string DataFolder { get; set; } =
             System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "zendelix-host");
 
-        internal static Java.IO.File HostFolder(string relative)
+        public static Java.IO.File HostFolder(string relative)
         {
             var path = System.IO.Path.Combine(DataFolder, relative);
             Directory.CreateDirectory(path);

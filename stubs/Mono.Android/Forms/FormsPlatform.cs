@@ -27,6 +27,7 @@ namespace Xamarin.Forms
             if (IsInitialized) return;
             Device.PlatformServices = new AndroidPlatformServices();
             Device.Info = new AndroidDeviceInfo();
+            DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
             IsInitialized = true;
         }
     }
@@ -92,6 +93,12 @@ namespace Xamarin.Forms
         }
         public void QuitApplication() => Android.App.ActivityManager.Clear();
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(0, 0));
+    }
+
+    /// <summary>The platform's styles and resources that pages can name: none on the stand-in.</summary>
+    sealed partial class SystemResourcesProvider : ISystemResourcesProvider
+    {
+        public IResourceDictionary GetSystemResources() => new ResourceDictionary();
     }
 
     /// <summary>Animation frames: every 16 ms on the main looper while enabled.</summary>

@@ -174,7 +174,8 @@ namespace Java.IO
     /// <summary>java.io.File over the managed file system.</summary>
     public partial class File : Java.Lang.Object
     {
-        public File(string path) { Path = path; }
+        /// <summary>The device's card, /sdcard, is the data folder's sdcard folder.</summary>
+        public File(string path) { Path = path == "/sdcard" || path.StartsWith("/sdcard/") ? Android.Content.Context.HostFolder("sdcard").Path + path.Substring(7) : path; }
         public File(string parent, string child) { Path = System.IO.Path.Combine(parent, child); }
         public File(File parent, string child) : this(parent.Path, child) { }
 
