@@ -16,13 +16,14 @@ namespace Zendelix.Tests
     /// </summary>
     static class AppDevice
     {
-        static readonly string BankCopy = Path.Combine(Path.GetTempPath(), "zendelix-tests", "bank.sf2");
+        static readonly string Root = Path.Combine(AppContext.BaseDirectory, "test-data");
+        static readonly string BankCopy = Path.Combine(Root, "bank.sf2");
         public static int BackendPort { get; private set; }
         public static string BackendUrl => "http://127.0.0.1:" + BackendPort;
 
         static AppDevice()
         {
-            foreach (var earlier in Directory.Exists(Path.GetDirectoryName(BankCopy)) ? Directory.GetDirectories(Path.GetDirectoryName(BankCopy)) : new string[0])
+            foreach (var earlier in Directory.Exists(Root) ? Directory.GetDirectories(Root) : new string[0])
                 Directory.Delete(earlier, true);
             BackendPort = new Uri(BackendServer.Start()).Port;
             Environment.SetEnvironmentVariable("ZENDELIX_SERVICE_URL", BackendUrl);
@@ -36,7 +37,7 @@ namespace Zendelix.Tests
             };
         }
 
-        public static string NewDataFolder() => Path.Combine(Path.GetTempPath(), "zendelix-tests", Guid.NewGuid().ToString("N"));
+        public static string NewDataFolder() => Path.Combine(Root, Guid.NewGuid().ToString("N"));
 
         /// <summary>
         /// Starts the app; unless downloading is what a test looks at, the bank that an earlier
