@@ -66,6 +66,25 @@ namespace AndroidHost
             return device;
         }
 
+        /// <summary>A link opened while the app runs: a VIEW of it from a browser or another app.</summary>
+        public void Link(string link)
+        {
+            ActivityManager.StartActivity(App, new Intent(Intent.ActionView, Android.Net.Uri.Parse(link)).AddCategory(Intent.CategoryBrowsable), -1);
+            Settle();
+        }
+
+        /// <summary>The screen turns: the front activity hears of it when it handles orientation changes itself, else it is made anew from its saved state.</summary>
+        public void Rotate()
+        {
+            var config = Android.Content.Res.Resources.System.Configuration;
+            config.Orientation = config.Orientation == Android.Content.Res.Orientation.Landscape ? Android.Content.Res.Orientation.Portrait : Android.Content.Res.Orientation.Landscape;
+            if ((Current.GetType().GetCustomAttribute<ActivityAttribute>().ConfigurationChanges & Android.Content.PM.ConfigChanges.Orientation) != 0)
+                Current.OnConfigurationChanged(config);
+            else
+                Current.Recreate();
+            Settle();
+        }
+
         /// <summary>Ends the app's activities and its process.</summary>
         public void Dispose()
         {
@@ -216,6 +235,27 @@ namespace AndroidHost
                 || Android.Support.V7.Widget.PopupMenu.Shown?.PressItem(id) == true
                 || Current?.PressMenuItem(id) == true;
             if (!pressed) throw new ArgumentException("No menu item " + idName);
+            Settle();
+        }
+
+        /// <summary>Scrolls a recycler view down by its height, as a user's swipe does.</summary>
+        public void Scroll(string idName)
+        {
+            var list = Find<Android.Support.V7.Widget.RecyclerView>(idName);
+            list.ScrollByUser(0, list.Height);
+            Settle();
+        }
+
+        /// <summary>Submits the open search box: the asking activity's searchable activity gets a SEARCH intent with the query and the app's data.</summary>
+        public void Search(string query)
+        {
+            var request = SearchManager.Requested ?? throw new InvalidOperationException("No search box open");
+            SearchManager.Requested = null;
+            var searchable = request.From.GetType().GetCustomAttributes<MetaDataAttribute>().FirstOrDefault(m => m.Name == "android.app.default_searchable")?.Value;
+            var intent = new Intent(Intent.ActionSearch) { Component = searchable == null ? request.From.GetType() : ActivityManager.AppActivities().First(t => t.GetCustomAttribute<ActivityAttribute>().Name == searchable) };
+            intent.PutExtra(SearchManager.Query, query);
+            if (request.AppData != null) intent.PutExtra(SearchManager.AppData, request.AppData);
+            ActivityManager.StartActivity(request.From, intent, -1);
             Settle();
         }
 

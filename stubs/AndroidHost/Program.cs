@@ -1,7 +1,7 @@
 // The stand-in device's console: `dotnet run --project stubs/AndroidHost -- [--data DIR] [link]`.
 // Unless ZENDELIX_SERVICE_URL and ZENDELIX_SF2_URL are set, it starts the backend replacement on
 // 127.0.0.1 and points the app at it. Then it starts the app and reads typed commands:
-// dump, tap ID, long ID, text ID TEXT, item ID N, menu ID, touch ID X Y, button TEXT, back, wait [MS], quit.
+// dump, tap ID, long ID, text ID TEXT, item ID N, menu ID, touch ID X Y, button TEXT, back, link URL, rotate, scroll ID, search TEXT, wait [MS], quit.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -65,6 +65,10 @@ namespace AndroidHost
                                 break;
                             case "button": device.Button(line.Trim().Substring("button".Length).Trim()); break;
                             case "back": device.Back(); break;
+                            case "link": device.Link(parts[1]); break;
+                            case "rotate": device.Rotate(); break;
+                            case "scroll": device.Scroll(parts[1]); break;
+                            case "search": device.Search(line.Trim().Substring("search".Length).Trim()); break;
                             case "wait": device.Wait(parts.Length > 1 ? int.Parse(parts[1]) : 1000); break;
                             default: Console.WriteLine("unknown command: " + parts[0]); break;
                         }

@@ -78,9 +78,10 @@ namespace Android.Support.V7.Widget
             foreach (var l in _scrollListeners.ToList()) l.OnScrolled(this, 0, 0);
         }
 
-        /// <summary>The user scrolls by dy: the listeners hear it (paging loads the next page).</summary>
+        /// <summary>The user scrolls by dy: the rows coming into view are bound again and the listeners hear it (paging loads the next page).</summary>
         public void ScrollByUser(int dx, int dy)
         {
+            foreach (var holder in _holders.ToList()) _adapter.OnBindViewHolder(holder, holder.Position);
             foreach (var l in _scrollListeners.ToList()) { l.OnScrollStateChanged(this, 1); l.OnScrolled(this, dx, dy); l.OnScrollStateChanged(this, 0); }
         }
 
