@@ -410,8 +410,9 @@ namespace Zendelix.Backend
 
         /// <summary>
         /// GET songs|tracks (public charts) and mysongs|mytracks?userId (that user's items, the
-        /// private ones only for themselves): type, name search, showOnlyVoted (the items that
-        /// userId, else the caller, liked), mode order for songs, skip and limit.
+        /// private ones only for themselves): type, name search (part of a name, or a whole tag),
+        /// showOnlyVoted (the items that userId, else the caller, liked), mode order for songs,
+        /// skip and limit.
         /// </summary>
         static object List(Store db, Call c, bool isSong, bool mine)
         {
@@ -428,7 +429,7 @@ namespace Zendelix.Backend
             if (!isSong && int.TryParse(c["type"], out var type))
                 q = q.Where(i => i.Type == type);
             if (!string.IsNullOrWhiteSpace(name))
-                q = q.Where(i => (i.Name ?? "").Contains(name.Trim(), StringComparison.OrdinalIgnoreCase));
+                q = q.Where(i => (i.Name ?? "").Contains(name.Trim(), StringComparison.OrdinalIgnoreCase) || i.HasTag(name.Trim()));
 
             var now = DateTime.UtcNow;
             q = q.OrderByDescending(i => i.CreatedAt);

@@ -78,6 +78,7 @@ namespace Zendelix.Backend
         public bool IsPrivate => Store.Bool(Body["isPrivate"]);
         public string Name => Store.Str(Body["name"]);
         public int Type => Store.Int(Body["type"]);
+        public bool HasTag(string tag) => Body["tags"] is JsonArray tags && tags.Any(t => t is JsonObject o && Store.Same(Store.Str(o["name"]), tag));
     }
 
     public class Vote

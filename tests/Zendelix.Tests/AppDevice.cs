@@ -43,15 +43,15 @@ namespace Zendelix.Tests
         /// Starts the app; unless downloading is what a test looks at, the bank that an earlier
         /// start downloaded is on the card already, as a user may put it there.
         /// </summary>
-        public static Device Start(string link = null, string dataFolder = null, bool withBank = true)
+        public static Device Start(string link = null, string dataFolder = null, bool withBank = true, Android.OS.Bundle extras = null)
         {
             dataFolder = dataFolder ?? NewDataFolder();
-            if (withBank && File.Exists(BankCopy))
+            if (withBank && File.Exists(BankCopy) && !File.Exists(Path.Combine(dataFolder, "sdcard", "zendelix.sf2")))
             {
                 Directory.CreateDirectory(Path.Combine(dataFolder, "sdcard"));
                 File.CreateSymbolicLink(Path.Combine(dataFolder, "sdcard", "zendelix.sf2"), BankCopy);
             }
-            var device = Device.Start(dataFolder, link);
+            var device = Device.Start(dataFolder, link, extras);
             device.RunUntil(() => !(device.Current is Activities.LoadingActivity) || device.TopDialog != null, 60000);
             var bank = Path.Combine(dataFolder, "external", "files", "data", "zendelix.sf2");
             if (!File.Exists(BankCopy) && File.Exists(bank))

@@ -54,8 +54,8 @@ namespace Zendelix.Views
         void TagClickedHandler (object sender, EventArgs e)
         {
             // Sender is the inner TextView, because the click handler is attached to it and not to
-            // the inflated root view.
-            var tagText = (sender as TextView).Text;
+            // the inflated root view. The "#" shown before the tag is not part of it.
+            var tagText = (sender as TextView).Text.TrimStart('#');
 
             if (TagClicked != null)
             {

@@ -524,7 +524,11 @@ namespace Android.Widget
     public abstract partial class AbsListView : AdapterView<IListAdapter>
     {
         protected AbsListView(Context context) : base(context) { }
-        protected AbsListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        protected AbsListView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+            var mode = attrs?.GetAttributeValue(null, "choiceMode");
+            ChoiceMode = mode == "singleChoice" ? ChoiceMode.Single : mode == "multipleChoice" ? ChoiceMode.Multiple : mode == "multipleChoiceModal" ? ChoiceMode.MultipleModal : ChoiceMode.None;
+        }
         protected AbsListView(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         IListAdapter _adapter;
