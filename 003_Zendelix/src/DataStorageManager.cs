@@ -257,7 +257,8 @@ namespace Zendelix
     }
 
     /// <summary>
-    /// Marks each item voted when its id appears among the user's stored votes.
+    /// Marks each item voted when its id appears among the user's stored votes; a local item
+    /// never saved to the server has no id and no vote.
     /// </summary>
     private static void FillVotes(string userId, IEnumerable<ListItemDto> items)
     {
@@ -265,7 +266,7 @@ namespace Zendelix
       
       foreach (var song in items)
       {
-        song.HasMyVote = votedItems.ContainsKey(song.Id);
+        song.HasMyVote = song.Id != null && votedItems.ContainsKey(song.Id);
       }
     }
 

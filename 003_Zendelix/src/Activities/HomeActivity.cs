@@ -137,8 +137,6 @@ namespace Zendelix.Activities
                     if (Workspace.EnsureUserId(false))
                     {
                         var yourSongs = new SongsListFragment(SongsListMode.Recent, Profile.Id, isMyStuff:true);
-                        yourSongs.NeedPlayTrack += NeedPlayTrackHandler;
-                        yourSongs.NeedStopTrack += NeedStopTrackHandler;
                         ListItemClicked(idx, yourSongs, ct);
                         return;
                     }
@@ -163,6 +161,8 @@ namespace Zendelix.Activities
                     if (Workspace.EnsureUserId(false))
                     {
                         var yourMelodies = new TracksListFragment(TrackType.Melody, Profile.Id, isOwner: true);
+                        yourMelodies.NeedPlayTrack += NeedPlayTrackHandler;
+                        yourMelodies.NeedStopTrack += NeedStopTrackHandler;
                         ListItemClicked(idx, yourMelodies, ct);
                         return;
                     }

@@ -65,9 +65,12 @@ namespace Zendelix.Tests.Jobs
             device.Settle();
         }
 
-        /// <summary>The rows of the visible list: each card's name, "AD" for an ad cell.</summary>
-        internal static List<string> Rows(Device device) =>
-            device.Find<RecyclerView>("listView").Holders.Select(h => h.ItemView.FindViewById<TextView>(Id("Name"))?.Text ?? "AD").ToList();
+        /// <summary>The rows of the visible list once it has loaded: each card's name, "AD" for an ad cell.</summary>
+        internal static List<string> Rows(Device device)
+        {
+            Assert.True(device.RunUntil(() => !device.Find<Android.Support.V4.Widget.SwipeRefreshLayout>("swipe_layout").Refreshing));
+            return device.Find<RecyclerView>("listView").Holders.Select(h => h.ItemView.FindViewById<TextView>(Id("Name"))?.Text ?? "AD").ToList();
+        }
 
         internal static int Id(string name) => Android.Content.Res.Resources.System.GetIdentifier(name, "id", null);
 
@@ -162,6 +165,203 @@ namespace Zendelix.Tests.Jobs
             {
                 Assert.IsType<HomeActivity>(device.Current);
                 Assert.Equal("True", Container.Instance.Resolve<ISettingsManager>().GetString("tutorial.shown"));
+            }
+        }
+
+        [Fact]
+        public void J6_ChartsListTheBackendsSongsInTheirModeWithAnAdAfterEvery10()
+        {
+            var alice = User("alice12");
+            var ids = Songs(alice.Token, "Song", 25);
+            AppDevice.Call(HttpMethod.Post, "/api/v1/songs/voteup/" + ids[0], null, User("bob12").Token);
+            AppDevice.Call(HttpMethod.Post, "/api/v1/songs/" + ids[4] + "/view");
+            using (var device = Start())
+            {
+                var top = new[] { "Song 1" }.Concat(Enumerable.Range(2, 24).Reverse().Select(i => "Song " + i)).ToList();
+                top.Insert(10, "AD");
+                top.Insert(21, "AD");
+                Assert.Equal(top, Rows(device));
+
+                device.TapItem("leftDrawer", 5);
+                Assert.Equal(new[] { "Song 1" }, Rows(device));
+                device.TapItem("leftDrawer", 4);
+                Assert.Equal("Song 5", Rows(device)[0]);
+                device.TapItem("leftDrawer", 3);
+                Assert.Equal(new[] { "Song 25", "Song 24" }, Rows(device).Take(2));
+            }
+        }
+
+        /// <summary>A track of a type with one two-bar section, as the track editors save it.</summary>
+        internal static object Track(string name, TrackType type) =>
+            new { name, type = (int)type, numerator = 4, denumerator = 4, tempo = 100, sections = new[] { new { type = 0, bars = 2 } } };
+
+        [Fact]
+        public void J7_TracksAndMelodiesListOnlyTheirType_PlayPlaysTheTrackOverAGeneratedSong()
+        {
+            var alice = User("alice12");
+            Post(alice.Token, "tracks", Track("Style A", TrackType.Style));
+            Post(alice.Token, "tracks", Track("Tune", TrackType.Melody));
+            Post(alice.Token, "tracks", Track("Style B", TrackType.Style));
+            Post(alice.Token, "tracks", Track("Beat", TrackType.Drumset));
+            using (var device = Start())
+            {
+                device.TapItem("leftDrawer", 7);
+                Assert.Equal(new[] { "Style B", "Style A" }, Rows(device));
+                device.TapItem("leftDrawer", 8);
+                Assert.Equal(new[] { "Tune" }, Rows(device));
+
+                var player = Container.Instance.Resolve<Player>();
+                device.Tap(Card(device, 0, "PlayPreview"));
+                Assert.True(device.RunUntil(() => player.State == PlayerState.Playing));
+                Assert.Equal(TrackType.Melody, player.Song.Accompaniment.Single().Type);
+                Assert.Equal(2, player.Song.Main.Sections.Single().Bars);
+            }
+        }
+
+        [Fact]
+        public void J8_MyCollectionNeedsASignIn_ListsMySongsWithOfflineOnesFirst_TheHeartShowsLikedOnly()
+        {
+            var alice = User("alice12");
+            Songs(alice.Token, "Mine", 2);
+            Post(alice.Token, "tracks", Track("My tune", TrackType.Melody));
+            var bob = User("bob12");
+            AppDevice.Call(HttpMethod.Post, "/api/v1/songs/voteup/" + Post(bob.Token, "songs", new { name = "Bobs" }), null, alice.Token);
+            using (var device = Start())
+            {
+                device.TapItem("leftDrawer", 10);
+                Assert.Equal("Login", device.TopDialog.TitleText);
+                Assert.Equal(SongsListMode.Top, Assert.IsType<SongsListFragment>(Content(device)).Mode);
+                device.Back();
+
+                SignIn(device, "alice12");
+                Android.Net.ConnectivityManager.Online = false;
+                try
+                {
+                    var save = DataStorageManager.SaveSong(new Song { Name = "Offline" }, null, device.Current);
+                    Assert.True(device.RunUntil(() => save.IsCompleted));
+                    device.TapItem("leftDrawer", 10);
+                    Assert.Equal(new[] { "Offline", "Mine 2", "Mine 1" }, Rows(device));
+                }
+                finally
+                {
+                    Android.Net.ConnectivityManager.Online = true;
+                }
+
+                var player = Container.Instance.Resolve<Player>();
+                device.Tap(Card(device, 1, "PlayPreview"));
+                Assert.True(device.RunUntil(() => player.State == PlayerState.Playing));
+                Assert.Null(device.TopDialog);
+
+                device.Menu("favourite");
+                Assert.Equal(new[] { "Bobs" }, Rows(device));
+
+                device.TapItem("leftDrawer", 12);
+                Assert.Equal(new[] { "My tune" }, Rows(device));
+                device.Tap(Card(device, 0, "PlayPreview"));
+                Assert.True(device.RunUntil(() => player.Song?.Accompaniment.FirstOrDefault()?.Name == "My tune" && player.State == PlayerState.Playing));
+            }
+        }
+
+        [Fact]
+        public void J9_SearchListsTheMatchingSongsOrTracks_NoMatchShowsTheEmptyView()
+        {
+            var alice = User("alice12");
+            Songs(alice.Token, "Blues", 2);
+            Post(alice.Token, "songs", new { name = "Waltz" });
+            Post(alice.Token, "tracks", Track("Blues walk", TrackType.Melody));
+            using (var device = Start())
+            {
+                device.Menu("search");
+                device.Search("blues");
+                Assert.Equal("Search: blues", device.Current.Title);
+                Assert.Equal(new[] { "Blues 2", "Blues 1" }, Rows(device));
+
+                device.Back();
+                device.TapItem("leftDrawer", 8);
+                device.Menu("search");
+                device.Search("blues");
+                Assert.Equal(new[] { "Blues walk" }, Rows(device));
+
+                device.Back();
+                device.Menu("search");
+                device.Search("polka");
+                Assert.Empty(Rows(device));
+                Assert.True(device.Find("no_items_container").IsShown);
+            }
+        }
+
+        [Fact]
+        public void J10_ATagOnACardListsTheItemsThatShareIt()
+        {
+            var alice = User("alice12");
+            Songs(alice.Token, "Song", 4);
+            using (var device = Start())
+            {
+                Assert.Equal("Song 4", Rows(device)[0]);
+                device.Tap(Card(device, 0, "tv"));
+                Assert.Equal("Search: rock", device.Current.Title);
+                Assert.Equal(new[] { "Song 4", "Song 2" }, Rows(device));
+            }
+        }
+
+        [Fact]
+        public void J11_PlayOnACardPlaysTheSong_StopOrLeavingTheListEndsIt()
+        {
+            Songs(User("alice12").Token, "Song", 2);
+            using (var device = Start())
+            {
+                var player = Container.Instance.Resolve<Player>();
+                Rows(device);
+                var play = (CircleButton)Card(device, 0, "PlayPreview");
+                device.Tap(play);
+                Assert.True(device.RunUntil(() => player.State == PlayerState.Playing));
+                Assert.Equal("Song 2", player.Song.Name);
+                Assert.True(play.IsSelected);
+
+                device.Tap(play);
+                Assert.True(device.RunUntil(() => player.State == PlayerState.Stopped));
+                Assert.False(play.IsSelected);
+
+                device.Tap(Card(device, 1, "PlayPreview"));
+                Assert.True(device.RunUntil(() => player.State == PlayerState.Playing));
+                Assert.Equal("Song 1", player.Song.Name);
+                device.TapItem("leftDrawer", 3);
+                Assert.True(device.RunUntil(() => player.State == PlayerState.Stopped));
+            }
+        }
+
+        [Fact]
+        public void J12_J13_ASongsRemixesAndTheUsersWhoLikedIt()
+        {
+            var alice = User("alice12");
+            var song = Post(alice.Token, "songs", new { name = "Root" });
+            foreach (var name in new[] { "bob12", "carol12" })
+            {
+                var user = User(name);
+                AppDevice.Call(HttpMethod.Post, "/api/v1/songs/voteup/" + song, null, user.Token);
+                AppDevice.Call(HttpMethod.Post, "/api/v1/songs/remix", Json(new { id = song, name = "Remix by " + name }), user.Token);
+            }
+            using (var device = Start())
+            {
+                device.TapItem("leftDrawer", 2);
+                Assert.Equal("Root", Rows(device)[0]);
+                Assert.Equal("2 remixes", ((TextView)Card(device, 0, "Remixes")).Text);
+                device.Tap(Card(device, 0, "Remixes"));
+                Assert.IsType<ItemsListActivity>(device.Current);
+                Assert.Equal(new[] { "Remix by carol12", "Remix by bob12" }, Rows(device));
+                Assert.All(device.Find<RecyclerView>("listView").Holders, h => Assert.False(h.ItemView.FindViewById(Id("Name")).IsShown));
+                var player = Container.Instance.Resolve<Player>();
+                device.Tap(Card(device, 0, "PlayPreview"));
+                Assert.True(device.RunUntil(() => player.State == PlayerState.Playing));
+
+                device.Back();
+                device.Tap(Card(device, 0, "Likes"));
+                Assert.IsType<VotesListActivity>(device.Current);
+                var voters = device.Find<RecyclerView>("listView");
+                Assert.True(device.RunUntil(() => voters.Holders.Count == 2));
+                Assert.Equal(new[] { "carol12", "bob12" }, voters.Holders.Select(h => h.ItemView.FindViewById<TextView>(Id("txtUsername")).Text));
+                device.Tap(voters.Holders[1].ItemView.FindViewById(Id("avtFollow")));
+                Assert.Equal("bob12", Assert.IsType<ProfileActivity>(device.Current).User.Username);
             }
         }
 
