@@ -89,7 +89,8 @@ namespace AndroidHost
         public void Dispose()
         {
             ActivityManager.Clear();
-            Looper.MainLooper.RunPending();
+            // What the closing screens started (a player stopping) finishes before the process ends.
+            Settle();
             lock (Toast.Shown) Toast.Shown.Clear();
             lock (Android.Support.Design.Widget.Snackbar.Shown) Android.Support.Design.Widget.Snackbar.Shown.Clear();
             App?.OnTerminate();
