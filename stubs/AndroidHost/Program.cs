@@ -1,4 +1,4 @@
-// The stand-in device's console: `dotnet run --project stubs/AndroidHost -- [--data DIR] [link]`.
+// The stand-in device's console: `dotnet run --project stubs/AndroidHost -- [--data DIR] [--extra KEY=VALUE] [link]`.
 // Unless ZENDELIX_SERVICE_URL and ZENDELIX_SF2_URL are set, it starts the backend replacement on
 // 127.0.0.1 and points the app at it. Then it starts the app and reads typed commands:
 // dump, tap ID, long ID, text ID TEXT, item ID N, menu ID, touch ID X Y, button TEXT, back, link URL, rotate, scroll ID, search TEXT, wait [MS], quit.
@@ -16,9 +16,11 @@ namespace AndroidHost
         {
             var dataFolder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "zendelix-host");
             string link = null;
+            Android.OS.Bundle extras = null;
             for (var i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--data" && i + 1 < args.Length) dataFolder = Path.GetFullPath(args[++i]);
+                else if (args[i] == "--extra" && i + 1 < args.Length) { var kv = args[++i].Split('=', 2); (extras ??= new Android.OS.Bundle()).PutString(kv[0], kv[1]); }
                 else link = args[i];
             }
 
@@ -38,7 +40,7 @@ namespace AndroidHost
                 commands.Add("quit");
             }) { IsBackground = true };
 
-            using (var device = Device.Start(dataFolder, link))
+            using (var device = Device.Start(dataFolder, link, extras))
             {
                 Console.WriteLine("started " + device.Current?.GetType().Name);
                 reader.Start();
