@@ -3,7 +3,6 @@ using Android.Support.V7.Widget;
 using Android.Widget;
 using Java.Lang;
 using System;
-using Zendelix.Models;
 using Android.App;
 
 namespace Zendelix.Adapters
