@@ -109,6 +109,8 @@ namespace Android.Support.V4.App
                 OnAttach((Context)Activity);
                 OnAttach((Android.App.Activity)Activity);
                 OnCreate(null);
+                // As Android's, a dialog fragment's dialog is made before its view.
+                if (this is DialogFragment dialogFragment && dialogFragment.ShowsDialog) dialogFragment.Dialog = dialogFragment.Dialog ?? dialogFragment.OnCreateDialog(savedInstanceState: null);
                 var view = OnCreateView(LayoutInflater.From(Activity), container, null);
                 if (view != null)
                 {
@@ -137,7 +139,7 @@ namespace Android.Support.V4.App
         public DialogFragment() { }
         protected DialogFragment(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
-        public Dialog Dialog { get; private set; }
+        public Dialog Dialog { get; internal set; }
         public bool Cancelable { get; set; } = true;
         public bool ShowsDialog { get; set; } = true;
         public int Theme { get; private set; }
@@ -168,8 +170,8 @@ namespace Android.Support.V4.App
         /// <summary>The dialog holds the fragment's view and opens when the fragment starts.</summary>
         internal void ShowDialog()
         {
-            if (!ShowsDialog || Dialog != null) return;
-            Dialog = OnCreateDialog(null);
+            if (!ShowsDialog || Dialog?.IsShowing == true) return;
+            Dialog = Dialog ?? OnCreateDialog(null);
             if (View != null) Dialog.SetContentView(View);
             Dialog.SetCancelable(Cancelable);
             Dialog.DismissEvent += (s, e) => OnDismiss(Dialog);
