@@ -229,10 +229,13 @@ namespace Plugin.InAppBilling
                 LocalizedPrice = "$" + ((i + 1) * 4.99m).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture)
             }));
 
-        /// <summary>Unpaid: no purchase is made.</summary>
-        public Task<InAppBillingPurchase> PurchaseAsync(string productId, ItemType itemType, string payload) => Task.FromResult<InAppBillingPurchase>(null);
+        /// <summary>The store's answer to a purchase: unpaid (null) unless a test's own call sets one.</summary>
+        public static InAppBillingPurchase Paid { get; set; }
+
+        /// <summary>Unpaid: no purchase is made, unless Paid is set for that product.</summary>
+        public Task<InAppBillingPurchase> PurchaseAsync(string productId, ItemType itemType, string payload) => Task.FromResult(Paid?.ProductId == productId ? Paid : null);
         public Task<IEnumerable<InAppBillingPurchase>> GetPurchasesAsync(ItemType itemType) => Task.FromResult(Enumerable.Empty<InAppBillingPurchase>());
-        public Task<InAppBillingPurchase> ConsumePurchaseAsync(string productId, string purchaseToken) => Task.FromResult<InAppBillingPurchase>(null);
+        public Task<InAppBillingPurchase> ConsumePurchaseAsync(string productId, string purchaseToken) => Task.FromResult(Paid?.PurchaseToken == purchaseToken ? Paid : null);
     }
 }
 

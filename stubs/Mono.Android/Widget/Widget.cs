@@ -432,6 +432,16 @@ namespace Android.Widget
             _listener?.OnStopTrackingTouch(this);
         }
 
+        /// <summary>A touch drags the thumb: down starts tracking, the touch's x sets the progress, up stops.</summary>
+        public override bool OnTouchEvent(Android.Views.MotionEvent e)
+        {
+            if (!Enabled || Width == 0) return false;
+            if (e.Action == Android.Views.MotionEventActions.Down) { StartTrackingTouch?.Invoke(this, new StartTrackingTouchEventArgs(this)); _listener?.OnStartTrackingTouch(this); }
+            SetProgressInternal((int)Math.Round(e.GetX() * Max / Width), true);
+            if (e.Action == Android.Views.MotionEventActions.Up) { StopTrackingTouch?.Invoke(this, new StopTrackingTouchEventArgs(this)); _listener?.OnStopTrackingTouch(this); }
+            return true;
+        }
+
         public partial class ProgressChangedEventArgs : EventArgs
         {
             public ProgressChangedEventArgs(SeekBar seekBar, int progress, bool fromUser) { SeekBar = seekBar; Progress = progress; FromUser = fromUser; }
