@@ -17,6 +17,8 @@ namespace Zendelix
 	{
 		static int _activityInstanceCount;
 
+		readonly Droid.BroadcastReceivers.NetworkStateReceiver _networkReceiver = new Droid.BroadcastReceivers.NetworkStateReceiver();
+
 		static int ActivityInstanceCount
 		{
 			get => _activityInstanceCount;
@@ -56,6 +58,8 @@ namespace Zendelix
 
 			AndroidEnvironment.UnhandledExceptionRaiser += (sender, e) => Logger.Error(e.Exception);
 			RegisterActivityLifecycleCallbacks(this);
+			// The network coming back lets the screen in front sync what was saved off line.
+			RegisterReceiver(_networkReceiver, new Android.Content.IntentFilter(Android.Net.ConnectivityManager.ConnectivityAction));
 
 			// Crashlytics is initialized before the Fabric instance it is registered with.
 			CrashlyticsKit.Initializer.Initialize(Crashlytics.Instance);
@@ -68,6 +72,7 @@ namespace Zendelix
 			base.OnTerminate();
 
 			UnregisterActivityLifecycleCallbacks(this);
+			UnregisterReceiver(_networkReceiver);
 		}
 
 		/// <summary>

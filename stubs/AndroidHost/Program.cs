@@ -1,7 +1,8 @@
 // The stand-in device's console: `dotnet run --project stubs/AndroidHost -- [--data DIR] [link]`.
 // Unless ZENDELIX_SERVICE_URL and ZENDELIX_SF2_URL are set, it starts the backend replacement on
 // 127.0.0.1 and points the app at it. Then it starts the app and reads typed commands:
-// dump, tap ID, long ID, text ID TEXT, item ID N, menu ID, touch ID X Y, button TEXT, back, wait [MS], quit.
+// dump, tap ID, long ID, text ID TEXT, item ID N, menu ID, touch ID X Y, button TEXT, back, wait [MS],
+// network on|off, quit.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -65,6 +66,7 @@ namespace AndroidHost
                                 break;
                             case "button": device.Button(line.Trim().Substring("button".Length).Trim()); break;
                             case "back": device.Back(); break;
+                            case "network": Android.Net.ConnectivityManager.Online = parts.Length < 2 || parts[1] != "off"; break;
                             case "wait": device.Wait(parts.Length > 1 ? int.Parse(parts[1]) : 1000); break;
                             default: Console.WriteLine("unknown command: " + parts[0]); break;
                         }

@@ -97,8 +97,20 @@ namespace Android.Net
     {
         public const string ConnectivityAction = "android.net.conn.CONNECTIVITY_CHANGE";
 
-        /// <summary>Whether the device is on line; the host or a test may turn it off.</summary>
-        public static bool Online { get; set; } = true;
+        static bool _online = true;
+
+        /// <summary>Whether the device is on line; the host or a test may turn it off. A change is broadcast, as Android does.</summary>
+        public static bool Online
+        {
+            get => _online;
+            set
+            {
+                if (_online == value) return;
+                _online = value;
+                if (Android.App.Application.Context != null)
+                    Android.Content.BroadcastReceiver.Dispatch(Android.App.Application.Context, new Android.Content.Intent(ConnectivityAction));
+            }
+        }
 
         public NetworkInfo ActiveNetworkInfo => Online ? new NetworkInfo { IsConnected = true } : null;
     }

@@ -109,8 +109,7 @@ namespace Android.Support.V4.App
                 OnAttach((Context)Activity);
                 OnAttach((Android.App.Activity)Activity);
                 OnCreate(null);
-                // As Android's, a dialog fragment's dialog is made before its view.
-                if (this is DialogFragment dialogFragment && dialogFragment.ShowsDialog) dialogFragment.Dialog = dialogFragment.Dialog ?? dialogFragment.OnCreateDialog(savedInstanceState: null);
+                (this as DialogFragment)?.CreateDialog();
                 var view = OnCreateView(LayoutInflater.From(Activity), container, null);
                 if (view != null)
                 {
@@ -139,7 +138,7 @@ namespace Android.Support.V4.App
         public DialogFragment() { }
         protected DialogFragment(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
-        public Dialog Dialog { get; internal set; }
+        public Dialog Dialog { get; private set; }
         public bool Cancelable { get; set; } = true;
         public bool ShowsDialog { get; set; } = true;
         public int Theme { get; private set; }
@@ -167,15 +166,25 @@ namespace Android.Support.V4.App
             Manager?.BeginTransaction().Remove(this).CommitAllowingStateLoss();
         }
 
+        bool _shown;
+
+        /// <summary>The dialog is made before the fragment's view, as the view may set it up.</summary>
+        internal void CreateDialog()
+        {
+            if (!ShowsDialog || Dialog != null) return;
+            Dialog = OnCreateDialog(null);
+            Dialog.DismissEvent += (s, e) => OnDismiss(Dialog);
+            Dialog.CancelEvent += (s, e) => OnCancel(Dialog);
+        }
+
         /// <summary>The dialog holds the fragment's view and opens when the fragment starts.</summary>
         internal void ShowDialog()
         {
-            if (!ShowsDialog || Dialog?.IsShowing == true) return;
-            Dialog = Dialog ?? OnCreateDialog(null);
+            if (!ShowsDialog || _shown) return;
+            _shown = true;
+            CreateDialog();
             if (View != null) Dialog.SetContentView(View);
             Dialog.SetCancelable(Cancelable);
-            Dialog.DismissEvent += (s, e) => OnDismiss(Dialog);
-            Dialog.CancelEvent += (s, e) => OnCancel(Dialog);
             Dialog.Show();
         }
 
