@@ -33,6 +33,8 @@ namespace Zendelix.Tests
                 Container.Instance.Reset();
                 CacheFactory.CleanUp();
                 LocalStorage.CleanUp();
+                NoteService.Notation = Notation.English;
+                ScaleService.ScaleDegreeNotation = ScaleDegreeNotation.Roman;
                 typeof(BaseApplication).GetField("_activityInstanceCount", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0);
             };
         }
@@ -51,6 +53,8 @@ namespace Zendelix.Tests
                 Directory.CreateDirectory(Path.Combine(dataFolder, "sdcard"));
                 File.CreateSymbolicLink(Path.Combine(dataFolder, "sdcard", "zendelix.sf2"), BankCopy);
             }
+            // A new process: nothing of an earlier one (or of the core tests) is registered.
+            Container.Instance.Reset();
             var device = Device.Start(dataFolder, link);
             device.RunUntil(() => !(device.Current is Activities.LoadingActivity) || device.TopDialog != null, 60000);
             var bank = Path.Combine(dataFolder, "external", "files", "data", "zendelix.sf2");

@@ -432,6 +432,9 @@ namespace Android.Widget
             _listener?.OnStopTrackingTouch(this);
         }
 
+        /// <summary>At least as tall as its thumb, as Android's seek bar style makes it.</summary>
+        public override int MinimumHeight { get => Math.Max(base.MinimumHeight, 32); set => base.MinimumHeight = value; }
+
         /// <summary>A touch drags the thumb: down starts tracking, the touch's x sets the progress, up stops.</summary>
         public override bool OnTouchEvent(Android.Views.MotionEvent e)
         {

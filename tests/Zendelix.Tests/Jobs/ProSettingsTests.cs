@@ -1,32 +1,31 @@
 using System;
 using System.Linq;
 using System.Net.Http;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
+using Android.Net;
 using Android.Widget;
 using AndroidHost;
 using Plugin.InAppBilling;
 using Plugin.InAppBilling.Abstractions;
 using Zendelix.Dialogs;
 using Zendelix.Engine;
+using Zendelix.Helpers;
 using Zendelix.Services;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Zendelix.Tests.Jobs
 {
     /// <summary>J45 to J52: Pro, settings, the rater, outside links and offline sync, from the start.</summary>
     public class ProSettingsTests
     {
-        readonly ITestOutputHelper _out;
-        public ProSettingsTests(ITestOutputHelper o) { _out = o; }
-
-        // Drawer rows of HomeActivity.
-        const int LoginRow = 0, GetPro = 16, Faq = 17, Community = 18, Suggest = 19, TellFriends = 21,
+        // Rows of the home drawer.
+        internal const int LoginRow = 0, GetPro = 16, Faq = 17, Community = 18, Suggest = 19, TellFriends = 21,
             Chordiq = 23, Piano = 24, Facebook = 26, Twitter = 27, SettingsRow = 29;
 
         /// <summary>Starts the app past the welcome page; with a name, that user signs up on the site and logs in through the login popup.</summary>
-        static Device StartHome(string user = null, string dataFolder = null)
+        internal static Device StartHome(string user = null, string dataFolder = null)
         {
             if (user != null)
                 AppDevice.Call(HttpMethod.Post, "/api/v1/auth/signup", "{\"email\":\"" + user + "@mail.example\",\"username\":\"" + user + "\",\"password\":\"secret1\"}");
@@ -40,41 +39,53 @@ namespace Zendelix.Tests.Jobs
                 device.Type("edit_username", user);
                 device.Type("edit_password", "secret1");
                 device.Tap("b_login");
-                Assert.True(device.RunUntil(() => Container.Instance.Resolve<Profile>().IsAuthenticated));
+                // Logging in syncs what was saved off line; nothing was.
+                Assert.True(device.RunUntil(() => Container.Instance.Resolve<Profile>().IsAuthenticated && !DataStorageManager.IsSynchronizationActive));
             }
             return device;
         }
 
-        static string NewUser() => "u" + Guid.NewGuid().ToString("N").Substring(0, 10);
+        internal static string NewUser() => "u" + Guid.NewGuid().ToString("N").Substring(0, 10);
 
-        static string Text(Device device, string id) => device.Find<TextView>(id).Text;
+        /// <summary>Taps the drawer rows and returns the intents they sent out of the app.</summary>
+        static Intent[] Sent(Device device, params int[] rows)
+        {
+            foreach (var row in rows)
+                device.TapItem("leftDrawer", row);
+            lock (ActivityManager.OutsideIntents) return ActivityManager.OutsideIntents.ToArray();
+        }
+
+        static Device OpenGetPro()
+        {
+            var device = StartHome(NewUser());
+            device.TapItem("leftDrawer", GetPro);
+            Assert.True(device.RunUntil(() => device.Current is SubscriptionDialogActivity && device.Find<ListView>("zendelix_manage_subscription_products").Adapter.Count == 3));
+            return device;
+        }
+
+        static string Plan(Device device) => device.Find<TextView>("zendelix_manage_subscription_curr_plan").Text;
 
         [Fact]
-        public void GetPro_ListsTheStoreProducts_AnUnpaidPurchaseLeavesTheFreePlan()
+        public void J45_GetPro_ListsTheStoreProductsByPrice_AnUnpaidPurchaseLeavesTheFreePlan()
         {
-            using (var device = StartHome(NewUser()))
+            using (var device = OpenGetPro())
             {
-                device.TapItem("leftDrawer", GetPro);
-                Assert.True(device.RunUntil(() => device.Current is SubscriptionDialogActivity && ((ListView)device.Find("zendelix_manage_subscription_products")).Adapter.Count == 3));
-                Assert.Equal("Free", Text(device, "zendelix_manage_subscription_curr_plan"));
-                var list = device.Find<ListView>("zendelix_manage_subscription_products");
-                _out.WriteLine(device.Dump());
+                var products = (Adapters.SubscriptionProductsAdapter)device.Find<ListView>("zendelix_manage_subscription_products").Adapter;
+                Assert.Equal(new[] { "$4.99", "$9.98", "$14.97" }, products.Items.Select(p => p.FormattedPrice));
+                Assert.Equal("Free", Plan(device));
 
                 device.TapItem("zendelix_manage_subscription_products", 0);
-                device.Wait(500);
-                Assert.Equal("Free", Text(device, "zendelix_manage_subscription_curr_plan"));
+                device.Wait(300);
+                Assert.Equal("Free", Plan(device));
                 Assert.False(BaseBarActivity.HasSubscription);
-                _out.WriteLine(device.Dump());
             }
         }
 
         [Fact]
-        public void APaidPurchase_IsRefusedByTheBackend_AndTheFreePlanStays()
+        public void J45_APurchaseTheStoreAnswersPaid_IsRefusedByTheBackend_TheFreePlanStays()
         {
-            using (var device = StartHome(NewUser()))
+            using (var device = OpenGetPro())
             {
-                device.TapItem("leftDrawer", GetPro);
-                Assert.True(device.RunUntil(() => device.Current is SubscriptionDialogActivity && ((ListView)device.Find("zendelix_manage_subscription_products")).Adapter.Count == 3));
                 InAppBillingImplementation.Paid = new InAppBillingPurchase { Id = "order1", ProductId = AbstractPaymentService.SixMonthsSubscription, PurchaseToken = "token1", Payload = "apppayload", State = PurchaseState.Purchased };
                 try
                 {
@@ -82,8 +93,7 @@ namespace Zendelix.Tests.Jobs
                     device.Wait(1000);
                 }
                 finally { InAppBillingImplementation.Paid = null; }
-                _out.WriteLine(device.Dump());
-                Assert.Equal("Free", Text(device, "zendelix_manage_subscription_curr_plan"));
+                Assert.Equal("Free", Plan(device));
                 Assert.Null(Container.Instance.Resolve<Profile>().ProExpiration);
             }
         }
@@ -97,7 +107,7 @@ namespace Zendelix.Tests.Jobs
         }
 
         [Fact]
-        public void Settings_EachChoiceIsSaved_ReopenedAfterARestart_ANewSampleRateReinitialisesThePlayer()
+        public void J46_EachSettingIsSaved_ShownAgainAfterARestart_ANewSampleRateReinitialisesThePlayer()
         {
             var folder = AppDevice.NewDataFolder();
             using (var device = StartHome(dataFolder: folder))
@@ -108,7 +118,7 @@ namespace Zendelix.Tests.Jobs
                 device.TapItem("spnSampleRate", 1);
                 device.Find<SeekBar>("sbReverb").DragTo(70);
                 device.Find<SeekBar>("sbBufferSize").DragTo(64);
-                Assert.Equal("96", Text(device, "tvBufferSize"));
+                Assert.Equal("96", device.Find<TextView>("tvBufferSize").Text);
                 device.Back();
                 Assert.NotEqual(engine, Engine());
             }
@@ -118,39 +128,132 @@ namespace Zendelix.Tests.Jobs
                 Assert.Equal((Notation.Italian, 22050, 70, 96), (settings.Notation, settings.SampleRate, settings.ReverbLevel, settings.BufferSize));
                 var engine = Engine();
                 device.TapItem("leftDrawer", SettingsRow);
-                Assert.StartsWith("Italian: Do, Re, Mi", ((Java.Lang.Object)device.Find<Spinner>("spnNot").SelectedItem).ToString());
+                Assert.StartsWith("Italian: Do, Re, Mi", device.Find<Spinner>("spnNot").SelectedItem.ToString());
                 Assert.Equal(1, device.Find<Spinner>("spnSampleRate").SelectedItemPosition);
-                Assert.Equal("70", Text(device, "tvReverbValue"));
+                Assert.Equal("70", device.Find<TextView>("tvReverbValue").Text);
                 device.Back();
                 Assert.Equal(engine, Engine());
             }
         }
 
+        /// <summary>Makes the rater due, as more than five days and launches of this version with its actions used up do.</summary>
+        internal static void RaterDue(int days = 6, int launches = 6, int actions = 0)
+        {
+            var prefs = Container.Instance.Resolve<ISettingsManager>();
+            var version = Container.Instance.Resolve<Workspace>().AppVersion;
+            prefs.SetString("rater_date_firstlaunch_" + version, DateTime.Now.AddDays(-days).ToMilliseconds().ToString());
+            prefs.SetString("rater_launch_count_" + version, launches.ToString());
+            prefs.SetString("rater_action_count_" + version, actions.ToString());
+        }
+
+        /// <summary>What an editor runs after a save: the rater's prompt when it is due.</summary>
+        internal static void AfterSave(Device device)
+        {
+            Container.Instance.Resolve<Workspace>().RunCommand(new TryShowAppraterCommand(), device.Current, true);
+            device.Settle();
+        }
+
+        internal static string Prompt(Device device) => (device.TopDialog as AlertDialog)?.Message;
+
         [Fact]
-        public void DrawerLinks_SendTheirMailShareStoreAndBrowserIntents()
+        public void J47_TheDueRater_AsksAfterASave_RateOpensTheStore_AndThisVersionIsNotAskedAgain()
         {
             using (var device = StartHome())
             {
-                foreach (var row in new[] { Faq, Community, Suggest, TellFriends, Chordiq, Piano, Facebook, Twitter })
-                    device.TapItem("leftDrawer", row);
-                Intent[] sent;
-                lock (ActivityManager.OutsideIntents) sent = ActivityManager.OutsideIntents.ToArray();
+                RaterDue();
+                AfterSave(device);
+                Assert.Equal("Do you like Zendelix?", Prompt(device));
+                device.Button("Yes!");
+                Assert.Equal("Would you rate Zendelix?", Prompt(device));
+                device.Button("Rate");
+                lock (ActivityManager.OutsideIntents)
+                    Assert.Equal("market://details?id=com.zendelix.android&referrer=utm_source%3Dzendelix-android", ActivityManager.OutsideIntents.Single().DataString);
 
-                Assert.Equal(new[] {
-                    "http://blog.musicapp.example/faq/zendelix?utm_source=zendelix-android&utm_medium=mainmenu&utm_campaign=zendelix",
-                    "http://forums.zendelix.com/c/zendelix?utm_source=zendelix-android&utm_medium=link&utm_campaign=zendelix",
-                    "market://details?id=com.zendelix.chordiq.android&referrer=utm_source%3Dzendelix-android",
-                    "market://details?id=com.zenrerel.pianochords&referrer=utm_source%3Dzendelix-android",
-                    "https://www.facebook.com/Zendelix", "https://twitter.com/zendelixapp" },
-                    sent.Where(i => i.Action == Intent.ActionView).Select(i => i.DataString));
-                var mail = sent[2].ChosenIntent;
+                RaterDue();
+                AfterSave(device);
+                Assert.Null(device.TopDialog);
+            }
+        }
+
+        [Fact]
+        public void J48_SuggestAFeature_MailsTheFeedbackAddressWithTheDiagnostics()
+        {
+            using (var device = StartHome())
+            {
+                var chooser = Sent(device, Suggest).Single();
+                Assert.Equal("Choose an Email client:", chooser.GetStringExtra(Intent.ExtraTitle));
+                var mail = chooser.ChosenIntent;
                 Assert.Equal((Intent.ActionSendto, "mailto:feedback@app-support.example", "Feedback: Zendelix 1.0"), (mail.Action, mail.DataString, mail.GetStringExtra(Intent.ExtraSubject)));
                 Assert.StartsWith("\r\n\r\nDevice: ", mail.GetStringExtra(Intent.ExtraText));
                 Assert.EndsWith("\r\nApp: Zendelix 1.0", mail.GetStringExtra(Intent.ExtraText));
-                var share = sent[3].ChosenIntent;
+            }
+        }
+
+        [Fact]
+        public void J49_HelpCommunityAndSocialRows_OpenTheirPages()
+        {
+            using (var device = StartHome())
+                Assert.Equal(new[] {
+                    "http://blog.musicapp.example/faq/zendelix?utm_source=zendelix-android&utm_medium=mainmenu&utm_campaign=zendelix",
+                    "http://forums.zendelix.com/c/zendelix?utm_source=zendelix-android&utm_medium=link&utm_campaign=zendelix",
+                    "https://www.facebook.com/Zendelix", "https://twitter.com/zendelixapp" },
+                    Sent(device, Faq, Community, Facebook, Twitter).Where(i => i.Action == Intent.ActionView).Select(i => i.DataString));
+        }
+
+        [Fact]
+        public void J50_TellYourFriends_SharesTheAppText()
+        {
+            using (var device = StartHome())
+            {
+                var chooser = Sent(device, TellFriends).Single();
+                Assert.Equal("Share via", chooser.GetStringExtra(Intent.ExtraTitle));
+                var share = chooser.ChosenIntent;
                 Assert.Equal((Intent.ActionSend, "text/plain", "Check out Zendelix", "Zendelix - Songwriting tool. Band. Social network.\r\nhttp://www.musicapp.example/app/a/"),
                     (share.Action, share.Type, share.GetStringExtra(Intent.ExtraSubject), share.GetStringExtra(Intent.ExtraText)));
-                Assert.Equal("Share via", sent[3].GetStringExtra(Intent.ExtraTitle));
+            }
+        }
+
+        [Fact]
+        public void J51_CompanionApps_OpenTheirStorePages()
+        {
+            using (var device = StartHome())
+                Assert.Equal(new[] {
+                    "market://details?id=com.zendelix.chordiq.android&referrer=utm_source%3Dzendelix-android",
+                    "market://details?id=com.zenrerel.pianochords&referrer=utm_source%3Dzendelix-android" },
+                    Sent(device, Chordiq, Piano).Where(i => i.Action == Intent.ActionView).Select(i => i.DataString));
+        }
+
+        /// <summary>Saves the song as the save dialog does and waits for the answer; returns the local id it was given.</summary>
+        internal static int Save(Device device, Sequencer.Song song)
+        {
+            var localId = -1;
+            var saving = DataStorageManager.SaveSong(song, (isNew, isRemix, saved, id) => localId = id, device.Current);
+            Assert.True(device.RunUntil(() => saving.IsCompleted));
+            return localId;
+        }
+
+        [Fact]
+        public void J52_ASongSavedOffline_IsKeptLocally_AndPostedWhenTheNetworkComesBack()
+        {
+            var user = NewUser();
+            using (var device = StartHome(user))
+            {
+                var song = Container.Instance.Resolve<SongService>().CreateSong();
+                Assert.True(device.RunUntil(() => song.IsCompleted));
+                song.Result.Name = "Offline1";
+                ConnectivityManager.Online = false;
+                try
+                {
+                    Assert.True(Save(device, song.Result) > 0);
+                    Assert.True(LocalStorage.Instance.HasSongs);
+                }
+                finally { ConnectivityManager.Online = true; }
+
+                Assert.True(device.RunUntil(() => !LocalStorage.Instance.HasSongs && !DataStorageManager.IsSynchronizationActive));
+                device.Settle();
+                lock (Toast.Shown) Assert.Equal(new[] { "Synchronizing data...", "Data synchronized" }, Toast.Shown.Where(t => t.Contains("ynchroniz")));
+                var profile = Container.Instance.Resolve<Profile>();
+                Assert.Contains("\"name\":\"Offline1\"", AppDevice.Call(HttpMethod.Get, "/api/v1/mysongs?userId=" + profile.Id, token: profile.Token));
             }
         }
     }
