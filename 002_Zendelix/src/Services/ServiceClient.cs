@@ -242,8 +242,10 @@ namespace Zendelix.Services
 				if (nservice)
 				{
 					if (!Container.Instance.Resolve<INetworkService>().IsInternetAvailable && !suppressNoConnection)
+					{
 						_workspace.OnConnectionError(EventArgs.Empty);
-					return default(T);
+						return default(T);
+					}
 				}
 
 				if (!suppressServerErrors) _workspace.OnServiceError(new ServiceErrorEventArgs(ex));

@@ -275,7 +275,10 @@ namespace Java.Util.Regex
 
 namespace Java.Net
 {
-    /// <summary>An IP address found through the machine's resolver.</summary>
+    /// <summary>
+    /// An IP address. The device's network is this machine, where the app's services are replaced,
+    /// so while the device is on line a name stands for this machine; off line no name is found.
+    /// </summary>
     public partial class InetAddress : Java.Lang.Object
     {
         readonly System.Net.IPAddress _address;
@@ -283,8 +286,8 @@ namespace Java.Net
 
         public static InetAddress GetByName(string host)
         {
-            try { return new InetAddress(System.Net.Dns.GetHostAddresses(host).First()); }
-            catch (System.Exception e) { throw new UnknownHostException(host + ": " + e.Message); }
+            if (!Android.Net.ConnectivityManager.Online) throw new UnknownHostException(host);
+            return new InetAddress(System.Net.IPAddress.TryParse(host, out var address) ? address : System.Net.IPAddress.Loopback);
         }
 
         public string HostAddress => _address.ToString();
