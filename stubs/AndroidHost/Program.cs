@@ -1,7 +1,8 @@
 // The stand-in device's console: `dotnet run --project stubs/AndroidHost -- [--data DIR] [--extra KEY=VALUE] [link]`.
 // Unless ZENDELIX_SERVICE_URL and ZENDELIX_SF2_URL are set, it starts the backend replacement on
 // 127.0.0.1 and points the app at it. Then it starts the app and reads typed commands:
-// dump, tap ID, long ID, text ID TEXT, item ID N, menu ID, touch ID X Y, button TEXT, back, link URL, rotate, scroll ID, search TEXT, wait [MS], quit.
+// dump, tap ID, long ID, text ID TEXT, item ID N, menu ID, touch ID X Y, button TEXT, back, wait [MS],
+// network on|off, link URL, rotate, scroll ID, search TEXT, quit.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -67,6 +68,7 @@ namespace AndroidHost
                                 break;
                             case "button": device.Button(line.Trim().Substring("button".Length).Trim()); break;
                             case "back": device.Back(); break;
+                            case "network": Android.Net.ConnectivityManager.Online = parts.Length < 2 || parts[1] != "off"; break;
                             case "link": device.Link(parts[1]); break;
                             case "rotate": device.Rotate(); break;
                             case "scroll": device.Scroll(parts[1]); break;
