@@ -224,7 +224,7 @@ namespace Android.App
                 if (requestCode >= 0 && from is Activity caller)
                 {
                     foreach (var answer in Answerers.ToList())
-                        if (answer(intent) is (Result result, Intent data))
+                        if (answer(intent) is (Result result, var data))
                         {
                             Post(() => caller.PerformActivityResult(requestCode, result, data));
                             return;

@@ -109,6 +109,7 @@ namespace Android.Support.V4.App
                 OnAttach((Context)Activity);
                 OnAttach((Android.App.Activity)Activity);
                 OnCreate(null);
+                (this as DialogFragment)?.CreateDialog();
                 var view = OnCreateView(LayoutInflater.From(Activity), container, null);
                 if (view != null)
                 {
@@ -165,15 +166,25 @@ namespace Android.Support.V4.App
             Manager?.BeginTransaction().Remove(this).CommitAllowingStateLoss();
         }
 
-        /// <summary>The dialog holds the fragment's view and opens when the fragment starts.</summary>
-        internal void ShowDialog()
+        bool _shown;
+
+        /// <summary>The dialog is made before the fragment's view, as the view may set it up.</summary>
+        internal void CreateDialog()
         {
             if (!ShowsDialog || Dialog != null) return;
             Dialog = OnCreateDialog(null);
-            if (View != null) Dialog.SetContentView(View);
-            Dialog.SetCancelable(Cancelable);
             Dialog.DismissEvent += (s, e) => OnDismiss(Dialog);
             Dialog.CancelEvent += (s, e) => OnCancel(Dialog);
+        }
+
+        /// <summary>The dialog holds the fragment's view and opens when the fragment starts.</summary>
+        internal void ShowDialog()
+        {
+            if (!ShowsDialog || _shown) return;
+            _shown = true;
+            CreateDialog();
+            if (View != null) Dialog.SetContentView(View);
+            Dialog.SetCancelable(Cancelable);
             Dialog.Show();
         }
 
