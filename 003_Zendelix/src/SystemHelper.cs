@@ -10,9 +10,9 @@ namespace Zendelix
 
         /// <summary>
         /// The push registration token of this device, which the login registers with the server;
-        /// null until a push service hands one over.
+        /// null until the push service has handed one over.
         /// </summary>
-        public static string Token { get; set; }
+        public static string Token => Firebase.Iid.FirebaseInstanceId.Instance.Token;
 
         /// <summary>
         /// Runs the actions one at a time. While one runs, a call with skipIfBusy returns at once

@@ -30,6 +30,11 @@ namespace Zendelix.Backend
         public static string Address { get; private set; }
 
         /// <summary>
+        /// The data of the server last built, for tests that look at what was kept.
+        /// </summary>
+        public static Store Data { get; private set; }
+
+        /// <summary>
         /// Starts the server in this process with empty data and returns its base address, such as
         /// http://127.0.0.1:5123; port 0 picks a free port. A second call returns the running one.
         /// </summary>
@@ -92,7 +97,7 @@ namespace Zendelix.Backend
             }
 
             var app = builder.Build();
-            Api.Map(app, new Store());
+            Api.Map(app, Data = new Store());
 
             // The blank bank: zero bytes made while they are sent, never kept on disk.
             app.MapGet("/gs.sf2", async (HttpContext c) =>

@@ -1,4 +1,4 @@
-// Stand-in for Firebase Analytics and Remote Config and the Play services Tasks API: events are
+// Stand-in for Firebase Analytics, Instance ID and Remote Config and the Play services Tasks API: events are
 // logged nowhere; remote config has no server here, so a fetch completes with no new values.
 using System;
 using System.Collections.Generic;
@@ -35,6 +35,16 @@ namespace Firebase.Analytics
         public void LogEvent(string name, Bundle parameters) { }
         public void SetUserProperty(string name, string value) { }
         public void SetUserId(string id) { }
+    }
+}
+
+namespace Firebase.Iid
+{
+    /// <summary>The device's registration with the push service: one token for the installed app.</summary>
+    public partial class FirebaseInstanceId : Java.Lang.Object
+    {
+        public static FirebaseInstanceId Instance { get; } = new FirebaseInstanceId();
+        public string Token { get; set; } = Guid.NewGuid().ToString("N");
     }
 }
 

@@ -577,17 +577,26 @@ namespace Android.Widget
         internal virtual IEnumerable<View> HeaderViews => Enumerable.Empty<View>();
         internal virtual IEnumerable<View> FooterViews => Enumerable.Empty<View>();
 
-        /// <summary>One item view per adapter item, made by the adapter, between the headers and footers.</summary>
+        readonly Dictionary<View, int> _viewTypes = new Dictionary<View, int>();
+
+        /// <summary>
+        /// One item view per adapter item, made by the adapter, between the headers and footers; the
+        /// views shown before are handed back to it for reuse by view type, as Android's list does.
+        /// </summary>
         internal void RefreshItems()
         {
+            var scrap = ItemViews.Where(v => v != null && _viewTypes.ContainsKey(v)).GroupBy(v => _viewTypes[v]).ToDictionary(g => g.Key, g => new Queue<View>(g));
+            _viewTypes.Clear();
             RemoveAllViews();
             ItemViews.Clear();
             foreach (var h in HeaderViews) AddView(h);
             var count = _adapter?.Count ?? 0;
             for (var i = 0; i < count; i++)
             {
-                var view = _adapter.GetView(i, null, this);
+                var type = _adapter.GetItemViewType(i);
+                var view = _adapter.GetView(i, scrap.TryGetValue(type, out var reuse) && reuse.Count > 0 ? reuse.Dequeue() : null, this);
                 if (view == null) continue;
+                _viewTypes[view] = type;
                 if (view.Parent is ViewGroup p) p.RemoveView(view);
                 ItemViews.Add(view);
                 AddView(view);
