@@ -341,7 +341,7 @@ namespace Zendelix
                 // Reading NeedsLoginOnResume clears the flag.
                 if (NeedsLoginOnResume)
                 {
-                    Workspace.RunCommand(new OpenLoginCommand(), this);
+                    Workspace.RunCommand(new OpenLoginCommand(true), this);
                 }
 
                 // Handlers are attached here and detached in OnPause, so only the visible activity

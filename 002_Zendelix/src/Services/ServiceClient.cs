@@ -239,9 +239,9 @@ namespace Zendelix.Services
 
 				var nservice = Container.Instance.HasService<INetworkService>();
 
-				if (nservice)
+				if (nservice && !Container.Instance.Resolve<INetworkService>().IsInternetAvailable)
 				{
-					if (!Container.Instance.Resolve<INetworkService>().IsInternetAvailable && !suppressNoConnection)
+					if (!suppressNoConnection)
 						_workspace.OnConnectionError(EventArgs.Empty);
 					return default(T);
 				}

@@ -281,10 +281,11 @@ namespace Java.Net
         readonly System.Net.IPAddress _address;
         InetAddress(System.Net.IPAddress address) { _address = address; }
 
+        /// <summary>The stand-in's network: while the device is on line every name resolves (an address as itself, a name to this machine).</summary>
         public static InetAddress GetByName(string host)
         {
-            try { return new InetAddress(System.Net.Dns.GetHostAddresses(host).First()); }
-            catch (System.Exception e) { throw new UnknownHostException(host + ": " + e.Message); }
+            if (!Android.Net.ConnectivityManager.Online) throw new UnknownHostException(host);
+            return new InetAddress(System.Net.IPAddress.TryParse(host, out var address) ? address : System.Net.IPAddress.Loopback);
         }
 
         public string HostAddress => _address.ToString();
