@@ -1,7 +1,9 @@
 // The stand-in device's console: `dotnet run --project stubs/AndroidHost -- [--data DIR] [link]`.
 // Unless ZENDELIX_SERVICE_URL and ZENDELIX_SF2_URL are set, it starts the backend replacement on
 // 127.0.0.1 and points the app at it. Then it starts the app and reads typed commands:
-// dump, tap ID, long ID, text ID TEXT, item ID N, menu ID, touch ID X Y, button TEXT, back, wait [MS], quit.
+// dump, tap ID, long ID, text ID TEXT, item ID N, menu ID, touch ID X Y, button TEXT, back, wait [MS], quit;
+// and as the device's other apps: pick FILE (answers the waiting picker with the file), signin
+// facebook|google|twitter TOKEN (the account a sign-in screen hands over), broadcast ACTION [KEY=VALUE].
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -66,6 +68,24 @@ namespace AndroidHost
                             case "button": device.Button(line.Trim().Substring("button".Length).Trim()); break;
                             case "back": device.Back(); break;
                             case "wait": device.Wait(parts.Length > 1 ? int.Parse(parts[1]) : 1000); break;
+                            case "pick":
+                                var picked = Android.Net.Uri.Parse("content://media/external/file/" + Math.Abs(line.GetHashCode()));
+                                lock (Android.Content.ContentResolver.Files) Android.Content.ContentResolver.Files[picked.ToString()] = Path.GetFullPath(line.Trim().Substring(4).Trim());
+                                Android.App.ActivityManager.AnswerPending(Android.App.Result.Ok, new Android.Content.Intent().SetData(picked));
+                                break;
+                            case "signin":
+                                var token = parts.Length > 2 ? parts[2] : null;
+                                if (parts[1] == "facebook") Xamarin.Facebook.Login.LoginManager.HostToken = token;
+                                else if (parts[1] == "google") Android.Gms.Auth.Api.Auth.HostIdToken = token;
+                                else if (token == null) Xamarin.Auth.Authenticator.HostAccounts.Remove("Twitter");
+                                else Xamarin.Auth.Authenticator.HostAccounts["Twitter"] = new System.Collections.Generic.Dictionary<string, string> { ["oauth_token"] = token, ["oauth_token_secret"] = token };
+                                break;
+                            case "broadcast":
+                                var broadcast = new Android.Content.Intent(parts[1]);
+                                if (parts.Length > 2 && parts[2].Split('=', 2) is var kv && kv.Length == 2)
+                                    if (bool.TryParse(kv[1], out var flag)) broadcast.PutExtra(kv[0], flag); else broadcast.PutExtra(kv[0], kv[1]);
+                                device.App.SendBroadcast(broadcast);
+                                break;
                             default: Console.WriteLine("unknown command: " + parts[0]); break;
                         }
                         Console.WriteLine("ok");

@@ -231,13 +231,14 @@ namespace Zendelix.Fragments
 		}
 
 		/// <summary>
-		/// async void because it is an event handler; the dispose check guards against touching the
-		/// swipe layout after the fragment was torn down during the await.
+		/// async void because it is an event handler; the checks guard against touching the swipe
+		/// layout after the fragment was torn down during the await, or before its view was made
+		/// (a pager page not shown yet, refreshed by its activity).
 		/// </summary>
 		public async void OnRefresh(object sender, EventArgs args)
 		{
 			await LoadItems();
-			if (_isDisposed)
+			if (_isDisposed || _swipe_layout == null)
 				return;
 			_swipe_layout.Refreshing = false;
 		}

@@ -114,7 +114,7 @@ namespace Zendelix.Fragments
             for (int i = 0; i < _listView.ChildCount; i++) {
                 var view = _listView.GetChildAt (i);
                 if (view != null) {
-                    var iv = view.FindViewById<AvatarView> (Resource.Id.imgUser);
+                    var iv = view.FindViewById<AvatarView> (Resource.Id.event_avatar);
                     // Rows are matched by the avatar's stored row, because a child index is not an
                     // adapter position once views are recycled.
                     if ((iv != null) && (iv.ActualRowForTableView == idx)){
