@@ -1,9 +1,10 @@
 // The stand-in device's console: `dotnet run --project stubs/AndroidHost -- [--data DIR] [link]`.
 // Unless ZENDELIX_SERVICE_URL and ZENDELIX_SF2_URL are set, it starts the backend replacement on
 // 127.0.0.1 and points the app at it. Then it starts the app and reads typed commands:
-// dump, tap ID, long ID, text ID TEXT, item ID N, menu ID, touch ID X Y, button TEXT, back, wait [MS], quit;
-// and as the device's other apps: pick FILE (answers the waiting picker with the file), signin
-// facebook|google|twitter TOKEN (the account a sign-in screen hands over), broadcast ACTION [KEY=VALUE].
+// dump, tap ID, long ID, text ID TEXT, item ID N, menu ID, touch ID X Y, button TEXT, back, wait [MS],
+// network on|off, quit; and as the device's other apps: pick FILE (answers the waiting picker with
+// the file), signin facebook|google|twitter TOKEN (the account a sign-in screen hands over),
+// broadcast ACTION [KEY=VALUE].
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -67,6 +68,7 @@ namespace AndroidHost
                                 break;
                             case "button": device.Button(line.Trim().Substring("button".Length).Trim()); break;
                             case "back": device.Back(); break;
+                            case "network": Android.Net.ConnectivityManager.Online = parts.Length < 2 || parts[1] != "off"; break;
                             case "wait": device.Wait(parts.Length > 1 ? int.Parse(parts[1]) : 1000); break;
                             case "pick":
                                 var picked = Android.Net.Uri.Parse("content://media/external/file/" + Math.Abs(line.GetHashCode()));

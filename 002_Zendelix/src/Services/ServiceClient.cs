@@ -239,11 +239,13 @@ namespace Zendelix.Services
 
 				var nservice = Container.Instance.HasService<INetworkService>();
 
-				if (nservice && !Container.Instance.Resolve<INetworkService>().IsInternetAvailable)
+				if (nservice)
 				{
-					if (!suppressNoConnection)
+					if (!Container.Instance.Resolve<INetworkService>().IsInternetAvailable && !suppressNoConnection)
+					{
 						_workspace.OnConnectionError(EventArgs.Empty);
-					return default(T);
+						return default(T);
+					}
 				}
 
 				if (!suppressServerErrors) _workspace.OnServiceError(new ServiceErrorEventArgs(ex));

@@ -275,13 +275,15 @@ namespace Java.Util.Regex
 
 namespace Java.Net
 {
-    /// <summary>An IP address found through the machine's resolver.</summary>
+    /// <summary>
+    /// An IP address. The device's network is this machine, where the app's services are replaced,
+    /// so while the device is on line a name stands for this machine; off line no name is found.
+    /// </summary>
     public partial class InetAddress : Java.Lang.Object
     {
         readonly System.Net.IPAddress _address;
         InetAddress(System.Net.IPAddress address) { _address = address; }
 
-        /// <summary>The stand-in's network: while the device is on line every name resolves (an address as itself, a name to this machine).</summary>
         public static InetAddress GetByName(string host)
         {
             if (!Android.Net.ConnectivityManager.Online) throw new UnknownHostException(host);
