@@ -1,5 +1,6 @@
-// Stand-in for Firebase Analytics, Instance ID and Remote Config and the Play services Tasks API: events are
-// logged nowhere; remote config has no server here, so a fetch completes with no new values.
+// Stand-in for Firebase Analytics, Instance ID and Remote Config and the Play services Tasks API:
+// events are logged nowhere; remote config has no server here, so a fetch completes with no new
+// values; the instance id hands the app one push token.
 using System;
 using System.Collections.Generic;
 using Android.Content;
