@@ -330,17 +330,22 @@ namespace Zendelix.Tests.Jobs
             }
         }
 
-        [Fact]
-        public void J12_J13_ASongsRemixesAndTheUsersWhoLikedIt()
+        /// <summary>Alice's song "Root", liked and remixed by bob12, then by carol12.</summary>
+        static void RootLikedAndRemixedTwice()
         {
-            var alice = User("alice12");
-            var song = Post(alice.Token, "songs", new { name = "Root" });
+            var song = Post(User("alice12").Token, "songs", new { name = "Root" });
             foreach (var name in new[] { "bob12", "carol12" })
             {
                 var user = User(name);
                 AppDevice.Call(HttpMethod.Post, "/api/v1/songs/voteup/" + song, null, user.Token);
                 AppDevice.Call(HttpMethod.Post, "/api/v1/songs/remix", Json(new { id = song, name = "Remix by " + name }), user.Token);
             }
+        }
+
+        [Fact]
+        public void J12_RemixesListTheSongsMadeFromASong_WithoutNames_AndPlay()
+        {
+            RootLikedAndRemixedTwice();
             using (var device = Start())
             {
                 device.TapItem("leftDrawer", 2);
@@ -350,16 +355,27 @@ namespace Zendelix.Tests.Jobs
                 Assert.IsType<ItemsListActivity>(device.Current);
                 Assert.Equal(new[] { "Remix by carol12", "Remix by bob12" }, Rows(device));
                 Assert.All(device.Find<RecyclerView>("listView").Holders, h => Assert.False(h.ItemView.FindViewById(Id("Name")).IsShown));
+
                 var player = Container.Instance.Resolve<Player>();
                 device.Tap(Card(device, 0, "PlayPreview"));
-                Assert.True(device.RunUntil(() => player.State == PlayerState.Playing));
+                Assert.True(device.RunUntil(() => player.State == PlayerState.Playing && player.Song.Name == "Remix by carol12"));
+            }
+        }
 
-                device.Back();
+        [Fact]
+        public void J13_LikesListTheUsersWhoLikedASong_AvatarOpensTheirProfile()
+        {
+            RootLikedAndRemixedTwice();
+            using (var device = Start())
+            {
+                device.TapItem("leftDrawer", 2);
+                Assert.Equal("Root", Rows(device)[0]);
                 device.Tap(Card(device, 0, "Likes"));
-                Assert.IsType<VotesListActivity>(device.Current);
+                Assert.Equal("Likes - Root", Assert.IsType<VotesListActivity>(device.Current).Title);
                 var voters = device.Find<RecyclerView>("listView");
                 Assert.True(device.RunUntil(() => voters.Holders.Count == 2));
                 Assert.Equal(new[] { "carol12", "bob12" }, voters.Holders.Select(h => h.ItemView.FindViewById<TextView>(Id("txtUsername")).Text));
+
                 device.Tap(voters.Holders[1].ItemView.FindViewById(Id("avtFollow")));
                 Assert.Equal("bob12", Assert.IsType<ProfileActivity>(device.Current).User.Username);
             }
