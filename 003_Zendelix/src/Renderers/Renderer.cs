@@ -69,7 +69,8 @@ namespace Zendelix.Renderers
             }
         }
 
-        public object ViewTag { get; set; }
+        /// <summary>The element's tag; 0 until set, as the engine reads tags as numbers.</summary>
+        public object ViewTag { get; set; } = 0;
 
         public Element[] Children
         {

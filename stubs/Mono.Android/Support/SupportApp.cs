@@ -43,7 +43,7 @@ namespace Android.Support.V4.App
         public Fragment ParentFragment { get; internal set; }
         public Fragment TargetFragment { get; private set; }
         public int TargetRequestCode { get; private set; }
-        public LayoutInflater LayoutInflater => LayoutInflater.From(Activity);
+        public LayoutInflater LayoutInflater => new LayoutInflater(Activity) { Owner = this };
         internal LifecycleState State { get; set; } = (LifecycleState)(-1);
         internal int ContainerId { get; set; }
 
@@ -109,7 +109,7 @@ namespace Android.Support.V4.App
                 OnAttach((Context)Activity);
                 OnAttach((Android.App.Activity)Activity);
                 OnCreate(null);
-                var view = OnCreateView(LayoutInflater.From(Activity), container, null);
+                var view = OnCreateView(LayoutInflater, container, null);
                 if (view != null)
                 {
                     View = view;
@@ -334,6 +334,8 @@ namespace Android.Support.V4.App
 
         void Run()
         {
+            // A destroyed activity's manager drops what was still pending.
+            if (_manager.IsDestroyed) return;
             foreach (var op in _ops) op();
             if (_addToBackStack) _manager.PushBackStack(_backStackName, _undo);
         }

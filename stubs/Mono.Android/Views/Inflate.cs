@@ -242,6 +242,7 @@ namespace Android.Views
                     continue;
                 }
                 if (e.Name.LocalName == "requestFocus") continue;
+                if (e.Name.LocalName == "fragment") { AddFragment(parent, e); continue; }
                 var child = Create(e, parent);
                 var lp = parent.GenerateLayoutParams(child.Attributes);
                 if (child is ViewGroup group) AddChildren(group, e);
