@@ -43,9 +43,18 @@ namespace Zendelix.Tests.Jobs
             var bob = SignUp("bob");
             using (var device = Start(bob))
             {
+                device.Tap("fabAdd");
+                device.Tap("centerButton");
+                try {
+                device.Type("song_name_value", "Ab"); File.AppendAllText("/tmp/i9-dump.txt", device.Dump());
+                device.Menu("action_save_song");
                 File.AppendAllText("/tmp/i9-dump.txt", device.Dump());
-                try { device.Tap("fabAdd"); } catch (Exception e) { File.AppendAllText("/tmp/i9-dump.txt", e.ToString()); }
+                device.Button("OK");
+                device.Type("song_name_value", "My song");
+                device.Menu("action_save_song");
+                device.Wait(1000);
                 File.AppendAllText("/tmp/i9-dump.txt", device.Dump());
+                } catch (Exception e) { File.AppendAllText("/tmp/i9-dump.txt", e.ToString()); }
             }
         }
     }
