@@ -72,7 +72,14 @@ namespace Android.App
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
         public virtual void OnOptionsMenuClosed(IMenu menu) { }
         public virtual bool OnMenuItemSelected(int featureId, IMenuItem item) => OnOptionsItemSelected(item);
-        public virtual void InvalidateOptionsMenu() => RebuildOptionsMenu();
+        bool _menuPending;
+        /// <summary>As on Android, the menu is rebuilt once on the looper's next pass, not while the caller runs.</summary>
+        public virtual void InvalidateOptionsMenu()
+        {
+            if (_menuPending) return;
+            _menuPending = true;
+            Android.OS.Looper.MainLooper.Enqueue(() => { _menuPending = false; if (!IsDestroyed) RebuildOptionsMenu(); });
+        }
         public void OpenOptionsMenu() { }
         public void CloseOptionsMenu() { }
 

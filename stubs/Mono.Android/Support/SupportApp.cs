@@ -205,7 +205,14 @@ namespace Android.Support.V4.App
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
         public Fragment FindFragmentByTag(string tag) => _fragments.LastOrDefault(f => f.Tag == tag);
         public Fragment FindFragmentById(int id) => _fragments.LastOrDefault(f => f.Id == id || f.ContainerId == id);
-        public bool ExecutePendingTransactions() => true;
+        internal readonly List<FragmentTransaction> Pending = new List<FragmentTransaction>();
+        /// <summary>Runs the committed transactions that still wait for the looper.</summary>
+        public bool ExecutePendingTransactions()
+        {
+            var any = Pending.Count > 0;
+            while (Pending.Count > 0) { var t = Pending[0]; Pending.RemoveAt(0); t.Run(); }
+            return any;
+        }
         public event EventHandler BackStackChanged;
 
         LifecycleState HostState => _parent != null ? (_parent.State < 0 ? LifecycleState.Created : _parent.State) : Activity.State;
@@ -332,7 +339,7 @@ namespace Android.Support.V4.App
         public FragmentTransaction DisallowAddToBackStack() => this;
         public bool IsEmpty => _ops.Count == 0;
 
-        void Run()
+        internal void Run()
         {
             // A destroyed activity's manager drops what was still pending.
             if (_manager.IsDestroyed) return;
@@ -345,7 +352,8 @@ namespace Android.Support.V4.App
         {
             if (_committed) throw new Java.Lang.IllegalStateException("commit already called");
             _committed = true;
-            Looper.MainLooper.Enqueue(Run);
+            _manager.Pending.Add(this);
+            Looper.MainLooper.Enqueue(() => _manager.ExecutePendingTransactions());
             return 0;
         }
 
@@ -361,7 +369,12 @@ namespace Android.Support.V4.App
 
         public FragmentManager SupportFragmentManager { get; }
 
-        internal override void DispatchLifecycle(LifecycleState state) => SupportFragmentManager.DispatchAll(state);
+        internal override void DispatchLifecycle(LifecycleState state)
+        {
+            // As FragmentActivity.onStart, what was committed while creating is done before starting.
+            if (state == LifecycleState.Started) SupportFragmentManager.ExecutePendingTransactions();
+            SupportFragmentManager.DispatchAll(state);
+        }
 
         public virtual void SupportInvalidateOptionsMenu() => InvalidateOptionsMenu();
 
