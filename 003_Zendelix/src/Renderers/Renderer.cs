@@ -47,7 +47,7 @@ namespace Zendelix.Renderers
             Element = element;
             SetWillNotDraw(false);
             SetBackgroundColor(Android.Graphics.Color.Transparent);
-            ApplyFrame();
+            ApplyFrame(false);
         }
 
         public Renderer(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
@@ -122,7 +122,11 @@ namespace Zendelix.Renderers
             }
         }
 
-        void ApplyFrame()
+        /// <summary>
+        /// Places the view at its frame; a constructor only sets the bounds, since a layout would
+        /// reach subclasses before their constructors ran.
+        /// </summary>
+        void ApplyFrame(bool layout = true)
         {
             var lp = new RelativeLayout.LayoutParams((int)Math.Round(_frame.Width), (int)Math.Round(_frame.Height));
             lp.LeftMargin = (int)Math.Round(_frame.X);
@@ -131,7 +135,14 @@ namespace Zendelix.Renderers
             PivotX = _frame.Width * _anchorX;
             PivotY = _frame.Height * _anchorY;
             if (Width != (int)Math.Round(_frame.Width) || Height != (int)Math.Round(_frame.Height) || Left != lp.LeftMargin || Top != lp.TopMargin)
-                Layout(lp.LeftMargin, lp.TopMargin, lp.LeftMargin + lp.Width, lp.TopMargin + lp.Height);
+            {
+                if (layout)
+                    Layout(lp.LeftMargin, lp.TopMargin, lp.LeftMargin + lp.Width, lp.TopMargin + lp.Height);
+                else
+                {
+                    Left = lp.LeftMargin; Top = lp.TopMargin; Right = lp.LeftMargin + lp.Width; Bottom = lp.TopMargin + lp.Height;
+                }
+            }
         }
 
         /// <summary>

@@ -380,6 +380,7 @@ namespace Android.App
                 try { Remove(a); } catch (Exception) { BackStack.Remove(a); }
             }
             lock (OutsideIntents) OutsideIntents.Clear();
+            lock (NotGranted) { NotGranted.Clear(); PermissionsAsked.Clear(); }
             lock (Dialog.Open) Dialog.Open.Clear();
             SearchManager.Requested = null;
         }

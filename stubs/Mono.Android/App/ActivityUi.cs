@@ -122,11 +122,11 @@ namespace Android.App
         public void StartSearch(string initialQuery, bool selectInitialQuery, Bundle appSearchData, bool globalSearch)
             => SearchManager.Requested = new SearchManager.Request(this, initialQuery, appSearchData);
 
-        // Permissions: every permission is granted on the stand-in device.
+        // Permissions: the device's grants (ActivityManager.NotGranted); the user accepts what is asked.
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { }
         public void RequestPermissions(string[] permissions, int requestCode)
-            => ActivityManager.Post(() => OnRequestPermissionsResult(requestCode, permissions, permissions.Select(p => Permission.Granted).ToArray()));
-        public Permission CheckSelfPermission(string permission) => Permission.Granted;
+            => ActivityManager.Post(() => OnRequestPermissionsResult(requestCode, permissions, permissions.Select(ActivityManager.Ask).ToArray()));
+        public Permission CheckSelfPermission(string permission) => ActivityManager.PermissionOf(permission);
         public bool ShouldShowRequestPermissionRationale(string permission) => false;
 
         public void OverridePendingTransition(int enterAnim, int exitAnim) { }

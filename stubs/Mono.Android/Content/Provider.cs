@@ -20,7 +20,7 @@ namespace Android.Content
         public Android.Content.Res.TypedArray ObtainStyledAttributes(int[] attrs) => Theme.ObtainStyledAttributes(attrs);
         public Android.Graphics.Drawables.Drawable GetDrawable(int id) => Resources.GetDrawable(id);
         public Android.Graphics.Color GetColor(int id) => Resources.GetColor(id);
-        public virtual Android.Content.PM.Permission CheckSelfPermission(string permission) => Android.Content.PM.Permission.Granted;
+        public virtual Android.Content.PM.Permission CheckSelfPermission(string permission) => Android.App.ActivityManager.PermissionOf(permission);
         public virtual Android.Content.PM.Permission CheckCallingOrSelfPermission(string permission) => Android.Content.PM.Permission.Granted;
         public virtual string PackageCodePath => System.Reflection.Assembly.GetEntryAssembly()?.Location;
         public virtual Java.IO.File GetFileStreamPath(string name) => new Java.IO.File(FilesDir, name);
@@ -282,7 +282,7 @@ namespace Android.Provider
 
         public static partial class System
         {
-            public static bool CanWrite(Android.Content.Context context) => true;
+            public static bool CanWrite(Android.Content.Context context) => Android.App.ActivityManager.PermissionOf(Android.Manifest.Permission.WriteSettings) == Android.Content.PM.Permission.Granted;
             public static Android.Net.Uri DefaultRingtoneUri { get; set; }
         }
 

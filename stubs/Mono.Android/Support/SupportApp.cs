@@ -83,7 +83,7 @@ namespace Android.Support.V4.App
         public void StartActivity(Intent intent) => RequireActivity().StartActivity(intent);
         public void StartActivityForResult(Intent intent, int requestCode) => RequireActivity().StartActivityFromFragment(this, intent, requestCode);
         public void RequestPermissions(string[] permissions, int requestCode)
-            => Looper.MainLooper.Enqueue(() => OnRequestPermissionsResult(requestCode, permissions, permissions.Select(p => Android.Content.PM.Permission.Granted).ToArray()));
+            => Looper.MainLooper.Enqueue(() => OnRequestPermissionsResult(requestCode, permissions, permissions.Select(Android.App.ActivityManager.Ask).ToArray()));
 
         /// <summary>Brings the fragment up to the state (attach, create, view, start, resume) or down from it.</summary>
         internal void MoveTo(LifecycleState target, ViewGroup container)
@@ -493,7 +493,7 @@ namespace Android.Support.V4.Content
     {
         public static Android.Graphics.Drawables.Drawable GetDrawable(Context context, int id) => context.Resources.GetDrawable(id);
         public static Android.Graphics.Color GetColor(Context context, int id) => context.Resources.GetColor(id);
-        public static Android.Content.PM.Permission CheckSelfPermission(Context context, string permission) => Android.Content.PM.Permission.Granted;
+        public static Android.Content.PM.Permission CheckSelfPermission(Context context, string permission) => Android.App.ActivityManager.PermissionOf(permission);
         public static Java.IO.File[] GetExternalFilesDirs(Context context, string type) => context.GetExternalFilesDirs(type);
     }
 

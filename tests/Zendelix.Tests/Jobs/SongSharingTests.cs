@@ -2,12 +2,10 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Text.Json;
 using System.Text.Json.Nodes;
 using Android.App;
 using AndroidHost;
 using Xunit;
-using Xunit.Abstractions;
 using Zendelix.Activities;
 
 namespace Zendelix.Tests.Jobs
@@ -15,11 +13,8 @@ namespace Zendelix.Tests.Jobs
     /// <summary>J25-J31: save, remix, export, share, like, info and comments, delete of songs.</summary>
     public class SongSharingTests
     {
-        readonly ITestOutputHelper _out;
-        public SongSharingTests(ITestOutputHelper output) { _out = output; }
-
         /// <summary>A user signed up on the backend, as the site makes one; returns the login reply (the app's Profile).</summary>
-        static JsonObject SignUp(string name)
+        internal static JsonObject SignUp(string name)
         {
             name += Guid.NewGuid().ToString("N").Substring(0, 6);
             AppDevice.Call(HttpMethod.Post, "/api/v1/auth/signup", "{\"email\":\"" + name + "@mail.example\",\"username\":\"" + name + "\",\"password\":\"secret1\"}");
@@ -27,7 +22,7 @@ namespace Zendelix.Tests.Jobs
         }
 
         /// <summary>Starts the app with the user's profile stored as the app keeps it after a login (no user: signed out).</summary>
-        static Device Start(JsonObject profile)
+        internal static Device Start(JsonObject profile)
         {
             var folder = AppDevice.NewDataFolder();
             Directory.CreateDirectory(Path.Combine(folder, "shared_prefs"));
@@ -37,24 +32,110 @@ namespace Zendelix.Tests.Jobs
             return AppDevice.Start(dataFolder: folder);
         }
 
+        /// <summary>From home: + opens a new song, SAVE its dialog, where the name is typed.</summary>
+        internal static void OpenSaveDialog(Device device, string name)
+        {
+            device.Tap("fabAdd");
+            device.Tap("centerButton");
+            device.Type("song_name_value", name);
+        }
+
+        /// <summary>The user saves a new song through the app; returns the song as the backend lists it.</summary>
+        internal static JsonObject SavedSong(JsonObject user, string name)
+        {
+            using (var device = Start(user))
+            {
+                OpenSaveDialog(device, name);
+                device.Menu("action_save_song");
+            }
+            return MySongs(user).Single(s => (string)s["name"] == name).AsObject();
+        }
+
+        internal static JsonArray MySongs(JsonObject user) =>
+            JsonNode.Parse(AppDevice.Call(HttpMethod.Get, "/api/v1/mysongs?userId=" + user["id"], null, (string)user["token"])).AsArray();
+
+        static void Log(Device device, string text = null) => File.AppendAllText("/tmp/i9-dump.txt", (text ?? device.Dump()) + "\n");
+
         [Fact]
-        public void J25_SaveNewSong()
+        public void J25_SaveNewSong_PostsItAndOffersSharing()
         {
             var bob = SignUp("bob");
             using (var device = Start(bob))
             {
-                device.Tap("fabAdd");
-                device.Tap("centerButton");
-                try {
-                device.Type("song_name_value", "Ab"); File.AppendAllText("/tmp/i9-dump.txt", device.Dump());
+                OpenSaveDialog(device, "Ab");
                 device.Menu("action_save_song");
-                File.AppendAllText("/tmp/i9-dump.txt", device.Dump());
+                Assert.Equal("The name is too short.", ((AlertDialog)device.TopDialog).Message);
                 device.Button("OK");
+
                 device.Type("song_name_value", "My song");
                 device.Menu("action_save_song");
-                device.Wait(1000);
-                File.AppendAllText("/tmp/i9-dump.txt", device.Dump());
-                } catch (Exception e) { File.AppendAllText("/tmp/i9-dump.txt", e.ToString()); }
+
+                Assert.Equal("My song", (string)MySongs(bob).Single()["name"]);
+                Assert.Equal("My song", device.Current.Title);
+                Assert.Equal("Share", device.TopDialog.TitleText);
+            }
+        }
+
+        [Fact]
+        public void J26_RemixSomeoneElsesSong()
+        {
+            var bob = SignUp("bob");
+            var song = SavedSong(bob, "Bob song");
+            using (var device = Start(SignUp("alice")))
+            {
+                device.Tap("ItemInfoContainer");
+                Assert.Equal("EDIT", device.Find<Android.Widget.Button>("centerButton").Text);
+                device.Tap("centerButton");
+                device.Menu("action_mode_save");
+                Assert.Equal("SAVE REMIX", device.Find<Android.Widget.Button>("centerButton").Text);
+                device.Tap("centerButton");
+
+                Assert.Equal("SAVE", device.Find<Android.Widget.Button>("centerButton").Text);
+                Assert.True(device.Current.OptionsMenu.FindItem(Resource.Id.action_song_remove).IsVisible);
+            }
+            var root = JsonNode.Parse(AppDevice.Call(HttpMethod.Get, "/api/v1/songs/" + song["id"]));
+            Assert.Equal(1, (int)root["remixes"]);
+        }
+
+        [Fact]
+        public void J27_ExportMidiNeedsPro_Mp3IsShared_RingtoneAsksPermissions()
+        {
+            using (var device = Start(SignUp("bob")))
+            {
+                OpenSaveDialog(device, "Ring song");
+                device.Menu("action_save_song");
+                device.Back();
+                var cache = Path.Combine(device.DataFolder, "cache");
+
+                device.Menu("action_export_song");
+                device.TapItem("dialog", 0);
+                Assert.Equal("Zendelix Pro", device.TopDialog.TitleText);
+                device.Button("Cancel");
+                Assert.False(File.Exists(Path.Combine(cache, "progression.mid")));
+
+                device.Menu("action_export_song");
+                device.TapItem("dialog", 1);
+                Assert.True(device.RunUntil(() => ActivityManager.OutsideIntents.Count > 0, 30000));
+                var share = ActivityManager.OutsideIntents.Last().ChosenIntent;
+                Assert.Equal("audio/mpeg3", share.Type);
+                var stream = (Android.Net.Uri)share.GetParcelableExtra(Android.Content.Intent.ExtraStream);
+                Assert.Equal(Path.Combine(cache, "zendelix_song.mp3"), ((Zendelix.ContentProvider)Activator.CreateInstance(typeof(Zendelix.ContentProvider))).OpenFile(stream, "r").Path);
+                var frames = new FileInfo(Path.Combine(cache, "zendelix_song.mp3")).Length / 417;
+                Assert.InRange(frames * 1152 / 44100.0, 7, 9);   // 4 bars of 4/4 at 120 bpm
+
+                ActivityManager.NotGranted.UnionWith(new[] { Android.Manifest.Permission.WriteSettings, Android.Manifest.Permission.WriteExternalStorage });
+                device.Menu("action_export_song");
+                device.TapItem("dialog", 2);
+                Assert.Equal(Android.Provider.Settings.ActionManageWriteSettings, ActivityManager.OutsideIntents.Last().Action);
+                ActivityManager.NotGranted.Remove(Android.Manifest.Permission.WriteSettings);
+                device.Menu("action_export_song");
+                device.TapItem("dialog", 2);
+                Assert.True(device.RunUntil(() => Android.Media.RingtoneManager.GetActualDefaultRingtoneUri(device.App, Android.Media.RingtoneType.Ringtone) != null, 30000));
+                Assert.Equal(new[] { Android.Manifest.Permission.WriteExternalStorage }, ActivityManager.PermissionsAsked);
+                var ringtone = Android.Content.ContentResolver.Tables[Android.Provider.MediaStore.Audio.Media.ExternalContentUri.ToString()].Last();
+                Assert.Equal("Ring song", (string)ringtone.Get("title"));
+                Assert.Equal("Zendelix Generated", (string)ringtone.Get("artist"));
+                Assert.True(File.Exists((string)ringtone.Get("_data")));
             }
         }
     }
