@@ -51,6 +51,11 @@ namespace Zendelix.Tests.Jobs
             return MySongs(user).Single(s => (string)s["name"] == name).AsObject();
         }
 
+        /// <summary>A view of the home list's card of the song with that name.</summary>
+        internal static Android.Views.View Card(Device device, string name, int id) =>
+            device.Find<Android.Support.V7.Widget.RecyclerView>("listView").Holders.Select(h => h.ItemView)
+                .First(v => v.FindViewById<Android.Widget.TextView>(Resource.Id.Name)?.Text == name).FindViewById(id);
+
         internal static JsonArray MySongs(JsonObject user) =>
             JsonNode.Parse(AppDevice.Call(HttpMethod.Get, "/api/v1/mysongs?userId=" + user["id"], null, (string)user["token"])).AsArray();
 
@@ -80,10 +85,10 @@ namespace Zendelix.Tests.Jobs
         public void J26_RemixSomeoneElsesSong()
         {
             var bob = SignUp("bob");
-            var song = SavedSong(bob, "Bob song");
+            var song = SavedSong(bob, "Remixed song");
             using (var device = Start(SignUp("alice")))
             {
-                device.Tap("ItemInfoContainer");
+                device.Tap(Card(device, "Remixed song", Resource.Id.ItemInfoContainer));
                 Assert.Equal("EDIT", device.Find<Android.Widget.Button>("centerButton").Text);
                 device.Tap("centerButton");
                 device.Menu("action_mode_save");
@@ -136,6 +141,94 @@ namespace Zendelix.Tests.Jobs
                 Assert.Equal("Ring song", (string)ringtone.Get("title"));
                 Assert.Equal("Zendelix Generated", (string)ringtone.Get("artist"));
                 Assert.True(File.Exists((string)ringtone.Get("_data")));
+            }
+        }
+
+        [Fact]
+        public void J28_ShareCarriesTheSongLink()
+        {
+            var bob = SignUp("bob");
+            var song = SavedSong(bob, "Shared song");
+            using (var device = Start(SignUp("alice")))
+            {
+                device.Tap(Card(device, "Shared song", Resource.Id.Share));
+
+                var text = ActivityManager.OutsideIntents.Last().ChosenIntent.GetStringExtra(Android.Content.Intent.ExtraText);
+                Assert.Equal("Shared song by " + bob["username"] + ", from #Zendelix\n" + AppDevice.BackendUrl + "/songs/" + song["url"], text);
+            }
+        }
+
+        [Fact]
+        public void J29_LikeTogglesTheVote_AnErrorPutsItBack()
+        {
+            var song = SavedSong(SignUp("bob"), "Liked song");
+            var alice = SignUp("alice");
+            using (var device = Start(alice))
+            {
+                var likes = (Android.Widget.TextView)Card(device, "Liked song", Resource.Id.Likes);
+                var like = (Android.Widget.ImageButton)Card(device, "Liked song", Resource.Id.Like);
+                var unliked = like.Drawable;
+                device.Tap(like);
+                Assert.Equal("1 likes", likes.Text);
+                Assert.True((bool)JsonNode.Parse(AppDevice.Call(HttpMethod.Get, "/api/v1/songs/" + song["id"], null, (string)alice["token"]))["hasMyVote"]);
+                device.Tap(like);
+                Assert.Equal("0 likes", likes.Text);
+                Assert.Same(unliked, like.Drawable);
+
+                // Liked meanwhile on another device of hers: the server refuses a second like.
+                AppDevice.Call(HttpMethod.Post, "/api/v1/songs/voteup/" + song["id"], null, (string)alice["token"]);
+                device.Tap(like);
+                Assert.Equal("0 likes", likes.Text);
+                Assert.Same(unliked, like.Drawable);
+            }
+        }
+
+        [Fact]
+        public void J30_InfoTabShowsCommentsAndPostsOne()
+        {
+            var bob = SignUp("bob");
+            var song = SavedSong(bob, "Commented song");
+            foreach (var text in new[] { "first", "second" })
+                AppDevice.Call(HttpMethod.Post, "/api/v1/comments/song/" + song["id"], "{\"text\":\"" + text + "\"}", (string)bob["token"]);
+            using (var device = Start(SignUp("alice")))
+            {
+                device.Tap(Card(device, "Commented song", Resource.Id.ItemInfoContainer));
+                var bar = ((Android.Support.V7.App.AppCompatActivity)device.Current).SupportActionBar;
+                Assert.Equal("Info (2)", bar.GetTabAt(1).Text);
+                device.TapItem("tabs", 1);
+                Assert.Equal((string)bob["username"], device.Find<Android.Widget.TextView>("authorLabel").Text);
+                Assert.Equal("second", device.Find<Android.Widget.TextView>("commentBody").Text);
+
+                device.Type("myCommentBox", "nice");
+                device.Tap("myCommentSendBtn");
+
+                Assert.Equal("nice", device.Find<Android.Widget.TextView>("commentBody").Text);
+                Assert.Equal("", device.Find<Android.Widget.TextView>("myCommentBox").Text);
+                Assert.Equal("Info (3)", bar.GetTabAt(1).Text);
+            }
+            Assert.Equal(3, (int)JsonNode.Parse(AppDevice.Call(HttpMethod.Get, "/api/v1/songs/" + song["id"]))["comments"]);
+        }
+
+        [Fact]
+        public void J31_OwnerDeletesASong_OthersSeeNoDelete()
+        {
+            var bob = SignUp("bob");
+            SavedSong(bob, "Deleted song");
+            using (var device = Start(SignUp("alice")))
+            {
+                device.Tap(Card(device, "Deleted song", Resource.Id.ItemInfoContainer));
+                Assert.False(device.Current.OptionsMenu.FindItem(Resource.Id.action_song_remove).IsVisible);
+            }
+            using (var device = Start(bob))
+            {
+                device.Tap(Card(device, "Deleted song", Resource.Id.ItemInfoContainer));
+                device.Menu("action_song_remove");
+                device.Button("Yes");
+
+                Assert.IsType<HomeActivity>(device.Current);
+                Assert.Empty(MySongs(bob));
+                Assert.True(device.RunUntil(() => !device.Find<Android.Support.V7.Widget.RecyclerView>("listView").Holders
+                    .Any(h => h.ItemView.FindViewById<Android.Widget.TextView>(Resource.Id.Name)?.Text == "Deleted song")));
             }
         }
     }
