@@ -43,7 +43,8 @@ namespace Android.Support.V4.App
         public Fragment ParentFragment { get; internal set; }
         public Fragment TargetFragment { get; private set; }
         public int TargetRequestCode { get; private set; }
-        public LayoutInflater LayoutInflater => new LayoutInflater(Activity) { Owner = this };
+        public LayoutInflater LayoutInflater => OnGetLayoutInflater(null);
+        public virtual LayoutInflater OnGetLayoutInflater(Bundle savedInstanceState) => new LayoutInflater(Activity) { Owner = this };
         internal LifecycleState State { get; set; } = (LifecycleState)(-1);
         internal int ContainerId { get; set; }
 
@@ -150,7 +151,14 @@ namespace Android.Support.V4.App
             if (IsAdded && !_dismissing) DismissInternal();
         }
 
-        bool _dismissing;
+        bool _dismissing, _dialogShown;
+
+        /// <summary>As Android, the dialog is made before the fragment's view, which may set it up.</summary>
+        public override LayoutInflater OnGetLayoutInflater(Bundle savedInstanceState)
+        {
+            if (ShowsDialog && Dialog == null) Dialog = OnCreateDialog(savedInstanceState);
+            return base.OnGetLayoutInflater(savedInstanceState);
+        }
 
         public virtual void Show(FragmentManager manager, string tag) => manager.BeginTransaction().Add(this, tag).Commit();
         public int Show(FragmentTransaction transaction, string tag) { transaction.Add(this, tag); return transaction.Commit(); }
@@ -168,8 +176,9 @@ namespace Android.Support.V4.App
         /// <summary>The dialog holds the fragment's view and opens when the fragment starts.</summary>
         internal void ShowDialog()
         {
-            if (!ShowsDialog || Dialog != null) return;
-            Dialog = OnCreateDialog(null);
+            if (!ShowsDialog || _dialogShown) return;
+            _dialogShown = true;
+            Dialog = Dialog ?? OnCreateDialog(null);
             if (View != null) Dialog.SetContentView(View);
             Dialog.SetCancelable(Cancelable);
             Dialog.DismissEvent += (s, e) => OnDismiss(Dialog);

@@ -36,6 +36,7 @@ namespace Zendelix.Tests.Jobs
         internal static void OpenSaveDialog(Device device, string name)
         {
             device.Tap("fabAdd");
+            device.RunUntil(() => device.Current is SongEditorActivity);
             device.Tap("centerButton");
             device.Type("song_name_value", name);
         }
@@ -78,6 +79,14 @@ namespace Zendelix.Tests.Jobs
                 Assert.Equal("My song", (string)MySongs(bob).Single()["name"]);
                 Assert.Equal("My song", device.Current.Title);
                 Assert.Equal("Share", device.TopDialog.TitleText);
+
+                device.Back();
+                device.Tap("centerButton");
+                device.Type("song_name_value", "My song v2");
+                device.Menu("action_save_song");
+                var saved = MySongs(bob).Single();
+                Assert.Equal("My song v2", (string)saved["name"]);
+                Assert.Equal(2, (int)saved["version"]);
             }
         }
 
