@@ -212,6 +212,7 @@ namespace Android.Content
         {
             public ParcelableIntent(Intent intent) { Intent = intent; }
             public Intent Intent { get; }
+            public override string ToString() => Intent.ToString();
         }
 
         public override string ToString()
