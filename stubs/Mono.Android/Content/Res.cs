@@ -63,9 +63,13 @@ namespace Android.Content.Res
         static Dictionary<(string type, string name), int> _ids;
         static Dictionary<int, (string type, string name)> _names;
 
+        static int _assembliesSeen;
+
+        /// <summary>Reads the ids of the app's Resource class; until that is loaded, again whenever more assemblies are.</summary>
         static void LoadIds()
         {
-            if (_ids != null) return;
+            if (_ids != null && (ResourceClass != null || AppDomain.CurrentDomain.GetAssemblies().Length == _assembliesSeen)) return;
+            _assembliesSeen = AppDomain.CurrentDomain.GetAssemblies().Length;
             var ids = new Dictionary<(string, string), int>();
             var names = new Dictionary<int, (string, string)>();
             var cls = FindResourceClass();
