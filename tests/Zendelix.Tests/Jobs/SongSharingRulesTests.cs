@@ -38,7 +38,7 @@ namespace Zendelix.Tests.Jobs
                 OpenSaveDialog(device, "Anonymous song");
                 device.Menu("action_save_song");
 
-                Assert.Equal("Login", device.TopDialog.TitleText);
+                Assert.True(device.RunUntil(() => device.TopDialog?.TitleText == "Login"));
                 device.Find("b_login");
             }
             Assert.False(Listed("Anonymous song"));
@@ -54,7 +54,7 @@ namespace Zendelix.Tests.Jobs
                 {
                     ConnectivityManager.Online = false;
                     OpenSaveDialog(device, "Offline song");
-                    device.Menu("action_save_song");
+                    Save(device);
                     var local = LocalStorage.Instance.GetSongsDto(true, (string)bob["id"]).Single();
                     Assert.Equal("Offline song", local.Name);
                     Assert.Equal("Offline song", device.Current.Title);

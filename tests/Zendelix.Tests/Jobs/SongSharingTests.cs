@@ -41,13 +41,20 @@ namespace Zendelix.Tests.Jobs
             device.Type("song_name_value", name);
         }
 
+        /// <summary>Saves from the save dialog, back to the editor once the save is done.</summary>
+        internal static void Save(Device device)
+        {
+            device.Menu("action_save_song");
+            Assert.True(device.RunUntil(() => device.Current is SongEditorActivity));
+        }
+
         /// <summary>The user saves a new song through the app; returns the song as the backend lists it.</summary>
         internal static JsonObject SavedSong(JsonObject user, string name)
         {
             using (var device = Start(user))
             {
                 OpenSaveDialog(device, name);
-                device.Menu("action_save_song");
+                Save(device);
             }
             return MySongs(user).Single(s => (string)s["name"] == name).AsObject();
         }
@@ -59,8 +66,6 @@ namespace Zendelix.Tests.Jobs
 
         internal static JsonArray MySongs(JsonObject user) =>
             JsonNode.Parse(AppDevice.Call(HttpMethod.Get, "/api/v1/mysongs?userId=" + user["id"], null, (string)user["token"])).AsArray();
-
-        static void Log(Device device, string text = null) => File.AppendAllText("/tmp/i9-dump.txt", (text ?? device.Dump()) + "\n");
 
         [Fact]
         public void J25_SaveNewSong_PostsItAndOffersSharing()
@@ -74,7 +79,7 @@ namespace Zendelix.Tests.Jobs
                 device.Button("OK");
 
                 device.Type("song_name_value", "My song");
-                device.Menu("action_save_song");
+                Save(device);
 
                 Assert.Equal("My song", (string)MySongs(bob).Single()["name"]);
                 Assert.Equal("My song", device.Current.Title);
@@ -83,7 +88,7 @@ namespace Zendelix.Tests.Jobs
                 device.Back();
                 device.Tap("centerButton");
                 device.Type("song_name_value", "My song v2");
-                device.Menu("action_save_song");
+                Save(device);
                 var saved = MySongs(bob).Single();
                 Assert.Equal("My song v2", (string)saved["name"]);
                 Assert.Equal(2, (int)saved["version"]);
@@ -101,10 +106,11 @@ namespace Zendelix.Tests.Jobs
                 Assert.Equal("EDIT", device.Find<Android.Widget.Button>("centerButton").Text);
                 device.Tap("centerButton");
                 device.Menu("action_mode_save");
-                Assert.Equal("SAVE REMIX", device.Find<Android.Widget.Button>("centerButton").Text);
-                device.Tap("centerButton");
+                var center = device.Find<Android.Widget.Button>("centerButton");
+                Assert.Equal("SAVE REMIX", center.Text);
+                device.Tap(center);
 
-                Assert.Equal("SAVE", device.Find<Android.Widget.Button>("centerButton").Text);
+                Assert.True(device.RunUntil(() => center.Text == "SAVE"));
                 Assert.True(device.Current.OptionsMenu.FindItem(Resource.Id.action_song_remove).IsVisible);
             }
             var root = JsonNode.Parse(AppDevice.Call(HttpMethod.Get, "/api/v1/songs/" + song["id"]));
@@ -117,7 +123,7 @@ namespace Zendelix.Tests.Jobs
             using (var device = Start(SignUp("bob")))
             {
                 OpenSaveDialog(device, "Ring song");
-                device.Menu("action_save_song");
+                Save(device);
                 device.Back();
                 var cache = Path.Combine(device.DataFolder, "cache");
 
@@ -178,17 +184,17 @@ namespace Zendelix.Tests.Jobs
                 var like = (Android.Widget.ImageButton)Card(device, "Liked song", Resource.Id.Like);
                 var unliked = like.Drawable;
                 device.Tap(like);
-                Assert.Equal("1 likes", likes.Text);
+                Assert.True(device.RunUntil(() => likes.Text == "1 likes"));
                 Assert.True((bool)JsonNode.Parse(AppDevice.Call(HttpMethod.Get, "/api/v1/songs/" + song["id"], null, (string)alice["token"]))["hasMyVote"]);
                 device.Tap(like);
-                Assert.Equal("0 likes", likes.Text);
+                Assert.True(device.RunUntil(() => likes.Text == "0 likes"));
                 Assert.Same(unliked, like.Drawable);
 
                 // Liked meanwhile on another device of hers: the server refuses a second like.
                 AppDevice.Call(HttpMethod.Post, "/api/v1/songs/voteup/" + song["id"], null, (string)alice["token"]);
                 device.Tap(like);
+                Assert.True(device.RunUntil(() => like.Drawable == unliked));
                 Assert.Equal("0 likes", likes.Text);
-                Assert.Same(unliked, like.Drawable);
             }
         }
 
@@ -211,7 +217,7 @@ namespace Zendelix.Tests.Jobs
                 device.Type("myCommentBox", "nice");
                 device.Tap("myCommentSendBtn");
 
-                Assert.Equal("nice", device.Find<Android.Widget.TextView>("commentBody").Text);
+                Assert.True(device.RunUntil(() => device.Find<Android.Widget.TextView>("commentBody").Text == "nice"));
                 Assert.Equal("", device.Find<Android.Widget.TextView>("myCommentBox").Text);
                 Assert.Equal("Info (3)", bar.GetTabAt(1).Text);
             }
@@ -234,7 +240,7 @@ namespace Zendelix.Tests.Jobs
                 device.Menu("action_song_remove");
                 device.Button("Yes");
 
-                Assert.IsType<HomeActivity>(device.Current);
+                Assert.True(device.RunUntil(() => device.Current is HomeActivity));
                 Assert.Empty(MySongs(bob));
                 Assert.True(device.RunUntil(() => !device.Find<Android.Support.V7.Widget.RecyclerView>("listView").Holders
                     .Any(h => h.ItemView.FindViewById<Android.Widget.TextView>(Resource.Id.Name)?.Text == "Deleted song")));
