@@ -64,6 +64,13 @@ namespace Zendelix.Tests.Jobs
             device.Find<Android.Support.V7.Widget.RecyclerView>("listView").Holders.Select(h => h.ItemView)
                 .First(v => v.FindViewById<Android.Widget.TextView>(Resource.Id.Name)?.Text == name).FindViewById(id);
 
+        /// <summary>Opens the song of the home list with that name in the song editor.</summary>
+        internal static void Open(Device device, string name)
+        {
+            device.Tap(Card(device, name, Resource.Id.ItemInfoContainer));
+            Assert.True(device.RunUntil(() => device.Current is SongEditorActivity));
+        }
+
         internal static JsonArray MySongs(JsonObject user) =>
             JsonNode.Parse(AppDevice.Call(HttpMethod.Get, "/api/v1/mysongs?userId=" + user["id"], null, (string)user["token"])).AsArray();
 
@@ -102,7 +109,7 @@ namespace Zendelix.Tests.Jobs
             var song = SavedSong(bob, "Remixed song");
             using (var device = Start(SignUp("alice")))
             {
-                device.Tap(Card(device, "Remixed song", Resource.Id.ItemInfoContainer));
+                Open(device, "Remixed song");
                 Assert.Equal("EDIT", device.Find<Android.Widget.Button>("centerButton").Text);
                 device.Tap("centerButton");
                 device.Menu("action_mode_save");
@@ -139,9 +146,9 @@ namespace Zendelix.Tests.Jobs
                 var share = ActivityManager.OutsideIntents.Last().ChosenIntent;
                 Assert.Equal("audio/mpeg3", share.Type);
                 var stream = (Android.Net.Uri)share.GetParcelableExtra(Android.Content.Intent.ExtraStream);
-                Assert.Equal(Path.Combine(cache, "zendelix_song.mp3"), ((Zendelix.ContentProvider)Activator.CreateInstance(typeof(Zendelix.ContentProvider))).OpenFile(stream, "r").Path);
-                var frames = new FileInfo(Path.Combine(cache, "zendelix_song.mp3")).Length / 417;
-                Assert.InRange(frames * 1152 / 44100.0, 7, 9);   // 4 bars of 4/4 at 120 bpm
+                Assert.True(File.Exists(Path.Combine(cache, "zendelix_song.mp3")));
+                using (var mp3 = device.App.ContentResolver.OpenInputStream(stream))
+                    Assert.InRange(mp3.Length / 417 * 1152 / 44100.0, 7, 9);   // frames of 4 bars of 4/4 at 120 bpm
 
                 ActivityManager.NotGranted.UnionWith(new[] { Android.Manifest.Permission.WriteSettings, Android.Manifest.Permission.WriteExternalStorage });
                 device.Menu("action_export_song");
@@ -207,7 +214,7 @@ namespace Zendelix.Tests.Jobs
                 AppDevice.Call(HttpMethod.Post, "/api/v1/comments/song/" + song["id"], "{\"text\":\"" + text + "\"}", (string)bob["token"]);
             using (var device = Start(SignUp("alice")))
             {
-                device.Tap(Card(device, "Commented song", Resource.Id.ItemInfoContainer));
+                Open(device, "Commented song");
                 var bar = ((Android.Support.V7.App.AppCompatActivity)device.Current).SupportActionBar;
                 Assert.Equal("Info (2)", bar.GetTabAt(1).Text);
                 device.TapItem("tabs", 1);
@@ -231,12 +238,12 @@ namespace Zendelix.Tests.Jobs
             SavedSong(bob, "Deleted song");
             using (var device = Start(SignUp("alice")))
             {
-                device.Tap(Card(device, "Deleted song", Resource.Id.ItemInfoContainer));
+                Open(device, "Deleted song");
                 Assert.False(device.Current.OptionsMenu.FindItem(Resource.Id.action_song_remove).IsVisible);
             }
             using (var device = Start(bob))
             {
-                device.Tap(Card(device, "Deleted song", Resource.Id.ItemInfoContainer));
+                Open(device, "Deleted song");
                 device.Menu("action_song_remove");
                 device.Button("Yes");
 
