@@ -72,7 +72,14 @@ namespace Android.App
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
         public virtual void OnOptionsMenuClosed(IMenu menu) { }
         public virtual bool OnMenuItemSelected(int featureId, IMenuItem item) => OnOptionsItemSelected(item);
-        public virtual void InvalidateOptionsMenu() => RebuildOptionsMenu();
+        bool _menuPending;
+        /// <summary>As on Android, the menu is rebuilt once on the looper's next pass, not while the caller runs.</summary>
+        public virtual void InvalidateOptionsMenu()
+        {
+            if (_menuPending) return;
+            _menuPending = true;
+            Android.OS.Looper.MainLooper.Enqueue(() => { _menuPending = false; if (!IsDestroyed) RebuildOptionsMenu(); });
+        }
         public void OpenOptionsMenu() { }
         public void CloseOptionsMenu() { }
 
@@ -115,11 +122,11 @@ namespace Android.App
         public void StartSearch(string initialQuery, bool selectInitialQuery, Bundle appSearchData, bool globalSearch)
             => SearchManager.Requested = new SearchManager.Request(this, initialQuery, appSearchData);
 
-        // Permissions: every permission is granted on the stand-in device.
+        // Permissions: the device's grants (ActivityManager.NotGranted); the user accepts what is asked.
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { }
         public void RequestPermissions(string[] permissions, int requestCode)
-            => ActivityManager.Post(() => OnRequestPermissionsResult(requestCode, permissions, permissions.Select(p => Permission.Granted).ToArray()));
-        public Permission CheckSelfPermission(string permission) => Permission.Granted;
+            => ActivityManager.Post(() => OnRequestPermissionsResult(requestCode, permissions, permissions.Select(ActivityManager.Ask).ToArray()));
+        public Permission CheckSelfPermission(string permission) => ActivityManager.PermissionOf(permission);
         public bool ShouldShowRequestPermissionRationale(string permission) => false;
 
         public void OverridePendingTransition(int enterAnim, int exitAnim) { }

@@ -230,7 +230,7 @@ namespace Java.IO
     {
         public FileOutputStream(string path, bool append = false)
         {
-            Stream = new FileStream(path, append ? FileMode.Append : FileMode.Create, FileAccess.Write);
+            Stream = new FileStream(new File(path).Path, append ? FileMode.Append : FileMode.Create, FileAccess.Write);
         }
         public FileOutputStream(File file, bool append = false) : this(file.Path, append) { }
     }
