@@ -43,7 +43,8 @@ namespace Android.Support.V4.App
         public Fragment ParentFragment { get; internal set; }
         public Fragment TargetFragment { get; private set; }
         public int TargetRequestCode { get; private set; }
-        public LayoutInflater LayoutInflater => LayoutInflater.From(Activity);
+        public LayoutInflater LayoutInflater => OnGetLayoutInflater(null);
+        public virtual LayoutInflater OnGetLayoutInflater(Bundle savedInstanceState) => new LayoutInflater(Activity) { Owner = this };
         internal LifecycleState State { get; set; } = (LifecycleState)(-1);
         internal int ContainerId { get; set; }
 
@@ -83,7 +84,7 @@ namespace Android.Support.V4.App
         public void StartActivity(Intent intent) => RequireActivity().StartActivity(intent);
         public void StartActivityForResult(Intent intent, int requestCode) => RequireActivity().StartActivityFromFragment(this, intent, requestCode);
         public void RequestPermissions(string[] permissions, int requestCode)
-            => Looper.MainLooper.Enqueue(() => OnRequestPermissionsResult(requestCode, permissions, permissions.Select(p => Android.Content.PM.Permission.Granted).ToArray()));
+            => Looper.MainLooper.Enqueue(() => OnRequestPermissionsResult(requestCode, permissions, permissions.Select(Android.App.ActivityManager.Ask).ToArray()));
 
         /// <summary>Brings the fragment up to the state (attach, create, view, start, resume) or down from it.</summary>
         internal void MoveTo(LifecycleState target, ViewGroup container)
@@ -109,8 +110,7 @@ namespace Android.Support.V4.App
                 OnAttach((Context)Activity);
                 OnAttach((Android.App.Activity)Activity);
                 OnCreate(null);
-                (this as DialogFragment)?.CreateDialog();
-                var view = OnCreateView(LayoutInflater.From(Activity), container, null);
+                var view = OnCreateView(LayoutInflater, container, null);
                 if (view != null)
                 {
                     View = view;
@@ -151,7 +151,14 @@ namespace Android.Support.V4.App
             if (IsAdded && !_dismissing) DismissInternal();
         }
 
-        bool _dismissing;
+        bool _dismissing, _dialogShown;
+
+        /// <summary>As Android, the dialog is made before the fragment's view, which may set it up.</summary>
+        public override LayoutInflater OnGetLayoutInflater(Bundle savedInstanceState)
+        {
+            if (ShowsDialog && Dialog == null) Dialog = OnCreateDialog(savedInstanceState);
+            return base.OnGetLayoutInflater(savedInstanceState);
+        }
 
         public virtual void Show(FragmentManager manager, string tag) => manager.BeginTransaction().Add(this, tag).Commit();
         public int Show(FragmentTransaction transaction, string tag) { transaction.Add(this, tag); return transaction.Commit(); }
@@ -166,25 +173,16 @@ namespace Android.Support.V4.App
             Manager?.BeginTransaction().Remove(this).CommitAllowingStateLoss();
         }
 
-        bool _shown;
-
-        /// <summary>The dialog is made before the fragment's view, as the view may set it up.</summary>
-        internal void CreateDialog()
-        {
-            if (!ShowsDialog || Dialog != null) return;
-            Dialog = OnCreateDialog(null);
-            Dialog.DismissEvent += (s, e) => OnDismiss(Dialog);
-            Dialog.CancelEvent += (s, e) => OnCancel(Dialog);
-        }
-
         /// <summary>The dialog holds the fragment's view and opens when the fragment starts.</summary>
         internal void ShowDialog()
         {
-            if (!ShowsDialog || _shown) return;
-            _shown = true;
-            CreateDialog();
+            if (!ShowsDialog || _dialogShown) return;
+            _dialogShown = true;
+            Dialog = Dialog ?? OnCreateDialog(null);
             if (View != null) Dialog.SetContentView(View);
             Dialog.SetCancelable(Cancelable);
+            Dialog.DismissEvent += (s, e) => OnDismiss(Dialog);
+            Dialog.CancelEvent += (s, e) => OnCancel(Dialog);
             Dialog.Show();
         }
 
@@ -216,7 +214,14 @@ namespace Android.Support.V4.App
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
         public Fragment FindFragmentByTag(string tag) => _fragments.LastOrDefault(f => f.Tag == tag);
         public Fragment FindFragmentById(int id) => _fragments.LastOrDefault(f => f.Id == id || f.ContainerId == id);
-        public bool ExecutePendingTransactions() => true;
+        internal readonly List<FragmentTransaction> Pending = new List<FragmentTransaction>();
+        /// <summary>Runs the committed transactions that still wait for the looper.</summary>
+        public bool ExecutePendingTransactions()
+        {
+            var any = Pending.Count > 0;
+            while (Pending.Count > 0) { var t = Pending[0]; Pending.RemoveAt(0); t.Run(); }
+            return any;
+        }
         public event EventHandler BackStackChanged;
 
         LifecycleState HostState => _parent != null ? (_parent.State < 0 ? LifecycleState.Created : _parent.State) : Activity.State;
@@ -343,8 +348,10 @@ namespace Android.Support.V4.App
         public FragmentTransaction DisallowAddToBackStack() => this;
         public bool IsEmpty => _ops.Count == 0;
 
-        void Run()
+        internal void Run()
         {
+            // A destroyed activity's manager drops what was still pending.
+            if (_manager.IsDestroyed) return;
             foreach (var op in _ops) op();
             if (_addToBackStack) _manager.PushBackStack(_backStackName, _undo);
         }
@@ -354,7 +361,8 @@ namespace Android.Support.V4.App
         {
             if (_committed) throw new Java.Lang.IllegalStateException("commit already called");
             _committed = true;
-            Looper.MainLooper.Enqueue(Run);
+            _manager.Pending.Add(this);
+            Looper.MainLooper.Enqueue(() => _manager.ExecutePendingTransactions());
             return 0;
         }
 
@@ -370,7 +378,12 @@ namespace Android.Support.V4.App
 
         public FragmentManager SupportFragmentManager { get; }
 
-        internal override void DispatchLifecycle(LifecycleState state) => SupportFragmentManager.DispatchAll(state);
+        internal override void DispatchLifecycle(LifecycleState state)
+        {
+            // As FragmentActivity.onStart, what was committed while creating is done before starting.
+            if (state == LifecycleState.Started) SupportFragmentManager.ExecutePendingTransactions();
+            SupportFragmentManager.DispatchAll(state);
+        }
 
         public virtual void SupportInvalidateOptionsMenu() => InvalidateOptionsMenu();
 
@@ -489,7 +502,7 @@ namespace Android.Support.V4.Content
     {
         public static Android.Graphics.Drawables.Drawable GetDrawable(Context context, int id) => context.Resources.GetDrawable(id);
         public static Android.Graphics.Color GetColor(Context context, int id) => context.Resources.GetColor(id);
-        public static Android.Content.PM.Permission CheckSelfPermission(Context context, string permission) => Android.Content.PM.Permission.Granted;
+        public static Android.Content.PM.Permission CheckSelfPermission(Context context, string permission) => Android.App.ActivityManager.PermissionOf(permission);
         public static Java.IO.File[] GetExternalFilesDirs(Context context, string type) => context.GetExternalFilesDirs(type);
     }
 
