@@ -78,10 +78,36 @@ namespace Zendelix.Tests.Jobs
 
         static Android.Support.V4.App.Fragment Content(Device device) => ((HomeActivity)device.Current).SupportFragmentManager.FindFragmentById(Id("layoutContent"));
 
+        /// <summary>The chords of a song's main track, in order.</summary>
+        static string Chords(Song song) => string.Join(" ", song.Main.Sections.SelectMany(s => s.Items).Select(e => e.Chord?.ToString()));
+
         [Fact]
         public void J2_DeepLinksOpenTheirScreenOverHome_UnknownOnesLeaveHome()
         {
             var alice = User("alice12");
+            var core = CoreServices.Start();
+            var song = core.Resolve<SongService>().CreateSong().Result;
+            song.Name = "Linked";
+            var id = JsonDocument.Parse(AppDevice.Call(HttpMethod.Post, "/api/v1/songs", core.Resolve<ISerializer>().ToString(song), alice.Token)).RootElement.GetProperty("id").GetString();
+            var folder = AppDevice.NewDataFolder();
+            Start(null, folder).Dispose();
+            using (var device = Start("zendelix://song/" + id, folder))
+            {
+                Assert.Equal(new[] { typeof(HomeActivity), typeof(SongEditorActivity) }, ActivityManager.BackStack.Select(a => a.GetType()));
+                var player = Container.Instance.Resolve<Player>();
+                Assert.True(device.RunUntil(() => player.State == PlayerState.Playing && player.Song.Name == "Linked"));
+            }
+            var imported = new { numerator = 3, denumerator = 4, tempo = 90, sections = new[] { new { type = 3, chords = new[] { new { root = 0, formula = new[] { 0, 4, 7 }, duration = 3, bar = 0 }, new { root = 7, formula = new[] { 0, 4, 7 }, duration = 3, bar = 1 } } } } };
+            using (var device = Start("zendelix://song/new?d=" + Uri.EscapeDataString(Json(imported)), folder))
+            {
+                var main = Assert.IsType<SongEditorActivity>(device.Current).Song.Main;
+                Assert.Equal(3, main.Numerator);
+                Assert.Equal(new[] { "C", "G" }, main.Sections.Single().Items.Select(e => e.Chord.Root.Name));
+            }
+            var notes = new[] { new { note = 60, time = 0, code = 144 }, new { note = 60, time = 500, code = 128 } };
+            using (var device = Start("zendelix://song/notes?d=" + Uri.EscapeDataString(Json(notes)), folder))
+                Assert.Equal(60, Assert.IsType<SongEditorActivity>(device.Current).Song.Solo.Sections[0].Items.Single().Note);
+
             using (var device = Start("zendelix://login/x"))
             {
                 Assert.IsType<HomeActivity>(device.Current);
@@ -165,6 +191,33 @@ namespace Zendelix.Tests.Jobs
             {
                 Assert.IsType<HomeActivity>(device.Current);
                 Assert.Equal("True", Container.Instance.Resolve<ISettingsManager>().GetString("tutorial.shown"));
+            }
+        }
+
+        [Fact]
+        public void J5_AnEditorLeftWithoutBackLeavesADraft_TheNextStartOffersIt_OnceOnly()
+        {
+            var folder = AppDevice.NewDataFolder();
+            string chords;
+            using (var device = Start(null, folder))
+            {
+                device.Tap("fabAdd");
+                chords = Chords(Assert.IsType<SongEditorActivity>(device.Current).Song);
+            }
+            using (var device = AppDevice.Start(dataFolder: folder))
+            {
+                Assert.Equal("Continue from the autosaved song?", ((AlertDialog)device.TopDialog).Message);
+                Assert.Null(Container.Instance.Resolve<ISettingsManager>().GetObject<Song>("draft_song"));
+                device.Button("Yes");
+                Assert.Equal(chords, Chords(Assert.IsType<SongEditorActivity>(device.Current).Song));
+                device.Back();
+                device.Button("Yes");
+                Assert.IsType<HomeActivity>(device.Current);
+            }
+            using (var device = AppDevice.Start(dataFolder: folder))
+            {
+                Assert.IsType<HomeActivity>(device.Current);
+                Assert.Null(device.TopDialog);
             }
         }
 
