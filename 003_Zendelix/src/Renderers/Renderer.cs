@@ -47,7 +47,10 @@ namespace Zendelix.Renderers
             Element = element;
             SetWillNotDraw(false);
             SetBackgroundColor(Android.Graphics.Color.Transparent);
-            ApplyFrame();
+            // Derived renderers make their child views after this constructor, and their OnLayout
+            // lays those out: the first layout waits for the looper.
+            LayoutParameters = new RelativeLayout.LayoutParams((int)Math.Round(_frame.Width), (int)Math.Round(_frame.Height));
+            Post(ApplyFrame);
         }
 
         public Renderer(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)

@@ -109,7 +109,7 @@ namespace Android.Support.V4.App
                 OnAttach((Context)Activity);
                 OnAttach((Android.App.Activity)Activity);
                 OnCreate(null);
-                var view = OnCreateView(LayoutInflater.From(Activity), container, null);
+                var view = OnCreateView(new LayoutInflater(Activity) { FragmentHost = ChildFragmentManager }, container, null);
                 if (view != null)
                 {
                     View = view;
@@ -205,7 +205,15 @@ namespace Android.Support.V4.App
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
         public Fragment FindFragmentByTag(string tag) => _fragments.LastOrDefault(f => f.Tag == tag);
         public Fragment FindFragmentById(int id) => _fragments.LastOrDefault(f => f.Id == id || f.ContainerId == id);
-        public bool ExecutePendingTransactions() => true;
+        internal readonly List<Action> Pending = new List<Action>();
+
+        /// <summary>Runs the committed transactions now, in order (the activity does so when it starts).</summary>
+        public bool ExecutePendingTransactions()
+        {
+            var ran = Pending.Count > 0;
+            while (Pending.Count > 0) { var run = Pending[0]; Pending.RemoveAt(0); run(); }
+            return ran;
+        }
         public event EventHandler BackStackChanged;
 
         LifecycleState HostState => _parent != null ? (_parent.State < 0 ? LifecycleState.Created : _parent.State) : Activity.State;
@@ -214,6 +222,19 @@ namespace Android.Support.V4.App
         {
             if (f.ContainerId == 0) return null;
             return (_parent?.View?.FindViewById(f.ContainerId) ?? Activity.FindViewById(f.ContainerId)) as ViewGroup;
+        }
+
+        /// <summary>A fragment of a layout's fragment tag: it joins at once and makes its view, which takes the tag's id.</summary>
+        internal View AddFromLayout(Fragment fragment, int id)
+        {
+            fragment.Activity = Activity;
+            fragment.Manager = this;
+            fragment.ParentFragment = _parent;
+            fragment.Id = id;
+            _fragments.Add(fragment);
+            fragment.MoveTo(LifecycleState.Created, null);
+            fragment.View.Id = id;
+            return fragment.View;
         }
 
         internal void Add(Fragment fragment, string tag, int containerId)
@@ -343,7 +364,8 @@ namespace Android.Support.V4.App
         {
             if (_committed) throw new Java.Lang.IllegalStateException("commit already called");
             _committed = true;
-            Looper.MainLooper.Enqueue(Run);
+            _manager.Pending.Add(Run);
+            Looper.MainLooper.Enqueue(() => { if (_manager.Pending.Remove(Run)) Run(); });
             return 0;
         }
 
@@ -359,7 +381,11 @@ namespace Android.Support.V4.App
 
         public FragmentManager SupportFragmentManager { get; }
 
-        internal override void DispatchLifecycle(LifecycleState state) => SupportFragmentManager.DispatchAll(state);
+        internal override void DispatchLifecycle(LifecycleState state)
+        {
+            if (state == LifecycleState.Started) SupportFragmentManager.ExecutePendingTransactions();
+            SupportFragmentManager.DispatchAll(state);
+        }
 
         public virtual void SupportInvalidateOptionsMenu() => InvalidateOptionsMenu();
 

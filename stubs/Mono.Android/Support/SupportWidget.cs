@@ -381,6 +381,7 @@ namespace Android.Support.V4.View
         readonly List<IOnPageChangeListener> _listeners = new List<IOnPageChangeListener>();
         readonly Dictionary<int, Java.Lang.Object> _pages = new Dictionary<int, Java.Lang.Object>();
         int _current;
+        bool _firstLayout = true;
 
         public PagerAdapter Adapter
         {
@@ -392,7 +393,8 @@ namespace Android.Support.V4.View
                 _pages.Clear();
                 RemoveAllViews();
                 _current = 0;
-                if (_adapter != null) { _adapter.Attached.Add(this); Populate(); }
+                // As Android, the pages are made at the pager's first layout, after the activity's OnCreate.
+                if (_adapter != null) { _adapter.Attached.Add(this); Post(Populate); }
             }
         }
 
@@ -413,7 +415,7 @@ namespace Android.Support.V4.View
             if (_adapter == null || item < 0 || item >= _adapter.Count) return;
             var changed = item != _current;
             _current = item;
-            Populate();
+            if (!_firstLayout) Populate();
             if (!changed) return;
             foreach (var l in _listeners.ToList()) l.OnPageSelected(item);
             PageSelected?.Invoke(this, new PageSelectedEventArgs(item));
@@ -423,6 +425,7 @@ namespace Android.Support.V4.View
         internal void Populate()
         {
             if (_adapter == null) return;
+            _firstLayout = false;
             _adapter.StartUpdate(this);
             var count = _adapter.Count;
             for (var i = Math.Max(0, _current - OffscreenPageLimit); i <= Math.Min(count - 1, _current + OffscreenPageLimit); i++)

@@ -194,6 +194,9 @@ namespace Android.Views
         readonly Context _context;
         internal LayoutInflater(Context context) { _context = context; }
 
+        /// <summary>Where the layout's fragment tags join: the inflating fragment's child manager, else the activity's.</summary>
+        internal Android.Support.V4.App.FragmentManager FragmentHost { get; set; }
+
         public Context Context => _context;
 
         public static LayoutInflater From(Context context) => new LayoutInflater(context);
@@ -242,6 +245,15 @@ namespace Android.Views
                     continue;
                 }
                 if (e.Name.LocalName == "requestFocus") continue;
+                if (e.Name.LocalName == "fragment")
+                {
+                    var type = ViewTypes.Find(XmlResources.Attr(e, "name") ?? (string)e.Attribute("class"), typeof(Android.Support.V4.App.Fragment))
+                        ?? throw new Android.Views.InflateException("Binary XML file: Error inflating class fragment");
+                    var host = FragmentHost ?? (_context as Android.Support.V4.App.FragmentActivity).SupportFragmentManager;
+                    var made = host.AddFromLayout((Android.Support.V4.App.Fragment)Activator.CreateInstance(type), XmlResources.IdOf(XmlResources.Attr(e, "id")));
+                    parent.AddView(made, parent.GenerateLayoutParams(new XmlAttributeSet(e)));
+                    continue;
+                }
                 var child = Create(e, parent);
                 var lp = parent.GenerateLayoutParams(child.Attributes);
                 if (child is ViewGroup group) AddChildren(group, e);
@@ -284,17 +296,18 @@ namespace Android.Views
         static readonly Dictionary<string, Type> Cache = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
         static readonly string[] Prefixes = { "Android.Widget.", "Android.Views.", "Android.Webkit." };
 
-        public static Type Find(string name)
+        public static Type Find(string name, Type baseType = null)
         {
             lock (Cache)
             {
                 if (Cache.TryGetValue(name, out var t)) return t;
+                baseType = baseType ?? typeof(View);
                 var candidates = name.Contains('.') ? new[] { name } : Prefixes.Select(p => p + name).ToArray();
                 foreach (var asm in AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic))
                 {
                     Type[] types;
                     try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(x => x != null).ToArray(); }
-                    t = types.FirstOrDefault(x => typeof(View).IsAssignableFrom(x)
+                    t = types.FirstOrDefault(x => baseType.IsAssignableFrom(x)
                         && candidates.Any(c => string.Equals(x.FullName?.Replace('+', '.'), c, StringComparison.OrdinalIgnoreCase)));
                     if (t != null) break;
                 }
