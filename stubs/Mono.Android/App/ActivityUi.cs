@@ -94,7 +94,9 @@ namespace Android.App
             if (_optionsMenu != null) OnPrepareOptionsMenu(_optionsMenu);
             var item = _optionsMenu?.FindItem(id) ?? (id == Android.Resource.Id.Home ? new MenuItem(this, id, 0, 0) : null);
             if (item == null || !item.IsVisible || !item.IsEnabled) return false;
-            return OnMenuItemSelected(0, item);
+            // Pressed whether or not a handler reports it as consumed.
+            OnMenuItemSelected(0, item);
+            return true;
         }
 
         // Configuration, keys and search

@@ -393,9 +393,19 @@ namespace Android.Support.V4.View
                 _pages.Clear();
                 RemoveAllViews();
                 _current = 0;
-                // As Android, the pages are made at the pager's first layout, after the activity's OnCreate.
-                if (_adapter != null) { _adapter.Attached.Add(this); Post(Populate); }
+                // As Android, a new pager makes its pages at its first measure, after the activity's OnCreate.
+                if (_adapter != null) { _adapter.Attached.Add(this); if (!_firstLayout) Populate(); }
             }
+        }
+
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            if (_firstLayout) Populate();
+            // Pages take the pager's whole size.
+            SetMeasuredDimension(GetDefaultSize(0, widthMeasureSpec), GetDefaultSize(0, heightMeasureSpec));
+            foreach (var page in Children)
+                page.Measure(MeasureSpec.MakeMeasureSpec(MeasuredWidth - PaddingLeft - PaddingRight, MeasureSpecMode.Exactly),
+                    MeasureSpec.MakeMeasureSpec(MeasuredHeight - PaddingTop - PaddingBottom, MeasureSpecMode.Exactly));
         }
 
         public int CurrentItem { get => _current; set => SetCurrentItem(value, true); }

@@ -346,6 +346,14 @@ namespace Android.Widget
         public void ClearColorFilter() { }
         public int ImageAlpha { get; set; } = 255;
         public Matrix ImageMatrix { get; set; } = new Matrix();
+
+        /// <summary>As Android, wraps its drawable and padding.</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            var w = Math.Max(0, Drawable?.IntrinsicWidth ?? 0) + PaddingLeft + PaddingRight;
+            var h = Math.Max(0, Drawable?.IntrinsicHeight ?? 0) + PaddingTop + PaddingBottom;
+            SetMeasuredDimension(ResolveSize(Math.Max(w, MinimumWidth), widthMeasureSpec), ResolveSize(Math.Max(h, MinimumHeight), heightMeasureSpec));
+        }
     }
 
     public partial class ImageButton : ImageView
@@ -381,6 +389,14 @@ namespace Android.Widget
         public Drawable ProgressDrawable { get; set; }
         public Drawable IndeterminateDrawable { get; set; }
         public void IncrementProgressBy(int diff) => Progress += diff;
+
+        /// <summary>As Android, wraps its drawable and padding.</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            var w = Math.Max(0, ProgressDrawable?.IntrinsicWidth ?? 0) + PaddingLeft + PaddingRight;
+            var h = Math.Max(0, ProgressDrawable?.IntrinsicHeight ?? 0) + PaddingTop + PaddingBottom;
+            SetMeasuredDimension(ResolveSize(Math.Max(w, MinimumWidth), widthMeasureSpec), ResolveSize(Math.Max(h, MinimumHeight), heightMeasureSpec));
+        }
     }
 
     public abstract partial class AbsSeekBar : ProgressBar
