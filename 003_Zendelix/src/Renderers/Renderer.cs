@@ -328,8 +328,15 @@ namespace Zendelix.Renderers
             get
             {
                 return _element != null && (_element.TapListener || _element.DoubleTapListener || _element.LongPressListener
-                    || _element.PanListener || _element.PinchListener || _element.CustomTouchInterception == true);
+                    || _element.PanListener || _element.PinchListener || _element.CustomTouchInterception == true
+                    || HandlesRawTouches(_element.GetType()));
             }
+        }
+
+        /// <summary>Elements that override the raw touch handlers (a pad, the signature corner) take touches too.</summary>
+        static bool HandlesRawTouches(Type type)
+        {
+            return new[] { "OnTouchesBegan", "OnTouchesEnded" }.Any(name => type.GetMethod(name).DeclaringType != typeof(Element));
         }
 
         public override bool OnTouchEvent(MotionEvent e)
