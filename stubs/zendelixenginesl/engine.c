@@ -176,7 +176,11 @@ void EngineChangeVolume(engine_t *engine, int channel, int volume)
         engine->volumes[channel] = volume;
 }
 
-void EngineNoteOn(engine_t *engine, int channel, int key, int velocity) { if (engine) engine->notes_played++; }
+/* The last live note, as a listener would hear it (read by tests, as the activity manager's outside intents are). */
+static int last_channel = -1, last_key = -1;
+void EngineLastNote(int *channel, int *key) { *channel = last_channel; *key = last_key; }
+
+void EngineNoteOn(engine_t *engine, int channel, int key, int velocity) { if (engine) { engine->notes_played++; last_channel = channel; last_key = key; } }
 void EngineNoteOff(engine_t *engine, int channel, int key) { }
 void EngineNoteOnOff(engine_t *engine, int channel, int key, int velocity, uint32_t dateOn, uint32_t dateOff) { if (engine) engine->notes_played++; }
 
