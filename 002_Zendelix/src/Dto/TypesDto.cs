@@ -120,8 +120,8 @@ namespace Zendelix.Sequencer
 		PercussionTemplate = Drumset,
 		Solo = 20,
 		Melody = Solo,
+		Harmony = Solo,
 		CustomDrums = 30,
-		Harmony = CustomDrums,
 		Guitar = 40,
 		Bass = 50
 	}

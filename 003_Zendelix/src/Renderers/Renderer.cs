@@ -72,7 +72,8 @@ namespace Zendelix.Renderers
             }
         }
 
-        public object ViewTag { get; set; }
+        /// <summary>As a view tag in the engine, 0 until set (callers cast it to int).</summary>
+        public object ViewTag { get; set; } = 0;
 
         public Element[] Children
         {
@@ -155,6 +156,9 @@ namespace Zendelix.Renderers
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
             base.OnLayout(changed, l, t, r, b);
+            // A new frame lays the element's children out again, as the engine's views do.
+            if (changed)
+                _element?.LayoutChildren();
             for (var i = 0; i < ChildCount; i++)
             {
                 var child = GetChildAt(i) as Renderer;

@@ -381,10 +381,13 @@ namespace Android.Support.V4.App
 
         public FragmentManager SupportFragmentManager { get; }
 
-        internal override void DispatchLifecycle(LifecycleState state)
+        internal override void DispatchLifecycle(LifecycleState state) => SupportFragmentManager.DispatchAll(state);
+
+        /// <summary>As Android, the committed fragment transactions run when the activity starts.</summary>
+        protected override void OnStart()
         {
-            if (state == LifecycleState.Started) SupportFragmentManager.ExecutePendingTransactions();
-            SupportFragmentManager.DispatchAll(state);
+            base.OnStart();
+            SupportFragmentManager.ExecutePendingTransactions();
         }
 
         public virtual void SupportInvalidateOptionsMenu() => InvalidateOptionsMenu();
