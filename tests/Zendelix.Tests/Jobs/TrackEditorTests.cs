@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using Android.Widget;
 using AndroidHost;
 using Zendelix.Activities;
+using Zendelix;
 using Zendelix.Sequencer;
 using Xunit;
 
@@ -14,11 +15,20 @@ namespace Zendelix.Tests.Jobs
         [DllImport("zendelixenginesl")]
         static extern void EngineLastNote(out int channel, out int key);
 
+        /// <summary>Starts the app by a link and closes the first start's welcome page.</summary>
+        static Device Start(string link)
+        {
+            var device = AppDevice.Start(link);
+            device.RunUntil(() => device.Current is ContentPageActivity);
+            device.Button("OK");
+            return device;
+        }
+
         /// <summary>Opens a new track by its link, past the first start's welcome page, in edit mode.</summary>
         static Device OpenNew(string kind, out TrackEditorBaseActivity editor)
         {
-            var device = AppDevice.Start("zendelix://" + kind + "/new");
-            device.Button("OK");
+            var device = Start("zendelix://" + kind + "/new");
+            device.RunUntil(() => device.Current is TrackEditorBaseActivity);
             editor = (TrackEditorBaseActivity)device.Current;
             device.Menu("action_edit");
             return device;
@@ -81,6 +91,48 @@ namespace Zendelix.Tests.Jobs
                 device.Back();
                 Assert.Same(editor, device.Current);
                 Assert.Contains("Cowbell", device.Dump());
+            }
+        }
+    
+        /// <summary>A new song's mixer, past the first start's welcome page.</summary>
+        static Device OpenMixer()
+        {
+            var device = Start("zendelix://song/new");
+            device.RunUntil(() => device.Current is SongEditorActivity);
+            device.Tap("mixerButton");
+            return device;
+        }
+
+        [Fact]
+        public void J34_SoloEditor_SettingsLimitNotesAndOctaves_PianoRollOpensAndCloses_ClearEmptiesTheSection()
+        {
+            using (var device = OpenMixer())
+            {
+                device.Tap("btnTrackDetailsItem");
+                var editor = (DrumsEditorActivity)device.Current;
+                device.Tap("ems_play_left");
+                foreach (var note in new[] { 1, 3, 6, 8, 10 })
+                    device.Touch("notes_layout", 177 + note * 63, 47);
+                device.Tap("octaveItemToggle");
+                device.Menu("action_done");
+                var preset = editor.ParentSong.SoloPreset;
+                Assert.Equal(new[] { 1, 3, 6, 8, 10 }, preset.Notes.Where(n => !n.Value).Select(n => n.Key).OrderBy(n => n));
+                Assert.False(preset.Octaves[7]);
+                var screen = device.Dump();
+                Assert.DoesNotContain("\"C#\"", screen);
+                Assert.DoesNotContain("\"C6\"", screen);
+                Assert.Contains("\"C5\"", screen);
+
+                device.Menu("action_instrument");
+                var piano = editor.SupportFragmentManager.Fragments.OfType<Fragments.PianoRollFragment>().Single();
+                Assert.True(editor.PianoMode && piano.IsVisible);
+                device.Menu("action_drumsettings");
+                Assert.False(editor.PianoMode || piano.IsVisible);
+
+                TapGrid(device, editor, 10, 30);
+                Assert.NotEmpty(editor.Section.Items);
+                device.Button("CLEAR");
+                Assert.Empty(editor.Section.Items);
             }
         }
     }
