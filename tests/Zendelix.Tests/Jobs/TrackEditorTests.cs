@@ -15,12 +15,12 @@ namespace Zendelix.Tests.Jobs
         [DllImport("zendelixenginesl")]
         static extern void EngineLastNote(out int channel, out int key);
 
-        /// <summary>Starts the app by a link and closes the first start's welcome page.</summary>
+        /// <summary>Starts the app by a link and closes the welcome page when the start shows it.</summary>
         static Device Start(string link)
         {
             var device = AppDevice.Start(link);
-            device.RunUntil(() => device.Current is ContentPageActivity);
-            device.Button("OK");
+            if (device.RunUntil(() => device.Current is ContentPageActivity, 3000))
+                device.Button("OK");
             return device;
         }
 
@@ -133,6 +133,34 @@ namespace Zendelix.Tests.Jobs
                 Assert.NotEmpty(editor.Section.Items);
                 device.Button("CLEAR");
                 Assert.Empty(editor.Section.Items);
+            }
+        }
+    
+        [Fact]
+        public void J35_PlayATrack_AndListenToItsSongFromTheEditor()
+        {
+            using (var device = OpenNew("style", out var editor))
+            {
+                var player = Services.Container.Instance.Resolve<Services.Player>();
+                TapGrid(device, editor, 10, 20);
+                device.Tap("ems_play_play");
+                Assert.True(device.RunUntil(() => player.State == Services.PlayerState.Playing));
+                device.Tap("ems_play_backward");
+                Assert.True(device.RunUntil(() => player.State == Services.PlayerState.Stopped));
+            }
+
+            using (var device = OpenMixer())
+            {
+                var mixer = device.Find<ListView>("stylesMixerList");
+                device.Tap(mixer.GetChildAt(1).FindViewById(Resource.Id.btnTrackDetailsItem));
+                var editor = (StylesEditorActivity)device.Current;
+                var player = Services.Container.Instance.Resolve<Services.Player>();
+                device.Menu("action_listen");
+                Assert.True(device.RunUntil(() => player.State == Services.PlayerState.Playing));
+                Assert.Equal(0.7f, device.Find<Android.Views.ViewGroup>("menu_container").GetChildAt(0).Alpha);
+                device.Menu("action_stop");
+                Assert.True(device.RunUntil(() => player.State == Services.PlayerState.Stopped));
+                Assert.Equal(1f, device.Find<Android.Views.ViewGroup>("menu_container").GetChildAt(0).Alpha);
             }
         }
     }
