@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using Android.Widget;
@@ -12,16 +13,26 @@ namespace Zendelix.Tests.Jobs
     /// <summary>J32-J37: the style, drum and solo editors, playing, the clipboard and saving a track.</summary>
     public class TrackEditorTests
     {
+        /// <summary>The editors' clipboard lives as long as the app's process.</summary>
+        static TrackEditorTests()
+        {
+            Device.ProcessEnded += () =>
+            {
+                foreach (var mode in new[] { Enums.EditorUIMode.Solo, Enums.EditorUIMode.Drumset, Enums.EditorUIMode.Style })
+                    Helpers.ClipboardProvider.Instance.ClearClipboard(mode);
+            };
+        }
+
         [DllImport("zendelixenginesl")]
         static extern void EngineLastNote(out int channel, out int key);
 
-        /// <summary>Starts the app by a link and closes the welcome page when the start shows it.</summary>
+        /// <summary>Starts the app by a link for a user who has seen the welcome page before.</summary>
         static Device Start(string link)
         {
-            var device = AppDevice.Start(link);
-            if (device.RunUntil(() => device.Current is ContentPageActivity, 3000))
-                device.Button("OK");
-            return device;
+            var folder = AppDevice.NewDataFolder();
+            Directory.CreateDirectory(Path.Combine(folder, "shared_prefs"));
+            File.WriteAllText(Path.Combine(folder, "shared_prefs", "com.zendelix.android_preferences.xml"), "{\"tutorial.shown\":\"True\"}");
+            return AppDevice.Start(link, folder);
         }
 
         /// <summary>Opens a new track by its link, past the first start's welcome page, in edit mode.</summary>
@@ -161,6 +172,43 @@ namespace Zendelix.Tests.Jobs
                 device.Menu("action_stop");
                 Assert.True(device.RunUntil(() => player.State == Services.PlayerState.Stopped));
                 Assert.Equal(1f, device.Find<Android.Views.ViewGroup>("menu_container").GetChildAt(0).Alpha);
+            }
+        }
+    
+        /// <summary>A long press in the grid at one point, held and dragged to another, as a selection is drawn.</summary>
+        static void SelectInGrid(Device device, float x1, float y1, float x2, float y2)
+        {
+            var root = device.Find("content_container").RootView;
+            var down = Android.OS.SystemClock.UptimeMillis();
+            root.DispatchTouchEvent(Android.Views.MotionEvent.Obtain(down, down, Android.Views.MotionEventActions.Down, 200 + x1, 68 + y1, 0));
+            device.Wait(700);
+            root.DispatchTouchEvent(Android.Views.MotionEvent.Obtain(down, Android.OS.SystemClock.UptimeMillis(), Android.Views.MotionEventActions.Move, 200 + x1, 68 + y1, 0));
+            root.DispatchTouchEvent(Android.Views.MotionEvent.Obtain(down, Android.OS.SystemClock.UptimeMillis(), Android.Views.MotionEventActions.Move, 200 + x2, 68 + y2, 0));
+            root.DispatchTouchEvent(Android.Views.MotionEvent.Obtain(down, Android.OS.SystemClock.UptimeMillis(), Android.Views.MotionEventActions.Up, 200 + x2, 68 + y2, 0));
+            device.Settle();
+        }
+
+        [Fact]
+        public void J36_Clipboard_CopiesASelection_PastesItWithItsSpacing_DeletesIt()
+        {
+            using (var device = OpenNew("drumset", out var editor))
+            {
+                TapGrid(device, editor, 10, 30);
+                TapGrid(device, editor, 110, 30);
+                SelectInGrid(device, 190, 5, 5, 55);
+                device.Menu("chords_list_action_menu_copy");
+                Assert.Contains("2 events copied", device.Dump());
+
+                TapGrid(device, editor, 210, 90);
+                device.TapItem("dialog", 1);
+                Assert.Equal(new[] { (0, 36), (32, 36), (64, 38), (96, 38) }, editor.Section.Items.Select(h => (h.Start, h.Note.Value)));
+
+                SelectInGrid(device, 390, 65, 205, 115);
+                device.Menu("chords_list_action_menu_delete");
+                Assert.Equal(new[] { 36, 36 }, editor.Section.Items.Select(h => h.Note.Value));
+
+                device.Menu("action_copy");
+                Assert.False(Helpers.ClipboardProvider.Instance.ClipboardHasItems(Enums.EditorUIMode.Drumset));
             }
         }
     }
