@@ -26,19 +26,28 @@ namespace Zendelix.Tests.Jobs
         [DllImport("zendelixenginesl")]
         static extern void EngineLastNote(out int channel, out int key);
 
-        /// <summary>Starts the app by a link for a user who has seen the welcome page before.</summary>
-        static Device Start(string link)
+        /// <summary>Starts the app by a link for a user who has seen the welcome page before, signed in when a profile is given.</summary>
+        static Device Start(string link, string profile = null)
         {
             var folder = AppDevice.NewDataFolder();
+            var prefs = new System.Text.Json.Nodes.JsonObject { ["tutorial.shown"] = "True", ["profile"] = profile };
             Directory.CreateDirectory(Path.Combine(folder, "shared_prefs"));
-            File.WriteAllText(Path.Combine(folder, "shared_prefs", "com.zendelix.android_preferences.xml"), "{\"tutorial.shown\":\"True\"}");
+            File.WriteAllText(Path.Combine(folder, "shared_prefs", "com.zendelix.android_preferences.xml"), prefs.ToJsonString());
             return AppDevice.Start(link, folder);
         }
 
-        /// <summary>Opens a new track by its link, past the first start's welcome page, in edit mode.</summary>
-        static Device OpenNew(string kind, out TrackEditorBaseActivity editor)
+        /// <summary>A user signed up on the site, and the profile the app keeps after that user logs in.</summary>
+        static string SignedUpProfile(string name)
         {
-            var device = Start("zendelix://" + kind + "/new");
+            AppDevice.Call(System.Net.Http.HttpMethod.Post, "/api/v1/auth/signup", "{\"email\":\"" + name + "@example.com\",\"username\":\"" + name + "\",\"password\":\"secret1\"}");
+            var login = System.Text.Json.Nodes.JsonNode.Parse(AppDevice.Call(System.Net.Http.HttpMethod.Post, "/api/v1/auth/zendelixuser", "{\"userName\":\"" + name + "\",\"tokenSecret\":\"secret1\"}"));
+            return new System.Text.Json.Nodes.JsonObject { ["Id"] = login["Id"]?.ToString() ?? login["id"]?.ToString(), ["Username"] = name, ["Token"] = login["Token"]?.ToString() ?? login["token"]?.ToString() }.ToJsonString();
+        }
+
+        /// <summary>Opens a new track by its link, past the first start's welcome page, in edit mode.</summary>
+        static Device OpenNew(string kind, out TrackEditorBaseActivity editor, string profile = null)
+        {
+            var device = Start("zendelix://" + kind + "/new", profile);
             device.RunUntil(() => device.Current is TrackEditorBaseActivity);
             editor = (TrackEditorBaseActivity)device.Current;
             device.Menu("action_edit");
@@ -209,6 +218,61 @@ namespace Zendelix.Tests.Jobs
 
                 device.Menu("action_copy");
                 Assert.False(Helpers.ClipboardProvider.Instance.ClipboardHasItems(Enums.EditorUIMode.Drumset));
+            }
+        }
+    
+        [Fact]
+        public void J37_SaveATrack_NameIsChecked_OnlineItIsPostedThenPut_OfflineKeptLocally_PrivateNeedsTheFullVersion()
+        {
+            var profile = SignedUpProfile("funker");
+            using (var device = OpenNew("style", out var editor, profile))
+            {
+                TapGrid(device, editor, 10, 20);
+                device.Button("SAVE");
+                device.Type("versionName", "ab");
+                device.Menu("action_upload");
+                Assert.Equal(device.Current.GetString(Resource.String.name_too_short), ((Android.App.AlertDialog)device.TopDialog).Message);
+                device.Button("OK");
+
+                device.Type("versionName", "Funk1");
+                device.Menu("action_upload");
+                Assert.True(device.RunUntil(() => device.Current == editor));
+                var id = editor.Track.Id;
+                Assert.Contains("\"Funk1\"", AppDevice.Call(System.Net.Http.HttpMethod.Get, "/api/v1/tracks/" + id));
+                Assert.Equal("Funk1", editor.Title);
+
+                device.Button("SAVE");
+                device.Type("versionName", "Funk2");
+                device.Menu("action_upload");
+                Assert.True(device.RunUntil(() => device.Current == editor));
+                Assert.Equal(id, editor.Track.Id);
+                Assert.Contains("\"Funk2\"", AppDevice.Call(System.Net.Http.HttpMethod.Get, "/api/v1/tracks/" + id));
+
+                device.Button("SAVE");
+                device.Tap("versionPrivate");
+                device.Menu("action_upload");
+                Assert.Equal("Zendelix Pro", device.TopDialog.TitleText);
+                Assert.False(device.Find<CompoundButton>("versionPrivate").Checked);
+            }
+
+            Android.Net.ConnectivityManager.Online = false;
+            try
+            {
+                using (var device = OpenNew("drumset", out var editor, profile))
+                {
+                    TapGrid(device, editor, 10, 30);
+                    device.Button("SAVE");
+                    device.Type("versionName", "Beat1");
+                    device.Menu("action_upload");
+                    Assert.True(device.RunUntil(() => device.Current == editor));
+                    Assert.Null(editor.Track.Id);
+                    Assert.True(Helpers.LocalStorage.Instance.HasDrumsets);
+                    Assert.False(Helpers.LocalStorage.Instance.HasStyles);
+                }
+            }
+            finally
+            {
+                Android.Net.ConnectivityManager.Online = true;
             }
         }
     }
