@@ -260,9 +260,9 @@ namespace Zendelix.Sequencer {
                 newEvents.Add(ne);
             }
 
-            // The new bar numbers already include the bar offset, so adding it again sizes the
-            // section larger than the pasted range needs.
-            Bars = Math.Max(newEvents.Max(t => t.Bar) + bar + 1, Bars);
+            // The new bar numbers already include the bar offset: the section grows to the last
+            // pasted bar.
+            Bars = Math.Max(newEvents.Max(t => t.Bar) + 1, Bars);
             AddEvents(newEvents);
         }
 

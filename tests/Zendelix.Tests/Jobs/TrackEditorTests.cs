@@ -45,7 +45,7 @@ namespace Zendelix.Tests.Jobs
         }
 
         /// <summary>Opens a new track by its link, past the first start's welcome page, in edit mode.</summary>
-        static Device OpenNew(string kind, out TrackEditorBaseActivity editor, string profile = null)
+        internal static Device OpenNew(string kind, out TrackEditorBaseActivity editor, string profile = null)
         {
             var device = Start("zendelix://" + kind + "/new", profile);
             device.RunUntil(() => device.Current is TrackEditorBaseActivity);
@@ -55,7 +55,7 @@ namespace Zendelix.Tests.Jobs
         }
 
         /// <summary>A tap in the grid at (x, y) of the grid, which starts past the row list and the ruler.</summary>
-        static void TapGrid(Device device, TrackEditorBaseActivity editor, float x, float y)
+        internal static void TapGrid(Device device, TrackEditorBaseActivity editor, float x, float y)
         {
             device.Touch("content_container", 200 + x, 68 + y);
         }
