@@ -46,6 +46,8 @@ namespace Zendelix.Tests
         public static Device Start(string link = null, string dataFolder = null, bool withBank = true)
         {
             dataFolder = dataFolder ?? NewDataFolder();
+            // A new process has no services yet, whatever a test of the core services left.
+            Container.Instance.Reset();
             if (withBank && File.Exists(BankCopy))
             {
                 Directory.CreateDirectory(Path.Combine(dataFolder, "sdcard"));
