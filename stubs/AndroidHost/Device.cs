@@ -177,6 +177,22 @@ namespace AndroidHost
             root.DispatchTouchEvent(MotionEvent.Obtain(down, SystemClock.UptimeMillis(), MotionEventActions.Up, sx, sy, 0));
         }
 
+        /// <summary>A long press at (x1, y1) in the view, held and dragged to (x2, y2), as a selection is drawn.</summary>
+        public void Drag(string idName, float x1, float y1, float x2, float y2)
+        {
+            var view = Find(idName);
+            var location = new int[2];
+            view.GetLocationOnScreen(location);
+            var root = view.RootView;
+            var down = SystemClock.UptimeMillis();
+            root.DispatchTouchEvent(MotionEvent.Obtain(down, down, MotionEventActions.Down, location[0] + x1, location[1] + y1, 0));
+            Wait(700);
+            root.DispatchTouchEvent(MotionEvent.Obtain(down, SystemClock.UptimeMillis(), MotionEventActions.Move, location[0] + x1, location[1] + y1, 0));
+            root.DispatchTouchEvent(MotionEvent.Obtain(down, SystemClock.UptimeMillis(), MotionEventActions.Move, location[0] + x2, location[1] + y2, 0));
+            root.DispatchTouchEvent(MotionEvent.Obtain(down, SystemClock.UptimeMillis(), MotionEventActions.Up, location[0] + x2, location[1] + y2, 0));
+            Settle();
+        }
+
         /// <summary>Types into an edit text: it takes the focus and the whole text.</summary>
         public void Type(string idName, string text)
         {

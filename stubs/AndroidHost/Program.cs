@@ -1,7 +1,7 @@
 // The stand-in device's console: `dotnet run --project stubs/AndroidHost -- [--data DIR] [link]`.
 // Unless ZENDELIX_SERVICE_URL and ZENDELIX_SF2_URL are set, it starts the backend replacement on
 // 127.0.0.1 and points the app at it. Then it starts the app and reads typed commands:
-// dump, tap ID, long ID, text ID TEXT, item ID N, menu ID, touch ID X Y, button TEXT, back, wait [MS], quit.
+// dump, tap ID, long ID, text ID TEXT, item ID N, menu ID, touch ID X Y, drag ID X1 Y1 X2 Y2, button TEXT, back, wait [MS], quit.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -62,6 +62,10 @@ namespace AndroidHost
                             case "touch":
                                 var xy = parts[2].Split(' ');
                                 device.Touch(parts[1], float.Parse(xy[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(xy[1], System.Globalization.CultureInfo.InvariantCulture));
+                                break;
+                            case "drag":
+                                var p4 = parts[2].Split(' ').Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                                device.Drag(parts[1], p4[0], p4[1], p4[2], p4[3]);
                                 break;
                             case "button": device.Button(line.Trim().Substring("button".Length).Trim()); break;
                             case "back": device.Back(); break;

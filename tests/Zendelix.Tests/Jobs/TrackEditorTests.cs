@@ -181,21 +181,13 @@ namespace Zendelix.Tests.Jobs
                 device.Menu("action_stop");
                 Assert.True(device.RunUntil(() => player.State == Services.PlayerState.Stopped));
                 Assert.Equal(1f, device.Find<Android.Views.ViewGroup>("menu_container").GetChildAt(0).Alpha);
+                device.Back();
+                Assert.IsType<Dialogs.StylesMixerDialogActivity>(device.Current);
             }
         }
     
-        /// <summary>A long press in the grid at one point, held and dragged to another, as a selection is drawn.</summary>
-        static void SelectInGrid(Device device, float x1, float y1, float x2, float y2)
-        {
-            var root = device.Find("content_container").RootView;
-            var down = Android.OS.SystemClock.UptimeMillis();
-            root.DispatchTouchEvent(Android.Views.MotionEvent.Obtain(down, down, Android.Views.MotionEventActions.Down, 200 + x1, 68 + y1, 0));
-            device.Wait(700);
-            root.DispatchTouchEvent(Android.Views.MotionEvent.Obtain(down, Android.OS.SystemClock.UptimeMillis(), Android.Views.MotionEventActions.Move, 200 + x1, 68 + y1, 0));
-            root.DispatchTouchEvent(Android.Views.MotionEvent.Obtain(down, Android.OS.SystemClock.UptimeMillis(), Android.Views.MotionEventActions.Move, 200 + x2, 68 + y2, 0));
-            root.DispatchTouchEvent(Android.Views.MotionEvent.Obtain(down, Android.OS.SystemClock.UptimeMillis(), Android.Views.MotionEventActions.Up, 200 + x2, 68 + y2, 0));
-            device.Settle();
-        }
+        /// <summary>A selection drawn in the grid from one point to another.</summary>
+        static void SelectInGrid(Device device, float x1, float y1, float x2, float y2) => device.Drag("content_container", 200 + x1, 68 + y1, 200 + x2, 68 + y2);
 
         [Fact]
         public void J36_Clipboard_CopiesASelection_PastesItWithItsSpacing_DeletesIt()
