@@ -74,6 +74,9 @@ namespace Zendelix.Tests.Jobs
                 device.Find<SeekBar>("velocity_seeker").Progress = 60;
                 device.TapItem("behaviors_spinner", 2);
                 Assert.Equal((60, BehaviorType.TripletQuarter), (e.Velocity, e.Behavior));
+                var octave = e.Octave;
+                device.Button("-");
+                Assert.Equal(octave - 1, e.Octave);
 
                 device.Button("REMOVE");
                 Assert.Empty(editor.Section.Items);
