@@ -16,18 +16,18 @@ namespace Zendelix.Tests.Jobs
         {
             using (var device = OpenNew("drumset", out var editor))
             {
-                TapGrid(device, editor, 130, 30);
+                TapGrid(device, 130, 30);
                 var first = Assert.Single(editor.Section.Items);
                 Assert.Equal((32, 16, 100, BehaviorType.None), (first.Start, first.Duration, first.Velocity, first.Behavior.Value));
 
-                TapGrid(device, editor, 140, 30);
+                TapGrid(device, 140, 30);
                 device.Find<SeekBar>("velocity_seeker").Progress = 70;
                 device.TapItem("behaviors_spinner", NoteBehaviorHelper.GetBehaviorIndex(BehaviorType.TripletQuarter));
                 Assert.Equal("1/4 Triplet (1/6)", ((Spinner)device.Find("behaviors_spinner")).SelectedItem.ToString());
                 device.Back();
 
                 // A quarter triplet divides a 4/4 bar of 128 into sixths of 21 1/3: a tap at 92 lands on 85.
-                TapGrid(device, editor, 290, 90);
+                TapGrid(device, 290, 90);
                 var next = editor.Section.Items.Last();
                 Assert.Equal((85, 16, 70, BehaviorType.TripletQuarter, 38), (next.Start, next.Duration, next.Velocity, next.Behavior.Value, next.Note.Value));
                 Assert.Equal(6, TripletHelper.GetTripletItem(BehaviorType.TripletQuarter).ActualDenumerator);

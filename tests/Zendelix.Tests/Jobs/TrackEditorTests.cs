@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using Android.Widget;
 using AndroidHost;
 using Zendelix.Activities;
-using Zendelix;
 using Zendelix.Sequencer;
 using Xunit;
 
@@ -44,7 +43,7 @@ namespace Zendelix.Tests.Jobs
             return new System.Text.Json.Nodes.JsonObject { ["Id"] = login["Id"]?.ToString() ?? login["id"]?.ToString(), ["Username"] = name, ["Token"] = login["Token"]?.ToString() ?? login["token"]?.ToString() }.ToJsonString();
         }
 
-        /// <summary>Opens a new track by its link, past the first start's welcome page, in edit mode.</summary>
+        /// <summary>Opens a new track by its link, in edit mode.</summary>
         internal static Device OpenNew(string kind, out TrackEditorBaseActivity editor, string profile = null)
         {
             var device = Start("zendelix://" + kind + "/new", profile);
@@ -55,7 +54,7 @@ namespace Zendelix.Tests.Jobs
         }
 
         /// <summary>A tap in the grid at (x, y) of the grid, which starts past the row list and the ruler.</summary>
-        internal static void TapGrid(Device device, TrackEditorBaseActivity editor, float x, float y)
+        internal static void TapGrid(Device device, float x, float y)
         {
             device.Touch("content_container", 200 + x, 68 + y);
         }
@@ -65,12 +64,11 @@ namespace Zendelix.Tests.Jobs
         {
             using (var device = OpenNew("style", out var editor))
             {
-                TapGrid(device, editor, 130, 20);
+                TapGrid(device, 130, 20);
                 var e = Assert.Single(editor.Section.Items);
                 Assert.Equal((0, 32, 16, 100), (e.Bar, e.Start, e.Duration, e.Velocity));
 
-                TapGrid(device, editor, 140, 90);
-                device.Wait(400);
+                TapGrid(device, 140, 90);
                 device.Find<SeekBar>("velocity_seeker").Progress = 60;
                 device.TapItem("behaviors_spinner", 2);
                 Assert.Equal((60, BehaviorType.TripletQuarter), (e.Velocity, e.Behavior));
@@ -87,7 +85,7 @@ namespace Zendelix.Tests.Jobs
                 Assert.IsType<Dialogs.SignatureDialogActivity>(device.Current);
             }
         }
-    
+
         [Fact]
         public void J33_DrumEditor_PadPlays_CellsAddHitsOnItsRow_DialogEditsAHit_KitPickerAddsAPad()
         {
@@ -97,12 +95,11 @@ namespace Zendelix.Tests.Jobs
                 EngineLastNote(out var channel, out var key);
                 Assert.Equal((9, 38), (channel, key));
 
-                TapGrid(device, editor, 10, 90);
-                TapGrid(device, editor, 210, 90);
+                TapGrid(device, 10, 90);
+                TapGrid(device, 210, 90);
                 Assert.Equal(new[] { (0, 38), (64, 38) }, editor.Section.Items.Select(h => (h.Start, h.Note.Value)));
 
-                TapGrid(device, editor, 220, 90);
-                device.Wait(400);
+                TapGrid(device, 220, 90);
                 device.Find<SeekBar>("velocity_seeker").Progress = 90;
                 Assert.Equal(90, editor.Section.Items[1].Velocity);
                 device.Button("REMOVE");
@@ -116,8 +113,8 @@ namespace Zendelix.Tests.Jobs
                 Assert.Contains("Cowbell", device.Dump());
             }
         }
-    
-        /// <summary>A new song's mixer, past the first start's welcome page.</summary>
+
+        /// <summary>The mixer of a new song opened by its link.</summary>
         static Device OpenMixer()
         {
             var device = Start("zendelix://song/new");
@@ -152,20 +149,20 @@ namespace Zendelix.Tests.Jobs
                 device.Menu("action_drumsettings");
                 Assert.False(editor.PianoMode || piano.IsVisible);
 
-                TapGrid(device, editor, 10, 30);
+                TapGrid(device, 10, 30);
                 Assert.NotEmpty(editor.Section.Items);
                 device.Button("CLEAR");
                 Assert.Empty(editor.Section.Items);
             }
         }
-    
+
         [Fact]
         public void J35_PlayATrack_AndListenToItsSongFromTheEditor()
         {
             using (var device = OpenNew("style", out var editor))
             {
                 var player = Services.Container.Instance.Resolve<Services.Player>();
-                TapGrid(device, editor, 10, 20);
+                TapGrid(device, 10, 20);
                 device.Tap("ems_play_play");
                 Assert.True(device.RunUntil(() => player.State == Services.PlayerState.Playing));
                 device.Tap("ems_play_backward");
@@ -188,7 +185,7 @@ namespace Zendelix.Tests.Jobs
                 Assert.IsType<Dialogs.StylesMixerDialogActivity>(device.Current);
             }
         }
-    
+
         /// <summary>A selection drawn in the grid from one point to another.</summary>
         static void SelectInGrid(Device device, float x1, float y1, float x2, float y2) => device.Drag("content_container", 200 + x1, 68 + y1, 200 + x2, 68 + y2);
 
@@ -197,13 +194,13 @@ namespace Zendelix.Tests.Jobs
         {
             using (var device = OpenNew("drumset", out var editor))
             {
-                TapGrid(device, editor, 10, 30);
-                TapGrid(device, editor, 110, 30);
+                TapGrid(device, 10, 30);
+                TapGrid(device, 110, 30);
                 SelectInGrid(device, 190, 5, 5, 55);
                 device.Menu("chords_list_action_menu_copy");
                 Assert.Contains("2 events copied", device.Dump());
 
-                TapGrid(device, editor, 210, 90);
+                TapGrid(device, 210, 90);
                 device.TapItem("dialog", 1);
                 Assert.Equal(new[] { (0, 36), (32, 36), (64, 38), (96, 38) }, editor.Section.Items.Select(h => (h.Start, h.Note.Value)));
 
@@ -215,14 +212,14 @@ namespace Zendelix.Tests.Jobs
                 Assert.False(Helpers.ClipboardProvider.Instance.ClipboardHasItems(Enums.EditorUIMode.Drumset));
             }
         }
-    
+
         [Fact]
         public void J37_SaveATrack_NameIsChecked_OnlineItIsPostedThenPut_OfflineKeptLocally_PrivateNeedsTheFullVersion()
         {
             var profile = SignedUpProfile("funker");
             using (var device = OpenNew("style", out var editor, profile))
             {
-                TapGrid(device, editor, 10, 20);
+                TapGrid(device, 10, 20);
                 device.Button("SAVE");
                 device.Type("versionName", "ab");
                 device.Menu("action_upload");
@@ -255,7 +252,7 @@ namespace Zendelix.Tests.Jobs
             {
                 using (var device = OpenNew("drumset", out var editor, profile))
                 {
-                    TapGrid(device, editor, 10, 30);
+                    TapGrid(device, 10, 30);
                     device.Button("SAVE");
                     device.Type("versionName", "Beat1");
                     device.Menu("action_upload");
