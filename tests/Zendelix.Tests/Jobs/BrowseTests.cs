@@ -107,6 +107,9 @@ namespace Zendelix.Tests.Jobs
             var notes = new[] { new { note = 60, time = 0, code = 144 }, new { note = 60, time = 500, code = 128 } };
             using (var device = Start("zendelix://song/notes?d=" + Uri.EscapeDataString(Json(notes)), folder))
                 Assert.Equal(60, Assert.IsType<SongEditorActivity>(device.Current).Song.Solo.Sections[0].Items.Single().Note);
+            var track = Post(alice.Token, "tracks", Track("Style A", TrackType.Style));
+            using (var device = Start("zendelix://track/" + track, folder))
+                Assert.Equal("Style A", Assert.IsType<StylesEditorActivity>(device.Current).Title);
 
             using (var device = Start("zendelix://login/x"))
             {
