@@ -69,7 +69,7 @@ namespace Zendelix.Renderers
             }
         }
 
-        public object ViewTag { get; set; }
+        public object ViewTag { get; set; } = 0;
 
         public Element[] Children
         {

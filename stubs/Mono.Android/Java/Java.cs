@@ -189,7 +189,8 @@ namespace Java.IO
         public bool IsFile => System.IO.File.Exists(Path);
 
         public bool Exists() => System.IO.File.Exists(Path) || Directory.Exists(Path);
-        public long Length() => System.IO.File.Exists(Path) ? new FileInfo(Path).Length : 0;
+        /// <summary>As java.io.File, the length of a link is its target's.</summary>
+        public long Length() => System.IO.File.Exists(Path) ? ((new FileInfo(Path).ResolveLinkTarget(true) as FileInfo) ?? new FileInfo(Path)).Length : 0;
         public bool CanRead() => Exists();
         public bool CanWrite() => Exists();
         public bool Mkdirs() { if (Directory.Exists(Path)) return false; Directory.CreateDirectory(Path); return true; }

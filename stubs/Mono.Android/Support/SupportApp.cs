@@ -46,6 +46,8 @@ namespace Android.Support.V4.App
         public LayoutInflater LayoutInflater => LayoutInflater.From(Activity);
         internal LifecycleState State { get; set; } = (LifecycleState)(-1);
         internal int ContainerId { get; set; }
+        /// <summary>The fragment whose OnCreateView runs: fragment tags in its layout are its children.</summary>
+        [ThreadStatic] internal static Fragment Inflating;
 
         public void SetHasOptionsMenu(bool hasMenu) => HasOptionsMenu = hasMenu;
         public void SetMenuVisibility(bool visible) => MenuVisibility = visible;
@@ -109,7 +111,11 @@ namespace Android.Support.V4.App
                 OnAttach((Context)Activity);
                 OnAttach((Android.App.Activity)Activity);
                 OnCreate(null);
-                var view = OnCreateView(LayoutInflater.From(Activity), container, null);
+                var outer = Inflating;
+                Inflating = this;
+                View view;
+                try { view = OnCreateView(LayoutInflater.From(Activity), container, null); }
+                finally { Inflating = outer; }
                 if (view != null)
                 {
                     View = view;
@@ -237,6 +243,21 @@ namespace Android.Support.V4.App
             var target = state == LifecycleState.Paused ? LifecycleState.Started : state;
             fragment.MoveTo(target, ContainerOf(fragment));
             if (fragment is DialogFragment d && (target == LifecycleState.Started || target == LifecycleState.Resumed)) d.ShowDialog();
+        }
+
+        /// <summary>A layout's fragment tag: the named fragment is added to the inflating fragment's children (or the activity's) and its view takes the tag's place.</summary>
+        internal static View Inflate(Context context, string name, int id, Android.Util.IAttributeSet attrs)
+        {
+            var type = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic)
+                .SelectMany(a => { try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+                .First(t => t != null && typeof(Fragment).IsAssignableFrom(t) && string.Equals(t.FullName, name, StringComparison.OrdinalIgnoreCase));
+            var fragment = (Fragment)Activator.CreateInstance(type);
+            var manager = Fragment.Inflating?.ChildFragmentManager ?? ((FragmentActivity)context).SupportFragmentManager;
+            manager.Add(fragment, null, id);
+            if (fragment.View == null) fragment.MoveTo(LifecycleState.Created, null);
+            fragment.View.Id = id;
+            fragment.View.Attributes = attrs;
+            return fragment.View;
         }
 
         internal void Remove(Fragment fragment)

@@ -28,7 +28,7 @@ namespace Android.Support.V7.Widget
 
         public LayoutManager GetLayoutManager() => _layoutManager;
         LayoutManager _layoutManager;
-        public void SetLayoutManager(LayoutManager layout) { _layoutManager = layout; layout.RecyclerView = this; }
+        public void SetLayoutManager(LayoutManager layout) { _layoutManager = layout; if (layout != null) layout.RecyclerView = this; }
         public bool HasFixedSize { get; set; }
         public void SetHasFixedSize(bool hasFixedSize) => HasFixedSize = hasFixedSize;
         public bool NestedScrollingEnabled { get; set; }

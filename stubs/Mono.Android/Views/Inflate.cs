@@ -252,6 +252,7 @@ namespace Android.Views
 
         View Create(XElement element, ViewGroup parent)
         {
+            if (element.Name.LocalName == "fragment") return Android.Support.V4.App.FragmentManager.Inflate(_context, XmlResources.Attr(element, "name") ?? XmlResources.Attr(element, "class"), XmlResources.IdOf(XmlResources.Attr(element, "id")), new XmlAttributeSet(element));
             var name = element.Name.LocalName == "view" ? (string)element.Attribute("class") : element.Name.LocalName;
             var type = ViewTypes.Find(name) ?? throw new Android.Views.InflateException("Binary XML file: Error inflating class " + name);
             var attrs = new XmlAttributeSet(element);
