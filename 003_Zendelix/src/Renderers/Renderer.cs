@@ -69,6 +69,7 @@ namespace Zendelix.Renderers
             }
         }
 
+        /// <summary>The element's tag; 0 until set, as the engine reads tags as numbers.</summary>
         public object ViewTag { get; set; } = 0;
 
         public Element[] Children

@@ -72,7 +72,8 @@ namespace Android.App
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
         public virtual void OnOptionsMenuClosed(IMenu menu) { }
         public virtual bool OnMenuItemSelected(int featureId, IMenuItem item) => OnOptionsItemSelected(item);
-        public virtual void InvalidateOptionsMenu() => RebuildOptionsMenu();
+        /// <summary>The menu is first built when the activity resumes; before that, and once destroyed, there is nothing to rebuild.</summary>
+        public virtual void InvalidateOptionsMenu() { if (State >= LifecycleState.Resumed && State != LifecycleState.Destroyed) RebuildOptionsMenu(); }
         public void OpenOptionsMenu() { }
         public void CloseOptionsMenu() { }
 

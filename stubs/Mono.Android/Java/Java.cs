@@ -189,8 +189,8 @@ namespace Java.IO
         public bool IsFile => System.IO.File.Exists(Path);
 
         public bool Exists() => System.IO.File.Exists(Path) || Directory.Exists(Path);
-        /// <summary>As java.io.File, the length of a link is its target's.</summary>
-        public long Length() => System.IO.File.Exists(Path) ? ((new FileInfo(Path).ResolveLinkTarget(true) as FileInfo) ?? new FileInfo(Path)).Length : 0;
+        /// <summary>The length of the file, or of the file a link leads to.</summary>
+        public long Length() => System.IO.File.Exists(Path) ? ((FileInfo)(new FileInfo(Path).ResolveLinkTarget(true) ?? new FileInfo(Path))).Length : 0;
         public bool CanRead() => Exists();
         public bool CanWrite() => Exists();
         public bool Mkdirs() { if (Directory.Exists(Path)) return false; Directory.CreateDirectory(Path); return true; }
@@ -231,7 +231,7 @@ namespace Java.IO
     {
         public FileOutputStream(string path, bool append = false)
         {
-            Stream = new FileStream(path, append ? FileMode.Append : FileMode.Create, FileAccess.Write);
+            Stream = new FileStream(new File(path).Path, append ? FileMode.Append : FileMode.Create, FileAccess.Write);
         }
         public FileOutputStream(File file, bool append = false) : this(file.Path, append) { }
     }

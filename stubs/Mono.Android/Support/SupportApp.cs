@@ -43,11 +43,9 @@ namespace Android.Support.V4.App
         public Fragment ParentFragment { get; internal set; }
         public Fragment TargetFragment { get; private set; }
         public int TargetRequestCode { get; private set; }
-        public LayoutInflater LayoutInflater => LayoutInflater.From(Activity);
+        public LayoutInflater LayoutInflater => new LayoutInflater(Activity) { Owner = this };
         internal LifecycleState State { get; set; } = (LifecycleState)(-1);
         internal int ContainerId { get; set; }
-        /// <summary>The fragment whose OnCreateView runs: fragment tags in its layout are its children.</summary>
-        [ThreadStatic] internal static Fragment Inflating;
 
         public void SetHasOptionsMenu(bool hasMenu) => HasOptionsMenu = hasMenu;
         public void SetMenuVisibility(bool visible) => MenuVisibility = visible;
@@ -111,11 +109,7 @@ namespace Android.Support.V4.App
                 OnAttach((Context)Activity);
                 OnAttach((Android.App.Activity)Activity);
                 OnCreate(null);
-                var outer = Inflating;
-                Inflating = this;
-                View view;
-                try { view = OnCreateView(LayoutInflater.From(Activity), container, null); }
-                finally { Inflating = outer; }
+                var view = OnCreateView(LayoutInflater, container, null);
                 if (view != null)
                 {
                     View = view;
@@ -211,7 +205,13 @@ namespace Android.Support.V4.App
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
         public Fragment FindFragmentByTag(string tag) => _fragments.LastOrDefault(f => f.Tag == tag);
         public Fragment FindFragmentById(int id) => _fragments.LastOrDefault(f => f.Id == id || f.ContainerId == id);
-        public bool ExecutePendingTransactions() => true;
+        internal readonly List<FragmentTransaction> Pending = new List<FragmentTransaction>();
+        public bool ExecutePendingTransactions()
+        {
+            var any = Pending.Count > 0;
+            foreach (var t in Pending.ToList()) t.RunPending();
+            return any;
+        }
         public event EventHandler BackStackChanged;
 
         LifecycleState HostState => _parent != null ? (_parent.State < 0 ? LifecycleState.Created : _parent.State) : Activity.State;
@@ -243,21 +243,6 @@ namespace Android.Support.V4.App
             var target = state == LifecycleState.Paused ? LifecycleState.Started : state;
             fragment.MoveTo(target, ContainerOf(fragment));
             if (fragment is DialogFragment d && (target == LifecycleState.Started || target == LifecycleState.Resumed)) d.ShowDialog();
-        }
-
-        /// <summary>A layout's fragment tag: the named fragment is added to the inflating fragment's children (or the activity's) and its view takes the tag's place.</summary>
-        internal static View Inflate(Context context, string name, int id, Android.Util.IAttributeSet attrs)
-        {
-            var type = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic)
-                .SelectMany(a => { try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
-                .First(t => t != null && typeof(Fragment).IsAssignableFrom(t) && string.Equals(t.FullName, name, StringComparison.OrdinalIgnoreCase));
-            var fragment = (Fragment)Activator.CreateInstance(type);
-            var manager = Fragment.Inflating?.ChildFragmentManager ?? ((FragmentActivity)context).SupportFragmentManager;
-            manager.Add(fragment, null, id);
-            if (fragment.View == null) fragment.MoveTo(LifecycleState.Created, null);
-            fragment.View.Id = id;
-            fragment.View.Attributes = attrs;
-            return fragment.View;
         }
 
         internal void Remove(Fragment fragment)
@@ -355,6 +340,8 @@ namespace Android.Support.V4.App
 
         void Run()
         {
+            // A destroyed activity's manager drops what was still pending.
+            if (_manager.IsDestroyed) return;
             foreach (var op in _ops) op();
             if (_addToBackStack) _manager.PushBackStack(_backStackName, _undo);
         }
@@ -364,9 +351,12 @@ namespace Android.Support.V4.App
         {
             if (_committed) throw new Java.Lang.IllegalStateException("commit already called");
             _committed = true;
-            Looper.MainLooper.Enqueue(Run);
+            _manager.Pending.Add(this);
+            Looper.MainLooper.Enqueue(RunPending);
             return 0;
         }
+
+        internal void RunPending() { if (_manager.Pending.Remove(this)) Run(); }
 
         public int CommitAllowingStateLoss() => Commit();
         public void CommitNow() { _committed = true; Run(); }
@@ -380,7 +370,12 @@ namespace Android.Support.V4.App
 
         public FragmentManager SupportFragmentManager { get; }
 
-        internal override void DispatchLifecycle(LifecycleState state) => SupportFragmentManager.DispatchAll(state);
+        /// <summary>As FragmentActivity.onStart, committed transactions run before the fragments start.</summary>
+        internal override void DispatchLifecycle(LifecycleState state)
+        {
+            if (state == LifecycleState.Started) SupportFragmentManager.ExecutePendingTransactions();
+            SupportFragmentManager.DispatchAll(state);
+        }
 
         public virtual void SupportInvalidateOptionsMenu() => InvalidateOptionsMenu();
 

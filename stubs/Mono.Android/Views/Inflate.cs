@@ -242,6 +242,7 @@ namespace Android.Views
                     continue;
                 }
                 if (e.Name.LocalName == "requestFocus") continue;
+                if (e.Name.LocalName == "fragment") { AddFragment(parent, e); continue; }
                 var child = Create(e, parent);
                 var lp = parent.GenerateLayoutParams(child.Attributes);
                 if (child is ViewGroup group) AddChildren(group, e);
@@ -252,7 +253,6 @@ namespace Android.Views
 
         View Create(XElement element, ViewGroup parent)
         {
-            if (element.Name.LocalName == "fragment") return Android.Support.V4.App.FragmentManager.Inflate(_context, XmlResources.Attr(element, "name") ?? XmlResources.Attr(element, "class"), XmlResources.IdOf(XmlResources.Attr(element, "id")), new XmlAttributeSet(element));
             var name = element.Name.LocalName == "view" ? (string)element.Attribute("class") : element.Name.LocalName;
             var type = ViewTypes.Find(name) ?? throw new Android.Views.InflateException("Binary XML file: Error inflating class " + name);
             var attrs = new XmlAttributeSet(element);
