@@ -65,7 +65,8 @@ namespace Android.Content.Res
 
         static void LoadIds()
         {
-            if (_ids != null) return;
+            // Read again while empty: the app's Resource class may not have been loaded yet.
+            if (_ids?.Count > 0) return;
             var ids = new Dictionary<(string, string), int>();
             var names = new Dictionary<int, (string, string)>();
             var cls = FindResourceClass();

@@ -346,6 +346,14 @@ namespace Android.Widget
         public void ClearColorFilter() { }
         public int ImageAlpha { get; set; } = 255;
         public Matrix ImageMatrix { get; set; } = new Matrix();
+
+        /// <summary>As Android's, a wrapped image view is its drawable's size and padding.</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            var w = Math.Max(Drawable?.IntrinsicWidth ?? 0, 0) + PaddingLeft + PaddingRight;
+            var h = Math.Max(Drawable?.IntrinsicHeight ?? 0, 0) + PaddingTop + PaddingBottom;
+            SetMeasuredDimension(ResolveSize(Math.Max(w, MinimumWidth), widthMeasureSpec), ResolveSize(Math.Max(h, MinimumHeight), heightMeasureSpec));
+        }
     }
 
     public partial class ImageButton : ImageView
@@ -381,6 +389,12 @@ namespace Android.Widget
         public Drawable ProgressDrawable { get; set; }
         public Drawable IndeterminateDrawable { get; set; }
         public void IncrementProgressBy(int diff) => Progress += diff;
+
+        /// <summary>As Android's, a wrapped bar is as high as its drawables.</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+            => SetMeasuredDimension(ResolveSize(MinimumWidth + PaddingLeft + PaddingRight, widthMeasureSpec),
+                ResolveSize(Math.Max(MinimumHeight, DrawableHeight) + PaddingTop + PaddingBottom, heightMeasureSpec));
+        internal virtual int DrawableHeight => Math.Max(ProgressDrawable?.IntrinsicHeight ?? 0, 0);
     }
 
     public abstract partial class AbsSeekBar : ProgressBar
@@ -391,6 +405,7 @@ namespace Android.Widget
         public int ThumbOffset { get; set; }
         public Drawable Thumb { get; set; }
         public void SetThumb(Drawable thumb) => Thumb = thumb;
+        internal override int DrawableHeight => Math.Max(base.DrawableHeight, Thumb?.IntrinsicHeight ?? 0);
     }
 
     public partial class SeekBar : AbsSeekBar

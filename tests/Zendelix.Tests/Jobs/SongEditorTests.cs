@@ -10,6 +10,7 @@ using AndroidHost;
 using Zendelix.Activities;
 using Zendelix.Sequencer;
 using Zendelix.Engine;
+using Zendelix.Views;
 using Zendelix.Services;
 using Xunit;
 
@@ -44,13 +45,25 @@ namespace Zendelix.Tests.Jobs
             return (string)JsonNode.Parse(profile)["token"];
         }
 
-        /// <summary>Another user's published song of one C major bar, made while the app runs; returns its id.</summary>
-        static string PublishSong(string name)
+        static string NewName(string prefix) => prefix + System.Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        /// <summary>Signs the app in as a new user through its own service client.</summary>
+        static string SignIn(Device device)
+        {
+            var name = NewName("me");
+            SignUp(name);
+            var signIn = Container.Instance.Resolve<ServiceClient>().Authenticate(name, "secret1");
+            Assert.True(device.RunUntil(() => signIn.IsCompleted));
+            return signIn.Result.Token;
+        }
+
+        /// <summary>A published song of one C major bar, by the token's user (a new user without one); returns its id.</summary>
+        static string PublishSong(string name, string token = null)
         {
             var song = new Song(name);
             song.Main.Sections[0].AddEvent(new Event(0, 128) { Chord = Container.Instance.Resolve<ChordService>().Major.ToEventChord(Semitone.C) });
             var json = Container.Instance.Resolve<ISerializer>().ToString(song);
-            return (string)JsonNode.Parse(AppDevice.Call(HttpMethod.Post, "/api/v1/songs", json, SignUp("u" + System.Guid.NewGuid().ToString("N").Substring(0, 8))))["id"];
+            return (string)JsonNode.Parse(AppDevice.Call(HttpMethod.Post, "/api/v1/songs", json, token ?? SignUp(NewName("u"))))["id"];
         }
 
         /// <summary>Taps the card of the list that shows that name.</summary>
@@ -90,8 +103,10 @@ namespace Zendelix.Tests.Jobs
         {
             using (var device = Start())
             {
-                var name = "Tune " + System.Guid.NewGuid().ToString("N").Substring(0, 6);
+                var name = NewName("Tune ");
                 var id = PublishSong(name);
+                var mine = NewName("Mine ");
+                PublishSong(mine, SignIn(device));
                 device.Find<Android.Support.V4.Widget.SwipeRefreshLayout>("swipe_layout").Pull();
                 TapCard(device, name);
                 Assert.True(device.RunUntil(() => device.Current is SongEditorActivity), device.Dump());
@@ -101,6 +116,54 @@ namespace Zendelix.Tests.Jobs
                 Assert.Equal(new[] { "Edit", "Info (0)" }, Enumerable.Range(0, editor.SupportActionBar.TabCount).Select(i => editor.SupportActionBar.GetTabAt(i).Text));
                 Assert.Equal("EDIT", device.Find<Button>("centerButton").Text);
                 Assert.Equal(1, (int)JsonNode.Parse(AppDevice.Call(HttpMethod.Get, "/api/v1/songs/" + id))["views"]);
+                Assert.DoesNotContain(device.Dump().Split('\n'), l => l.Contains("action_song_remove"));
+
+                device.Back();
+                TapCard(device, mine);
+                Assert.True(device.RunUntil(() => device.Current is SongEditorActivity), device.Dump());
+                Assert.Equal("SAVE", device.Find<Button>("centerButton").Text);
+                Assert.Contains(device.Dump().Split('\n'), l => l.Contains("action_song_remove"));
+            }
+        }
+
+        [Fact]
+        public void J16_TransportDrivesPlayerAndCursor_TempoSlider_NothingToPlayIsRefused()
+        {
+            using (var device = Start())
+            {
+                var editor = NewSong(device);
+                var player = Container.Instance.Resolve<Player>();
+                var cursor = ((CEditorContainer)editor.GetZoomableContainer()).PlayingPosition;
+
+                device.Find<SeekBar>("ems_slider").DragTo(1000);
+                Assert.Equal(2 * editor.Song.Main.Tempo, editor.Song.PlayerSettings.Tempo);
+
+                Assert.True(player.IsLoop);
+                device.Tap("ems_play_play");
+                Assert.True(device.RunUntil(() => cursor.CurrBar == 3), device.Dump());
+                Assert.True(device.RunUntil(() => cursor.CurrBar == 0));
+                Assert.True(device.RunUntil(() => cursor.CurrBar == 1));
+                Assert.Equal(PlayerState.Playing, player.State);
+
+                device.Tap("ems_play_play");
+                Assert.Equal(PlayerState.Paused, player.State);
+                device.Wait(1500);
+                Assert.Equal(1, cursor.CurrBar);
+                device.Tap("ems_play_backward");
+                Assert.True(device.RunUntil(() => player.State == PlayerState.Stopped));
+                Assert.Equal(0, cursor.CurrBar);
+
+                device.Tap("ems_play_repeat");
+                Assert.False(player.IsLoop);
+                var states = new List<PlayerState>();
+                player.StateChanged += (o, e) => states.Add(player.State);
+                device.Tap("ems_play_play");
+                Assert.True(device.RunUntil(() => player.State == PlayerState.Stopped));
+                Assert.Equal(new[] { PlayerState.Playing, PlayerState.Stopped }, states);
+
+                editor.Song.Accompaniment.Clear();
+                device.Tap("ems_play_play");
+                Assert.Equal(PlayerState.Stopped, player.State);
             }
         }
     }
