@@ -130,8 +130,15 @@ namespace Zendelix.Renderers
             LayoutParameters = lp;
             PivotX = _frame.Width * _anchorX;
             PivotY = _frame.Height * _anchorY;
-            if (Width != (int)Math.Round(_frame.Width) || Height != (int)Math.Round(_frame.Height) || Left != lp.LeftMargin || Top != lp.TopMargin)
+            // Only a renderer in a window is laid out at once; a new one takes its place when attached.
+            if (IsAttachedToWindow && (Width != (int)Math.Round(_frame.Width) || Height != (int)Math.Round(_frame.Height) || Left != lp.LeftMargin || Top != lp.TopMargin))
                 Layout(lp.LeftMargin, lp.TopMargin, lp.LeftMargin + lp.Width, lp.TopMargin + lp.Height);
+        }
+
+        protected override void OnAttachedToWindow()
+        {
+            base.OnAttachedToWindow();
+            Layout((int)Math.Round(_frame.X), (int)Math.Round(_frame.Y), (int)Math.Round(_frame.Right), (int)Math.Round(_frame.Bottom));
         }
 
         /// <summary>
@@ -153,6 +160,9 @@ namespace Zendelix.Renderers
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
             base.OnLayout(changed, l, t, r, b);
+            // A moved or resized element lays out its children, as iOS's layoutSubviews does.
+            if (changed)
+                _element?.LayoutChildren();
             for (var i = 0; i < ChildCount; i++)
             {
                 var child = GetChildAt(i) as Renderer;
@@ -349,17 +359,22 @@ namespace Zendelix.Renderers
                 case MotionEventActions.Down:
                     _element.OnTouchesBegan(position);
                     break;
+                // Once a long press is recognized the touch belongs to it: the raw touches were
+                // cancelled, as iOS's recognizers cancel the touches of their view.
                 case MotionEventActions.Move:
-                    _element.OnTouchesMoved(position);
                     if (IsLongPressActive)
                         _element.OnLongPressed(position, GestureRecognizerState.Changed);
+                    else
+                        _element.OnTouchesMoved(position);
                     break;
                 case MotionEventActions.Up:
-                    _element.OnTouchesEnded(position);
+                    if (!IsLongPressActive)
+                        _element.OnTouchesEnded(position);
                     EndGestures(position, GestureRecognizerState.Ended);
                     break;
                 case MotionEventActions.Cancel:
-                    _element.OnTouchesCanceled(position);
+                    if (!IsLongPressActive)
+                        _element.OnTouchesCanceled(position);
                     EndGestures(position, GestureRecognizerState.Cancelled);
                     break;
             }
@@ -442,6 +457,7 @@ namespace Zendelix.Renderers
                 if (!_owner.TryGetTarget(out var renderer) || renderer._element == null || !renderer._element.LongPressListener)
                     return;
                 renderer.IsLongPressActive = true;
+                renderer._element.OnTouchesCanceled(At(e));
                 renderer._element.OnLongPressed(At(e), GestureRecognizerState.Began);
             }
 

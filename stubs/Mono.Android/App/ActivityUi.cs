@@ -95,7 +95,9 @@ namespace Android.App
             if (_optionsMenu != null) OnPrepareOptionsMenu(_optionsMenu);
             var item = _optionsMenu?.FindItem(id) ?? (id == Android.Resource.Id.Home ? new MenuItem(this, id, 0, 0) : null);
             if (item == null || !item.IsVisible || !item.IsEnabled) return false;
-            return OnMenuItemSelected(0, item);
+            // The item was pressed, whether or not the activity reports it handled.
+            OnMenuItemSelected(0, item);
+            return true;
         }
 
         // Configuration, keys and search

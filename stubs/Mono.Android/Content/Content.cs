@@ -72,6 +72,7 @@ namespace Android.Content
             {
                 case ConnectivityService: return new Android.Net.ConnectivityManager();
                 case AudioService: return new Android.Media.AudioManager();
+                case InputMethodService: return new Android.Views.InputMethods.InputMethodManager();
             }
             return null;
         }

@@ -419,6 +419,15 @@ namespace Android.Support.V4.View
             PageSelected?.Invoke(this, new PageSelectedEventArgs(item));
         }
 
+        /// <summary>As Android's, every page is exactly the pager's size.</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            SetMeasuredDimension(GetDefaultSize(0, widthMeasureSpec), GetDefaultSize(0, heightMeasureSpec));
+            foreach (var c in Children.ToList())
+                c.Measure(MeasureSpec.MakeMeasureSpec(MeasuredWidth - PaddingLeft - PaddingRight, MeasureSpecMode.Exactly),
+                    MeasureSpec.MakeMeasureSpec(MeasuredHeight - PaddingTop - PaddingBottom, MeasureSpecMode.Exactly));
+        }
+
         /// <summary>The current page and its neighbours within the offscreen limit, made by the adapter.</summary>
         internal void Populate()
         {

@@ -1,8 +1,10 @@
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Net.Http;
 using System.Text.Json.Nodes;
 using Android.App;
+using Android.OS;
 using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
@@ -73,6 +75,18 @@ namespace Zendelix.Tests.Jobs
             Assert.True(device.RunUntil(() => list.Holders.Any(h => Texts(h.ItemView).Contains(name))), device.Dump());
             device.Tap(list.Holders.First(h => Texts(h.ItemView).Contains(name)).ItemView.FindViewById(Resource.Id.ItemInfoContainer));
         }
+
+        /// <summary>Taps the visible label with that text (a drawn button's label takes no room: its button is tapped).</summary>
+        static void TapText(Device device, string text, int nth = 0)
+        {
+            var label = All(device.Current.Window.DecorView).OfType<TextView>().Where(v => v.IsShown && v.Text == text).Skip(nth).FirstOrDefault();
+            Assert.True(label != null, "No " + text + " in\n" + device.Dump());
+            View target = label;
+            while (target.Width == 0) target = (View)target.Parent;
+            device.Tap(target);
+        }
+
+        static IEnumerable<View> All(View view) => new[] { view }.Concat(view is ViewGroup g ? Enumerable.Range(0, g.ChildCount).SelectMany(i => All(g.GetChildAt(i))) : Enumerable.Empty<View>());
 
         static IEnumerable<string> Texts(View view) => view is ViewGroup g
             ? Enumerable.Range(0, g.ChildCount).SelectMany(i => Texts(g.GetChildAt(i))) : new[] { (view as TextView)?.Text };
@@ -165,6 +179,63 @@ namespace Zendelix.Tests.Jobs
                 device.Tap("ems_play_play");
                 Assert.Equal(PlayerState.Stopped, player.State);
             }
+        }
+
+        [Fact]
+        public void J17_ChordAndLyricWrittenIntoTheSong_CopyPasteDelete()
+        {
+            using (var device = Start())
+            {
+                var editor = NewSong(device);
+                var items = editor.Song.Main.Sections[0].Items;
+                var container = (CEditorContainer)editor.GetZoomableContainer();
+                device.Menu("action_mode_edit");
+                var engine = container.PlatformEditorEngine;
+                var first = engine.FindItemViewByEvent(items[0]);
+                device.Touch(container.NativeView, first.Frame.MidX(), first.Frame.MidY());
+                Assert.Same(first, container.Toolbox.CEditorEvent);
+
+                TapText(device, "Chords");
+                TapText(device, "C");
+                if (container.Toolbox.Root.Accidental != null) TapText(device, container.Toolbox.Root.Accidental == AccidentalType.Flat ? "b" : "#");
+                device.Tap(All(editor.Window.DecorView).OfType<Renderers.Renderer>().Single(r => r.IsShown && r.Element is EditorToolbox.ChordButton b && b.Selected));
+                TapText(device, "m");
+                TapText(device, "m7");
+                var lyric = All(editor.Window.DecorView).OfType<EditText>().First(e => e.IsShown);
+                lyric.RequestFocus();
+                lyric.Text = "hello";
+                TapText(device, "Cm7");
+                Assert.Equal("Cm7", first.Title + first.SuperScript);
+                Assert.Equal("hello", items[0].Text);
+                Assert.Same(items[1], container.Toolbox.CEditorEvent.Event);
+
+                var second = engine.FindItemViewByEvent(items[1]);
+                LongDrag(device, container.NativeView, new PointF(first.Frame.MidX(), first.Frame.MidY()), new PointF(second.Frame.MidX(), second.Frame.MidY()));
+                device.Menu("copyChords");
+                var last = engine.FindItemViewByEvent(items[3]);
+                LongDrag(device, container.NativeView, new PointF(last.Frame.MidX(), last.Frame.MidY()), new PointF(last.Frame.MidX(), last.Frame.MidY()));
+                device.Menu("pasteChords");
+                Assert.Equal(new[] { 0, 1, 2, 3, 4 }, items.Select(e => e.Bar).OrderBy(b => b));
+                Assert.Equal("hello", items.Single(e => e.Bar == 3).Text);
+
+                LongDrag(device, container.NativeView, new PointF(first.Frame.MidX(), first.Frame.MidY()), new PointF(second.Frame.MidX(), second.Frame.MidY()));
+                device.Menu("deleteChords");
+                Assert.Equal(new[] { 2, 3, 4 }, items.Select(e => e.Bar).OrderBy(b => b));
+            }
+        }
+
+        /// <summary>A press held at one point of the view and dragged to another, as the screen sends it.</summary>
+        static void LongDrag(Device device, View view, PointF from, PointF to)
+        {
+            var at = new int[2];
+            view.GetLocationOnScreen(at);
+            var down = SystemClock.UptimeMillis();
+            view.RootView.DispatchTouchEvent(MotionEvent.Obtain(down, down, MotionEventActions.Down, at[0] + from.X, at[1] + from.Y, 0));
+            device.Wait(700);
+            view.RootView.DispatchTouchEvent(MotionEvent.Obtain(down, SystemClock.UptimeMillis(), MotionEventActions.Move, at[0] + from.X, at[1] + from.Y, 0));
+            view.RootView.DispatchTouchEvent(MotionEvent.Obtain(down, SystemClock.UptimeMillis(), MotionEventActions.Move, at[0] + to.X, at[1] + to.Y, 0));
+            view.RootView.DispatchTouchEvent(MotionEvent.Obtain(down, SystemClock.UptimeMillis(), MotionEventActions.Up, at[0] + to.X, at[1] + to.Y, 0));
+            device.Settle();
         }
     }
 }
