@@ -224,6 +224,38 @@ namespace Zendelix.Tests.Jobs
             }
         }
 
+        [Fact]
+        public void J18_SignatureDialogWritesMeterTempoKeyAndLyrics_ScaleChordsFollowTheKey()
+        {
+            using (var device = Start())
+            {
+                var editor = NewSong(device);
+                var song = editor.Song;
+                var container = (CEditorContainer)editor.GetZoomableContainer();
+                device.Menu("action_mode_edit");
+                Assert.True(container.Toolbox.LyricsInput.NativeView.Height > 0);
+                device.Tap(All(container.Toolbox.ToolboxSettingsButton.NativeView).OfType<ImageButton>().Single());
+                Assert.IsType<Dialogs.SignatureDialogActivity>(device.Current);
+
+                device.TapItem("signature_spinner", 1);
+                for (var i = 0; i < 10; i++) device.Button("-");
+                device.TapItem("root_spinner", System.Array.FindIndex(Semitone.Values, t => t.NameShort == "D"));
+                device.TapItem("scale_spinner", System.Array.FindIndex(Container.Instance.Resolve<ScaleService>().CommonScales, c => c.Name == "Dorian"));
+                device.Tap("lyrics_switch");
+                device.Menu("action_signature");
+
+                Assert.Same(editor, device.Current);
+                Assert.Equal((3, 4, 110), (song.Main.Numerator, song.Main.Denumerator, song.Main.Tempo.Value));
+                Assert.Equal(("D", "Dorian"), (song.KeyTone.NameShort, Container.Instance.Resolve<ScaleService>().FindById(song.KeyTypeId.Value).Name));
+                Assert.False(song.HasLyrics);
+                var first = container.PlatformEditorEngine.FindItemViewByEvent(song.Main.Sections[0].Items[0]);
+                device.Touch(container.NativeView, first.Frame.MidX(), first.Frame.MidY());
+                var labels = All(editor.Window.DecorView).OfType<TextView>().Where(v => v.IsShown).Select(v => v.Text).ToList();
+                Assert.All(new[] { "Dm", "Em", "F", "G", "Am", "B°", "C" }, c => Assert.Contains(c, labels));
+                Assert.Equal(0, container.Toolbox.LyricsInput.NativeView.Height);
+            }
+        }
+
         /// <summary>A press held at one point of the view and dragged to another, as the screen sends it.</summary>
         static void LongDrag(Device device, View view, PointF from, PointF to)
         {
