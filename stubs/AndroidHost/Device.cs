@@ -219,6 +219,20 @@ namespace AndroidHost
             Settle();
         }
 
+        /// <summary>A drag-sort list's row dragged to another place: the list's drop listener hears it, as the Java library tells it.</summary>
+        public void Drop(string idName, int from, int to)
+        {
+            Java.Interop.EventHelper.Listener<Com.Selvanor.Android.Dslv.DragSortListView.IDropListener>(Find(idName))?.Drop(from, to);
+            Settle();
+        }
+
+        /// <summary>A drag-sort list's row flung away: the list's remove listener hears it, as the Java library tells it.</summary>
+        public void Fling(string idName, int n)
+        {
+            Java.Interop.EventHelper.Listener<Com.Selvanor.Android.Dslv.DragSortListView.IRemoveListener>(Find(idName))?.Remove(n);
+            Settle();
+        }
+
         /// <summary>A button by its label: of the top dialog, a snackbar's action, or a visible button.</summary>
         public void Button(string text)
         {

@@ -1,7 +1,7 @@
 // The stand-in device's console: `dotnet run --project stubs/AndroidHost -- [--data DIR] [link]`.
 // Unless ZENDELIX_SERVICE_URL and ZENDELIX_SF2_URL are set, it starts the backend replacement on
 // 127.0.0.1 and points the app at it. Then it starts the app and reads typed commands:
-// dump, tap ID, long ID, text ID TEXT, item ID N, menu ID, touch ID X Y, button TEXT, back, wait [MS], quit.
+// dump, tap ID, long ID, text ID TEXT, item ID N, menu ID, drop ID FROM TO, fling ID N, touch ID X Y, button TEXT, back, wait [MS], quit.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -59,6 +59,8 @@ namespace AndroidHost
                             case "text": device.Type(parts[1], parts.Length > 2 ? parts[2] : ""); break;
                             case "item": device.TapItem(parts[1], int.Parse(parts[2])); break;
                             case "menu": device.Menu(parts[1]); break;
+                            case "drop": device.Drop(parts[1], int.Parse(parts[2].Split(' ')[0]), int.Parse(parts[2].Split(' ')[1])); break;
+                            case "fling": device.Fling(parts[1], int.Parse(parts[2])); break;
                             case "touch":
                                 var xy = parts[2].Split(' ');
                                 device.Touch(parts[1], float.Parse(xy[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(xy[1], System.Globalization.CultureInfo.InvariantCulture));

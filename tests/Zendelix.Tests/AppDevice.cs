@@ -51,6 +51,8 @@ namespace Zendelix.Tests
                 Directory.CreateDirectory(Path.Combine(dataFolder, "sdcard"));
                 File.CreateSymbolicLink(Path.Combine(dataFolder, "sdcard", "zendelix.sf2"), BankCopy);
             }
+            // A new process: no services that a test outside the app registered.
+            Container.Instance.Reset();
             var device = Device.Start(dataFolder, link);
             device.RunUntil(() => !(device.Current is Activities.LoadingActivity) || device.TopDialog != null, 60000);
             var bank = Path.Combine(dataFolder, "external", "files", "data", "zendelix.sf2");

@@ -133,9 +133,18 @@ namespace Java.Interop
                 impl = creator();
                 implementor = new WeakReference(impl, true);
                 setListener(impl);
+                if (setListener.Target != null) Set.GetOrCreateValue(setListener.Target)[typeof(TInterface)] = impl;
             }
             add(impl);
         }
+
+        /// <summary>The listeners that Java-side objects were given, kept alive with their object as the Java peer keeps them.</summary>
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<object, System.Collections.Generic.Dictionary<Type, object>> Set
+            = new System.Runtime.CompilerServices.ConditionalWeakTable<object, System.Collections.Generic.Dictionary<Type, object>>();
+
+        /// <summary>The listener of that kind an object's events set, for the host to call where Java code would.</summary>
+        public static T Listener<T>(object target) where T : class
+            => Set.TryGetValue(target, out var listeners) && listeners.TryGetValue(typeof(T), out var l) ? (T)l : null;
 
         public static void RemoveEventHandler<TInterface, TImplementor>(ref WeakReference implementor,
             Func<TImplementor, bool> empty, Action<TInterface> unsetListener, Action<TImplementor> remove)
@@ -148,6 +157,7 @@ namespace Java.Interop
             if (empty(impl))
             {
                 unsetListener(impl);
+                if (unsetListener.Target != null && Set.TryGetValue(unsetListener.Target, out var listeners)) listeners.Remove(typeof(TInterface));
                 implementor = null;
             }
         }

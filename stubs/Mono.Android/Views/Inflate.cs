@@ -261,6 +261,8 @@ namespace Android.Views
             try
             {
                 var view = (View)ctor.Invoke(new object[] { _context, attrs });
+                // A bound Java view's constructor reads the attributes on the Java side: they are read here.
+                if (view.Attributes == null) ViewAttributes.Apply(view, attrs);
                 view.Attributes = attrs;
                 return view;
             }

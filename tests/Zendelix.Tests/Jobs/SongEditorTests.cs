@@ -256,6 +256,36 @@ namespace Zendelix.Tests.Jobs
             }
         }
 
+        [Fact]
+        public void J19_SectionsAddedSizedReorderedAndDeleted_TheEditorShowsTheNewOrder()
+        {
+            using (var device = Start())
+            {
+                var editor = NewSong(device);
+                var sections = editor.Song.Main.Sections;
+                device.Tap("sectionButton");
+                Assert.IsType<SectionsEditorActivity>(device.Current);
+
+                device.Menu("menu_add");
+                device.TapItem("dialog", System.Array.IndexOf(((AlertDialog)device.TopDialog).Items, "Outro"));
+                var list = device.Find<ListView>("base_list");
+                for (var i = 0; i < 2; i++) device.Tap(All(list.GetChildAt(1)).OfType<Button>().Single(b => b.Text == "+"));
+                device.Drop("base_list", 1, 0);
+                Assert.Equal(new[] { "Outro", "Default" }, All(list).Where(v => v.Id == Resource.Id.name).Select(v => ((TextView)v).Text));
+                device.Back();
+
+                var shown = ((CEditorContainer)editor.GetZoomableContainer()).PlatformEditorEngine.TrackView.TrackSections;
+                Assert.Equal(new[] { (SectionType.Outro, 3), (SectionType.Default, 4) }, shown.Select(v => (v.Section.Type, v.SectionBars.Count)));
+
+                device.Tap("sectionButton");
+                device.Find<ListView>("base_list").LongTapItem(0);
+                device.Menu("menu_item_delete");
+                device.Back();
+                Assert.Equal(SectionType.Default, sections.Single().Type);
+                Assert.Single(((CEditorContainer)editor.GetZoomableContainer()).PlatformEditorEngine.TrackView.TrackSections);
+            }
+        }
+
         /// <summary>A press held at one point of the view and dragged to another, as the screen sends it.</summary>
         static void LongDrag(Device device, View view, PointF from, PointF to)
         {
