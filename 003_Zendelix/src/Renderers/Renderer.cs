@@ -47,7 +47,10 @@ namespace Zendelix.Renderers
             Element = element;
             SetWillNotDraw(false);
             SetBackgroundColor(Android.Graphics.Color.Transparent);
-            ApplyFrame();
+            // Derived renderers make their child views after this constructor, and their OnLayout
+            // lays those out: the first layout waits for the looper.
+            LayoutParameters = new RelativeLayout.LayoutParams((int)Math.Round(_frame.Width), (int)Math.Round(_frame.Height));
+            Post(ApplyFrame);
         }
 
         public Renderer(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
@@ -69,7 +72,7 @@ namespace Zendelix.Renderers
             }
         }
 
-        /// <summary>The element's tag; 0 until set, as the engine reads tags as numbers.</summary>
+        /// <summary>As a view tag in the engine, 0 until set (callers cast it to int).</summary>
         public object ViewTag { get; set; } = 0;
 
         public Element[] Children
@@ -130,15 +133,8 @@ namespace Zendelix.Renderers
             LayoutParameters = lp;
             PivotX = _frame.Width * _anchorX;
             PivotY = _frame.Height * _anchorY;
-            // Only a renderer in a window is laid out at once; a new one takes its place when attached.
-            if (IsAttachedToWindow && (Width != (int)Math.Round(_frame.Width) || Height != (int)Math.Round(_frame.Height) || Left != lp.LeftMargin || Top != lp.TopMargin))
+            if (Width != (int)Math.Round(_frame.Width) || Height != (int)Math.Round(_frame.Height) || Left != lp.LeftMargin || Top != lp.TopMargin)
                 Layout(lp.LeftMargin, lp.TopMargin, lp.LeftMargin + lp.Width, lp.TopMargin + lp.Height);
-        }
-
-        protected override void OnAttachedToWindow()
-        {
-            base.OnAttachedToWindow();
-            Layout((int)Math.Round(_frame.X), (int)Math.Round(_frame.Y), (int)Math.Round(_frame.Right), (int)Math.Round(_frame.Bottom));
         }
 
         /// <summary>
@@ -160,7 +156,7 @@ namespace Zendelix.Renderers
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
             base.OnLayout(changed, l, t, r, b);
-            // A moved or resized element lays out its children, as iOS's layoutSubviews does.
+            // A new frame lays the element's children out again, as the engine's views do.
             if (changed)
                 _element?.LayoutChildren();
             for (var i = 0; i < ChildCount; i++)
@@ -336,8 +332,15 @@ namespace Zendelix.Renderers
             get
             {
                 return _element != null && (_element.TapListener || _element.DoubleTapListener || _element.LongPressListener
-                    || _element.PanListener || _element.PinchListener || _element.CustomTouchInterception == true);
+                    || _element.PanListener || _element.PinchListener || _element.CustomTouchInterception == true
+                    || HandlesRawTouches(_element.GetType()));
             }
+        }
+
+        /// <summary>Elements that override the raw touch handlers (a pad, the signature corner) take touches too.</summary>
+        static bool HandlesRawTouches(Type type)
+        {
+            return new[] { "OnTouchesBegan", "OnTouchesEnded" }.Any(name => type.GetMethod(name).DeclaringType != typeof(Element));
         }
 
         public override bool OnTouchEvent(MotionEvent e)

@@ -381,6 +381,7 @@ namespace Android.Support.V4.View
         readonly List<IOnPageChangeListener> _listeners = new List<IOnPageChangeListener>();
         readonly Dictionary<int, Java.Lang.Object> _pages = new Dictionary<int, Java.Lang.Object>();
         int _current;
+        bool _firstLayout = true;
 
         public PagerAdapter Adapter
         {
@@ -392,8 +393,19 @@ namespace Android.Support.V4.View
                 _pages.Clear();
                 RemoveAllViews();
                 _current = 0;
-                if (_adapter != null) { _adapter.Attached.Add(this); Populate(); }
+                // As Android, a new pager makes its pages at its first measure, after the activity's OnCreate.
+                if (_adapter != null) { _adapter.Attached.Add(this); if (!_firstLayout) Populate(); }
             }
+        }
+
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            if (_firstLayout) Populate();
+            // Pages take the pager's whole size.
+            SetMeasuredDimension(GetDefaultSize(0, widthMeasureSpec), GetDefaultSize(0, heightMeasureSpec));
+            foreach (var page in Children)
+                page.Measure(MeasureSpec.MakeMeasureSpec(MeasuredWidth - PaddingLeft - PaddingRight, MeasureSpecMode.Exactly),
+                    MeasureSpec.MakeMeasureSpec(MeasuredHeight - PaddingTop - PaddingBottom, MeasureSpecMode.Exactly));
         }
 
         public int CurrentItem { get => _current; set => SetCurrentItem(value, true); }
@@ -413,25 +425,17 @@ namespace Android.Support.V4.View
             if (_adapter == null || item < 0 || item >= _adapter.Count) return;
             var changed = item != _current;
             _current = item;
-            Populate();
+            if (!_firstLayout) Populate();
             if (!changed) return;
             foreach (var l in _listeners.ToList()) l.OnPageSelected(item);
             PageSelected?.Invoke(this, new PageSelectedEventArgs(item));
-        }
-
-        /// <summary>As Android's, every page is exactly the pager's size.</summary>
-        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
-        {
-            SetMeasuredDimension(GetDefaultSize(0, widthMeasureSpec), GetDefaultSize(0, heightMeasureSpec));
-            foreach (var c in Children.ToList())
-                c.Measure(MeasureSpec.MakeMeasureSpec(MeasuredWidth - PaddingLeft - PaddingRight, MeasureSpecMode.Exactly),
-                    MeasureSpec.MakeMeasureSpec(MeasuredHeight - PaddingTop - PaddingBottom, MeasureSpecMode.Exactly));
         }
 
         /// <summary>The current page and its neighbours within the offscreen limit, made by the adapter.</summary>
         internal void Populate()
         {
             if (_adapter == null) return;
+            _firstLayout = false;
             _adapter.StartUpdate(this);
             var count = _adapter.Count;
             for (var i = Math.Max(0, _current - OffscreenPageLimit); i <= Math.Min(count - 1, _current + OffscreenPageLimit); i++)

@@ -286,6 +286,51 @@ namespace Zendelix.Tests.Jobs
             }
         }
 
+        [Fact]
+        public void J20_MixerVolumeSoloMuteRemoveRename_AddNewOpensItsEditor()
+        {
+            using (var device = Start())
+            {
+                var editor = NewSong(device);
+                var song = editor.Song;
+                var (style, drums) = (song.Accompaniment[0], song.Accompaniment[1]);
+                device.Tap("mixerButton");
+                var list = device.Find<ListView>("stylesMixerList");
+                View Row(int n, int id) => list.GetChildAt(n).FindViewById(id);
+
+                ((SeekBar)Row(2, Resource.Id.volume)).DragTo(64);
+                device.Tap(Row(1, Resource.Id.stkSolo));
+                device.Tap(Row(2, Resource.Id.stkMute));
+                Assert.Equal(64 / 127f, drums.Volume, 3);
+                Assert.Same(style, song.PlayerSettings.Solo);
+                Assert.Equal(new[] { drums }, song.PlayerSettings.Muted);
+
+                list.LongTapItem(2);
+                device.Menu("styleNameItem");
+                device.Type("styleName", "Beat");
+                device.Button("OK");
+                Assert.Equal("Beat", drums.Name);
+                Assert.Equal("Beat", ((TextView)Row(2, Resource.Id.txtTrackName)).Text);
+
+                list.LongTapItem(1);
+                device.Menu("styleRemoveItem");
+                Assert.Equal(new[] { drums }, song.Accompaniment);
+                device.Back();
+                device.Tap("ems_play_play");
+                Assert.True(device.RunUntil(() => Container.Instance.Resolve<Player>().State == PlayerState.Playing));
+                var played = new NAudio.Midi.MidiFile(System.IO.Path.Combine(editor.CacheDir.AbsolutePath, "temp.mid"), false).Events;
+                Assert.DoesNotContain(played.SelectMany(t => t).OfType<NAudio.Midi.NoteOnEvent>(), n => n.Channel - 1 == style.Channel);
+                device.Tap("ems_play_backward");
+
+                device.Tap("mixerButton");
+                device.Tap("addNewButton");
+                device.TapItem("dialog", 1);
+                var styleEditor = Assert.IsType<StylesEditorActivity>(device.Current);
+                Assert.Equal(TrackType.Style, styleEditor.Track.Type);
+                Assert.Equal(new[] { drums, styleEditor.Track }, song.Accompaniment.OrderBy(t => t != drums));
+            }
+        }
+
         /// <summary>A press held at one point of the view and dragged to another, as the screen sends it.</summary>
         static void LongDrag(Device device, View view, PointF from, PointF to)
         {
