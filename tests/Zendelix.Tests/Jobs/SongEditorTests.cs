@@ -68,13 +68,15 @@ namespace Zendelix.Tests.Jobs
             return (string)JsonNode.Parse(AppDevice.Call(HttpMethod.Post, "/api/v1/songs", json, token ?? SignUp(NewName("u"))))["id"];
         }
 
-        /// <summary>Taps the card of the list that shows that name.</summary>
-        static void TapCard(Device device, string name)
+        /// <summary>The card of the list that shows that name, once it is there.</summary>
+        static View Card(Device device, string name)
         {
             var list = device.Find<RecyclerView>("listView");
             Assert.True(device.RunUntil(() => list.Holders.Any(h => Texts(h.ItemView).Contains(name))), device.Dump());
-            device.Tap(list.Holders.First(h => Texts(h.ItemView).Contains(name)).ItemView.FindViewById(Resource.Id.ItemInfoContainer));
+            return list.Holders.First(h => Texts(h.ItemView).Contains(name)).ItemView;
         }
+
+        static void TapCard(Device device, string name) => device.Tap(Card(device, name).FindViewById(Resource.Id.ItemInfoContainer));
 
         /// <summary>Taps the visible label with that text (a drawn button's label takes no room: its button is tapped).</summary>
         static void TapText(Device device, string text, int nth = 0)
@@ -328,6 +330,42 @@ namespace Zendelix.Tests.Jobs
                 var styleEditor = Assert.IsType<StylesEditorActivity>(device.Current);
                 Assert.Equal(TrackType.Style, styleEditor.Track.Type);
                 Assert.Equal(new[] { drums, styleEditor.Track }, song.Accompaniment.OrderBy(t => t != drums));
+            }
+        }
+
+        [Fact]
+        public void J21_ALibraryStylePreviewedWithTheSongThenAddedAndReplacingARow()
+        {
+            using (var device = Start())
+            {
+                var editor = NewSong(device);
+                var song = editor.Song;
+                var name = NewName("Groove ");
+                var style = new Track(TrackType.Style, 4, 4) { Name = name, Tempo = 100 };
+                style.Sections.Add(new Section { Bars = 1 });
+                style.Sections[0].AddEvent(new Event(0, 128) { Note = 0, Octave = 4, Velocity = 90 });
+                AppDevice.Call(HttpMethod.Post, "/api/v1/tracks", Container.Instance.Resolve<ISerializer>().ToString(style), SignUp(NewName("u")));
+
+                device.Tap("mixerButton");
+                device.Tap("addExistingButton");
+                Assert.IsType<Dialogs.TrackSelectorDialogActivity>(device.Current);
+                var player = Container.Instance.Resolve<Player>();
+                device.Tap(Card(device, name).FindViewById(Resource.Id.PlayPreview));
+                Assert.True(device.RunUntil(() => player.State == PlayerState.Playing));
+                Assert.Contains(player.Song.Accompaniment, t => t.Name == name);
+                Assert.DoesNotContain(song.Accompaniment, t => t.Name == name);
+
+                device.Tap(Card(device, name).FindViewById(Resource.Id.Select));
+                Assert.IsType<Dialogs.StylesMixerDialogActivity>(device.Current);
+                Assert.Contains(song.Accompaniment, t => t.Name == name && t.Sections[0].Items.Count == 1);
+                Assert.Contains(name, Texts(device.Find("stylesMixerList")));
+
+                var count = song.Accompaniment.Count;
+                device.Find<ListView>("stylesMixerList").LongTapItem(1);
+                device.Menu("styleExchangeItem");
+                device.Tap(Card(device, name).FindViewById(Resource.Id.Select));
+                Assert.Equal(count, song.Accompaniment.Count);
+                Assert.Equal(name, song.Accompaniment[0].Name);
             }
         }
 
