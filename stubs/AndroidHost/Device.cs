@@ -177,19 +177,31 @@ namespace AndroidHost
             root.DispatchTouchEvent(MotionEvent.Obtain(down, SystemClock.UptimeMillis(), MotionEventActions.Up, sx, sy, 0));
         }
 
-        /// <summary>Types into an edit text: it takes the focus and the whole text.</summary>
+        /// <summary>Types into an edit text (or the front Forms page's first search bar or entry, "forms"): it takes the focus and the whole text.</summary>
         public void Type(string idName, string text)
         {
+            if (idName == "forms")
+            {
+                var input = FormsElements().First(e => e is Xamarin.Forms.SearchBar || e is Xamarin.Forms.Entry);
+                if (input is Xamarin.Forms.SearchBar bar) bar.Text = text; else ((Xamarin.Forms.Entry)input).Text = text;
+                Settle();
+                return;
+            }
             var edit = Find<TextView>(idName);
             edit.RequestFocus();
             edit.Text = text;
             Settle();
         }
 
-        /// <summary>Item N of a list, grid, recycler, spinner, pager, the top dialog's list ("dialog") or the action bar's tabs ("tabs").</summary>
+        /// <summary>Item N of a list, grid, recycler, spinner, pager, the top dialog's list ("dialog"), the action bar's tabs ("tabs") or the front Forms page's first list ("forms").</summary>
         public void TapItem(string idName, int n)
         {
-            if (idName == "dialog")
+            if (idName == "forms")
+            {
+                var list = FormsElements().OfType<Xamarin.Forms.ListView>().First();
+                list.SelectedItem = list.ItemsSource.Cast<object>().ElementAt(n);
+            }
+            else if (idName == "dialog")
                 ((AlertDialog)TopDialog).ChooseItem(n);
             else if (idName == "tabs")
                 ((Android.Support.V7.App.AppCompatActivity)Current).SupportActionBar.SelectTab(((Android.Support.V7.App.AppCompatActivity)Current).SupportActionBar.GetTabAt(n));
@@ -339,6 +351,25 @@ namespace AndroidHost
                     DumpViews(sb, g.GetChildAt(i), id != null ? indent + "  " : indent);
         }
 
+        /// <summary>What a Forms list's row shows for an item: the labels of its template's cell, bound to it.</summary>
+        static string ItemText(Xamarin.Forms.ListView list, object item)
+        {
+            if (!(list.ItemTemplate?.CreateContent() is Xamarin.Forms.ViewCell cell)) return item.ToString();
+            cell.BindingContext = item;
+            var labels = new[] { cell.View }.Concat(cell.View.Descendants()).OfType<Xamarin.Forms.Label>().Select(l => l.Text);
+            return string.Join(" ", labels.Where(t => !string.IsNullOrEmpty(t)));
+        }
+
+        /// <summary>The elements of the front Forms page, depth first.</summary>
+        IEnumerable<Xamarin.Forms.Element> FormsElements(Xamarin.Forms.Element element = null)
+        {
+            element = element ?? (Current as Xamarin.Forms.Platform.Android.FormsAppCompatActivity)?.CurrentPage;
+            if (element == null) yield break;
+            yield return element;
+            foreach (var child in ((Xamarin.Forms.IElementController)element).LogicalChildren)
+                foreach (var e in FormsElements(child)) yield return e;
+        }
+
         static void DumpPage(StringBuilder sb, Xamarin.Forms.Element element, string indent = "  ")
         {
             if (element is Xamarin.Forms.VisualElement ve && !ve.IsVisible) return;
@@ -354,7 +385,7 @@ namespace AndroidHost
             if (element is Xamarin.Forms.ListView list && list.ItemsSource != null)
             {
                 var i = 0;
-                foreach (var item in list.ItemsSource) sb.AppendLine(indent + "  item " + i++ + " \"" + item + "\"");
+                foreach (var item in list.ItemsSource) sb.AppendLine(indent + "  item " + i++ + " \"" + ItemText(list, item) + "\"");
             }
             foreach (var child in ((Xamarin.Forms.IElementController)element).LogicalChildren)
                 DumpPage(sb, child, indent + "  ");

@@ -369,6 +369,37 @@ namespace Zendelix.Tests.Jobs
             }
         }
 
+        [Fact]
+        public void J22_AnInstrumentSearchedAndPicked_ADrumKitChosen()
+        {
+            using (var device = Start())
+            {
+                var editor = NewSong(device);
+                var style = editor.Song.Accompaniment[0];
+                device.Tap("mixerButton");
+                device.Find<ListView>("stylesMixerList").LongTapItem(1);
+                device.Menu("styleChangeItem");
+                Assert.IsType<SelectInstrumentActivity>(device.Current);
+
+                device.Type("forms", "viol");
+                device.TapItem("forms", 1);
+                Assert.IsType<Dialogs.StylesMixerDialogActivity>(device.Current);
+                Assert.Equal("Violin", Container.Instance.Resolve<InstrumentsService>().Instruments[style.Instrument]);
+                Assert.Contains("Violin", Texts(device.Find("stylesMixerList")));
+
+                var list = device.Find<ListView>("stylesMixerList");
+                device.Tap(list.GetChildAt(2).FindViewById(Resource.Id.btnTrackDetailsItem));
+                TapText(device, "Add...");
+                Assert.IsType<SelectDrumsetActivity>(device.Current);
+                device.Type("forms", "cowbell");
+                device.TapItem("forms", 0);
+                Assert.Contains(56, Container.Instance.Resolve<InstrumentsService>().UserSelectedDrumskit);
+                device.Back();
+                var drums = Assert.IsType<DrumsEditorActivity>(device.Current);
+                Assert.Contains("Cowbell", Texts(drums.Window.DecorView));
+            }
+        }
+
         /// <summary>A press held at one point of the view and dragged to another, as the screen sends it.</summary>
         static void LongDrag(Device device, View view, PointF from, PointF to)
         {
