@@ -400,6 +400,26 @@ namespace Zendelix.Tests.Jobs
             }
         }
 
+        [Fact]
+        public void J23_DoubleTapTogglesFullScreen_TheHintShowsOnTheFirstFiveOnly()
+        {
+            using (var device = Start())
+            {
+                var editor = NewSong(device);
+                var view = ((CEditorContainer)editor.GetZoomableContainer()).NativeView;
+                lock (Toast.Shown) Toast.Shown.Clear();
+                for (var i = 1; i <= 12; i++)
+                {
+                    device.Touch(view, 50, 50);
+                    device.Touch(view, 50, 50);
+                    device.Settle();
+                    Assert.Equal(i % 2 == 0, editor.SupportActionBar.IsShowing);
+                    Assert.Equal(i % 2 == 0, editor.FindViewById(Resource.Id.menuContainer).IsShown);
+                }
+                lock (Toast.Shown) Assert.Equal(Enumerable.Repeat("Double tap to exit full screen", 5), Toast.Shown);
+            }
+        }
+
         /// <summary>A press held at one point of the view and dragged to another, as the screen sends it.</summary>
         static void LongDrag(Device device, View view, PointF from, PointF to)
         {

@@ -36,8 +36,9 @@ namespace Zendelix.Commands.SongEditor
 			((Activities.SongEditorActivity)Context).SwitchFullscreen(_args);
 
 			// The postfix increment compares the old value, so the hint shows on the first five
-			// fullscreen entries. After that the stored value stays at 5.
-			if (ToastCounter++ < MaxToasts && _args.IsFullScreen)
+			// fullscreen entries; leaving fullscreen does not count. After that the stored value
+			// stays at 5.
+			if (_args.IsFullScreen && ToastCounter++ < MaxToasts)
 			{
 				Workspace.FormPresenter.ShowToast("double_tap_to_exit", 1000, Context);
 			}
