@@ -420,6 +420,27 @@ namespace Zendelix.Tests.Jobs
             }
         }
 
+        [Fact]
+        public void J24_ChordDiagramsForAFreeUser_TheFullVersionDialogAndNothingToggles()
+        {
+            using (var device = Start())
+            {
+                var editor = NewSong(device);
+                SignIn(device);
+                foreach (var item in new[] { "action_song_edit_guitar", "action_song_edit_piano" })
+                {
+                    device.Menu(item);
+                    var dialog = (AlertDialog)device.TopDialog;
+                    Assert.Equal("Zendelix Pro", dialog.TitleText);
+                    Assert.Contains("See options", dialog.ButtonTexts, System.StringComparer.OrdinalIgnoreCase);
+                    device.Button("Cancel");
+                    Assert.Equal(ChordsMode.None, Container.Instance.Resolve<Settings>().ChordsMode);
+                    Assert.True(editor.SupportActionBar.IsShowing);
+                    Assert.True(editor.OptionsMenu.FindItem(Resource.Id.action_song_edit_guitar).IsVisible);
+                }
+            }
+        }
+
         /// <summary>A press held at one point of the view and dragged to another, as the screen sends it.</summary>
         static void LongDrag(Device device, View view, PointF from, PointF to)
         {
