@@ -262,7 +262,9 @@ namespace Zendelix.Services
             InitScales();
         }
 
-        const RegexOptions _parseOptions = RegexOptions.Compiled | RegexOptions.Singleline;
+        // Degrees are typed as "I IV V" (the relatives input's hint) or "i iv v": FromRomeNumber
+        // lower-cases what the pattern finds.
+        const RegexOptions _parseOptions = RegexOptions.Compiled | RegexOptions.Singleline | RegexOptions.IgnoreCase;
 
         Regex r = new Regex(@"([ivx]+|\d)(.*)", _parseOptions);
 

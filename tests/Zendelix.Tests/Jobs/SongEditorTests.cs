@@ -22,7 +22,7 @@ namespace Zendelix.Tests.Jobs
     public class SongEditorTests
     {
         /// <summary>Starts the app and leaves the welcome page for the home list.</summary>
-        static Device Start()
+        internal static Device Start()
         {
             var device = AppDevice.Start();
             Assert.True(device.RunUntil(() => device.Current is ContentPageActivity));
@@ -32,7 +32,7 @@ namespace Zendelix.Tests.Jobs
         }
 
         /// <summary>Opens a new song with the list's +.</summary>
-        static SongEditorActivity NewSong(Device device)
+        internal static SongEditorActivity NewSong(Device device)
         {
             device.Tap("fabAdd");
             device.RunUntil(() => device.Current is SongEditorActivity);
@@ -88,7 +88,7 @@ namespace Zendelix.Tests.Jobs
             device.Tap(target);
         }
 
-        static IEnumerable<View> All(View view) => new[] { view }.Concat(view is ViewGroup g ? Enumerable.Range(0, g.ChildCount).SelectMany(i => All(g.GetChildAt(i))) : Enumerable.Empty<View>());
+        internal static IEnumerable<View> All(View view) => new[] { view }.Concat(view is ViewGroup g ? Enumerable.Range(0, g.ChildCount).SelectMany(i => All(g.GetChildAt(i))) : Enumerable.Empty<View>());
 
         static IEnumerable<string> Texts(View view) => view is ViewGroup g
             ? Enumerable.Range(0, g.ChildCount).SelectMany(i => Texts(g.GetChildAt(i))) : new[] { (view as TextView)?.Text };
