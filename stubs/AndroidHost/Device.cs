@@ -245,7 +245,7 @@ namespace AndroidHost
             Settle();
         }
 
-        /// <summary>A button by its label: of the top dialog, a snackbar's action, or a visible button.</summary>
+        /// <summary>A button by its label: of the top dialog, a snackbar's action, a Forms toolbar item, a visible button, or a drawn button's label.</summary>
         public void Button(string text)
         {
             if (TopDialog is AlertDialog alert && alert.Press(text)) { Settle(); return; }
@@ -261,6 +261,15 @@ namespace AndroidHost
             {
                 var button = Views(window).OfType<TextView>().FirstOrDefault(v => v.IsShown && v.Clickable && string.Equals(v.Text, text, StringComparison.OrdinalIgnoreCase));
                 if (button != null) { Tap(button); return; }
+            }
+            // A drawn button's label (the editors' toolboxes): the button around it takes the tap.
+            foreach (var window in Windows)
+            {
+                View label = Views(window).OfType<TextView>().FirstOrDefault(v => v.IsShown && v.Text == text);
+                if (label == null) continue;
+                while (label.Width == 0 && label.Parent is View parent) label = parent;
+                Tap(label);
+                return;
             }
             throw new ArgumentException("No button " + text);
         }

@@ -78,16 +78,6 @@ namespace Zendelix.Tests.Jobs
 
         static void TapCard(Device device, string name) => device.Tap(Card(device, name).FindViewById(Resource.Id.ItemInfoContainer));
 
-        /// <summary>Taps the visible label with that text (a drawn button's label takes no room: its button is tapped).</summary>
-        static void TapText(Device device, string text, int nth = 0)
-        {
-            var label = All(device.Current.Window.DecorView).OfType<TextView>().Where(v => v.IsShown && v.Text == text).Skip(nth).FirstOrDefault();
-            Assert.True(label != null, "No " + text + " in\n" + device.Dump());
-            View target = label;
-            while (target.Width == 0) target = (View)target.Parent;
-            device.Tap(target);
-        }
-
         internal static IEnumerable<View> All(View view) => new[] { view }.Concat(view is ViewGroup g ? Enumerable.Range(0, g.ChildCount).SelectMany(i => All(g.GetChildAt(i))) : Enumerable.Empty<View>());
 
         static IEnumerable<string> Texts(View view) => view is ViewGroup g
@@ -197,16 +187,16 @@ namespace Zendelix.Tests.Jobs
                 device.Touch(container.NativeView, first.Frame.MidX(), first.Frame.MidY());
                 Assert.Same(first, container.Toolbox.CEditorEvent);
 
-                TapText(device, "Chords");
-                TapText(device, "C");
-                if (container.Toolbox.Root.Accidental != null) TapText(device, container.Toolbox.Root.Accidental == AccidentalType.Flat ? "b" : "#");
+                device.Button("Chords");
+                device.Button("C");
+                if (container.Toolbox.Root.Accidental != null) device.Button(container.Toolbox.Root.Accidental == AccidentalType.Flat ? "b" : "#");
                 device.Tap(All(editor.Window.DecorView).OfType<Renderers.Renderer>().Single(r => r.IsShown && r.Element is EditorToolbox.ChordButton b && b.Selected));
-                TapText(device, "m");
-                TapText(device, "m7");
+                device.Button("m");
+                device.Button("m7");
                 var lyric = All(editor.Window.DecorView).OfType<EditText>().First(e => e.IsShown);
                 lyric.RequestFocus();
                 lyric.Text = "hello";
-                TapText(device, "Cm7");
+                device.Button("Cm7");
                 Assert.Equal("Cm7", first.Title + first.SuperScript);
                 Assert.Equal("hello", items[0].Text);
                 Assert.Same(items[1], container.Toolbox.CEditorEvent.Event);
@@ -389,7 +379,7 @@ namespace Zendelix.Tests.Jobs
 
                 var list = device.Find<ListView>("stylesMixerList");
                 device.Tap(list.GetChildAt(2).FindViewById(Resource.Id.btnTrackDetailsItem));
-                TapText(device, "Add...");
+                device.Button("Add...");
                 Assert.IsType<SelectDrumsetActivity>(device.Current);
                 device.Type("forms", "cowbell");
                 device.TapItem("forms", 0);
