@@ -48,9 +48,9 @@ namespace Zendelix.Renderers
             SetWillNotDraw(false);
             SetBackgroundColor(Android.Graphics.Color.Transparent);
             // Derived renderers make their child views after this constructor, and their OnLayout
-            // lays those out: the first layout waits for the looper.
+            // lays those out: the first layout waits for the looper (unless disposed by then).
             LayoutParameters = new RelativeLayout.LayoutParams((int)Math.Round(_frame.Width), (int)Math.Round(_frame.Height));
-            Post(ApplyFrame);
+            Post(() => { if (_element != null) ApplyFrame(); });
         }
 
         public Renderer(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
@@ -128,12 +128,18 @@ namespace Zendelix.Renderers
         void ApplyFrame()
         {
             var lp = new RelativeLayout.LayoutParams((int)Math.Round(_frame.Width), (int)Math.Round(_frame.Height));
-            lp.LeftMargin = (int)Math.Round(_frame.X);
-            lp.TopMargin = (int)Math.Round(_frame.Y);
+            // The frame places a renderer inside a renderer; another layout (the toolbox under the
+            // song editor's pager) places it itself and takes only the frame's size.
+            var inRenderer = !(Parent is ViewGroup) || Parent is Renderer;
+            if (inRenderer)
+            {
+                lp.LeftMargin = (int)Math.Round(_frame.X);
+                lp.TopMargin = (int)Math.Round(_frame.Y);
+            }
             LayoutParameters = lp;
             PivotX = _frame.Width * _anchorX;
             PivotY = _frame.Height * _anchorY;
-            if (Width != (int)Math.Round(_frame.Width) || Height != (int)Math.Round(_frame.Height) || Left != lp.LeftMargin || Top != lp.TopMargin)
+            if (inRenderer && (Width != (int)Math.Round(_frame.Width) || Height != (int)Math.Round(_frame.Height) || Left != lp.LeftMargin || Top != lp.TopMargin))
                 Layout(lp.LeftMargin, lp.TopMargin, lp.LeftMargin + lp.Width, lp.TopMargin + lp.Height);
         }
 

@@ -287,17 +287,18 @@ namespace Android.Views
         static readonly Dictionary<string, Type> Cache = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
         static readonly string[] Prefixes = { "Android.Widget.", "Android.Views.", "Android.Webkit." };
 
-        public static Type Find(string name)
+        public static Type Find(string name, Type baseType = null)
         {
             lock (Cache)
             {
                 if (Cache.TryGetValue(name, out var t)) return t;
+                baseType = baseType ?? typeof(View);
                 var candidates = name.Contains('.') ? new[] { name } : Prefixes.Select(p => p + name).ToArray();
                 foreach (var asm in AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic))
                 {
                     Type[] types;
                     try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(x => x != null).ToArray(); }
-                    t = types.FirstOrDefault(x => typeof(View).IsAssignableFrom(x)
+                    t = types.FirstOrDefault(x => baseType.IsAssignableFrom(x)
                         && candidates.Any(c => string.Equals(x.FullName?.Replace('+', '.'), c, StringComparison.OrdinalIgnoreCase)));
                     if (t != null) break;
                 }

@@ -347,11 +347,11 @@ namespace Android.Widget
         public int ImageAlpha { get; set; } = 255;
         public Matrix ImageMatrix { get; set; } = new Matrix();
 
-        /// <summary>As Android's, a wrapped image view is its drawable's size and padding.</summary>
+        /// <summary>As Android, wraps its drawable and padding.</summary>
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
-            var w = Math.Max(Drawable?.IntrinsicWidth ?? 0, 0) + PaddingLeft + PaddingRight;
-            var h = Math.Max(Drawable?.IntrinsicHeight ?? 0, 0) + PaddingTop + PaddingBottom;
+            var w = Math.Max(0, Drawable?.IntrinsicWidth ?? 0) + PaddingLeft + PaddingRight;
+            var h = Math.Max(0, Drawable?.IntrinsicHeight ?? 0) + PaddingTop + PaddingBottom;
             SetMeasuredDimension(ResolveSize(Math.Max(w, MinimumWidth), widthMeasureSpec), ResolveSize(Math.Max(h, MinimumHeight), heightMeasureSpec));
         }
     }
@@ -390,11 +390,13 @@ namespace Android.Widget
         public Drawable IndeterminateDrawable { get; set; }
         public void IncrementProgressBy(int diff) => Progress += diff;
 
-        /// <summary>As Android's, a wrapped bar is as high as its drawables.</summary>
+        /// <summary>As Android, wraps its drawable and padding.</summary>
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
-            => SetMeasuredDimension(ResolveSize(MinimumWidth + PaddingLeft + PaddingRight, widthMeasureSpec),
-                ResolveSize(Math.Max(MinimumHeight, DrawableHeight) + PaddingTop + PaddingBottom, heightMeasureSpec));
-        internal virtual int DrawableHeight => Math.Max(ProgressDrawable?.IntrinsicHeight ?? 0, 0);
+        {
+            var w = Math.Max(0, ProgressDrawable?.IntrinsicWidth ?? 0) + PaddingLeft + PaddingRight;
+            var h = Math.Max(0, ProgressDrawable?.IntrinsicHeight ?? 0) + PaddingTop + PaddingBottom;
+            SetMeasuredDimension(ResolveSize(Math.Max(w, MinimumWidth), widthMeasureSpec), ResolveSize(Math.Max(h, MinimumHeight), heightMeasureSpec));
+        }
     }
 
     public abstract partial class AbsSeekBar : ProgressBar
@@ -405,7 +407,6 @@ namespace Android.Widget
         public int ThumbOffset { get; set; }
         public Drawable Thumb { get; set; }
         public void SetThumb(Drawable thumb) => Thumb = thumb;
-        internal override int DrawableHeight => Math.Max(base.DrawableHeight, Thumb?.IntrinsicHeight ?? 0);
     }
 
     public partial class SeekBar : AbsSeekBar

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using System.Drawing;
 using System.Linq;
 using System.Net.Http;
 using System.Text.Json.Nodes;
 using Android.App;
-using Android.OS;
 using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
@@ -202,15 +200,15 @@ namespace Zendelix.Tests.Jobs
                 Assert.Same(items[1], container.Toolbox.CEditorEvent.Event);
 
                 var second = engine.FindItemViewByEvent(items[1]);
-                LongDrag(device, container.NativeView, new PointF(first.Frame.MidX(), first.Frame.MidY()), new PointF(second.Frame.MidX(), second.Frame.MidY()));
+                device.Drag("editorContainerScroller", first.Frame.MidX(), first.Frame.MidY(), second.Frame.MidX(), second.Frame.MidY());
                 device.Menu("copyChords");
                 var last = engine.FindItemViewByEvent(items[3]);
-                LongDrag(device, container.NativeView, new PointF(last.Frame.MidX(), last.Frame.MidY()), new PointF(last.Frame.MidX(), last.Frame.MidY()));
+                device.Drag("editorContainerScroller", last.Frame.MidX(), last.Frame.MidY(), last.Frame.MidX(), last.Frame.MidY());
                 device.Menu("pasteChords");
                 Assert.Equal(new[] { 0, 1, 2, 3, 4 }, items.Select(e => e.Bar).OrderBy(b => b));
                 Assert.Equal("hello", items.Single(e => e.Bar == 3).Text);
 
-                LongDrag(device, container.NativeView, new PointF(first.Frame.MidX(), first.Frame.MidY()), new PointF(second.Frame.MidX(), second.Frame.MidY()));
+                device.Drag("editorContainerScroller", first.Frame.MidX(), first.Frame.MidY(), second.Frame.MidX(), second.Frame.MidY());
                 device.Menu("deleteChords");
                 Assert.Equal(new[] { 2, 3, 4 }, items.Select(e => e.Bar).OrderBy(b => b));
             }
@@ -431,18 +429,5 @@ namespace Zendelix.Tests.Jobs
             }
         }
 
-        /// <summary>A press held at one point of the view and dragged to another, as the screen sends it.</summary>
-        static void LongDrag(Device device, View view, PointF from, PointF to)
-        {
-            var at = new int[2];
-            view.GetLocationOnScreen(at);
-            var down = SystemClock.UptimeMillis();
-            view.RootView.DispatchTouchEvent(MotionEvent.Obtain(down, down, MotionEventActions.Down, at[0] + from.X, at[1] + from.Y, 0));
-            device.Wait(700);
-            view.RootView.DispatchTouchEvent(MotionEvent.Obtain(down, SystemClock.UptimeMillis(), MotionEventActions.Move, at[0] + from.X, at[1] + from.Y, 0));
-            view.RootView.DispatchTouchEvent(MotionEvent.Obtain(down, SystemClock.UptimeMillis(), MotionEventActions.Move, at[0] + to.X, at[1] + to.Y, 0));
-            view.RootView.DispatchTouchEvent(MotionEvent.Obtain(down, SystemClock.UptimeMillis(), MotionEventActions.Up, at[0] + to.X, at[1] + to.Y, 0));
-            device.Settle();
-        }
     }
 }
