@@ -213,19 +213,31 @@ namespace AndroidHost
             Settle();
         }
 
-        /// <summary>Types into an edit text: it takes the focus and the whole text.</summary>
+        /// <summary>Types into an edit text (or the front Forms page's first search bar or entry, "forms"): it takes the focus and the whole text.</summary>
         public void Type(string idName, string text)
         {
+            if (idName == "forms")
+            {
+                var input = FormsElements().First(e => e is Xamarin.Forms.SearchBar || e is Xamarin.Forms.Entry);
+                if (input is Xamarin.Forms.SearchBar bar) bar.Text = text; else ((Xamarin.Forms.Entry)input).Text = text;
+                Settle();
+                return;
+            }
             var edit = Find<TextView>(idName);
             edit.RequestFocus();
             edit.Text = text;
             Settle();
         }
 
-        /// <summary>Item N of a list, grid, recycler, spinner, pager, the top dialog's list ("dialog") or the action bar's tabs ("tabs").</summary>
+        /// <summary>Item N of a list, grid, recycler, spinner, pager, the top dialog's list ("dialog"), the action bar's tabs ("tabs") or the front Forms page's first list ("forms").</summary>
         public void TapItem(string idName, int n)
         {
-            if (idName == "dialog")
+            if (idName == "forms")
+            {
+                var list = FormsElements().OfType<Xamarin.Forms.ListView>().First();
+                list.SelectedItem = list.ItemsSource.Cast<object>().ElementAt(n);
+            }
+            else if (idName == "dialog")
                 ((AlertDialog)TopDialog).ChooseItem(n);
             else if (idName == "tabs")
                 ((Android.Support.V7.App.AppCompatActivity)Current).SupportActionBar.SelectTab(((Android.Support.V7.App.AppCompatActivity)Current).SupportActionBar.GetTabAt(n));
@@ -276,7 +288,21 @@ namespace AndroidHost
             Settle();
         }
 
-        /// <summary>A button by its label: of the top dialog, a snackbar's action, or a visible button.</summary>
+        /// <summary>A drag-sort list's row dragged to another place: the list's drop listener hears it, as the Java library tells it.</summary>
+        public void Drop(string idName, int from, int to)
+        {
+            Java.Interop.EventHelper.Listener<Com.Selvanor.Android.Dslv.DragSortListView.IDropListener>(Find(idName))?.Drop(from, to);
+            Settle();
+        }
+
+        /// <summary>A drag-sort list's row flung away: the list's remove listener hears it, as the Java library tells it.</summary>
+        public void Fling(string idName, int n)
+        {
+            Java.Interop.EventHelper.Listener<Com.Selvanor.Android.Dslv.DragSortListView.IRemoveListener>(Find(idName))?.Remove(n);
+            Settle();
+        }
+
+        /// <summary>A button by its label: of the top dialog, a snackbar's action, a Forms toolbar item, a visible button, or a drawn button's label.</summary>
         public void Button(string text)
         {
             if (TopDialog is AlertDialog alert && alert.Press(text)) { Settle(); return; }
@@ -292,6 +318,15 @@ namespace AndroidHost
             {
                 var button = Views(window).OfType<TextView>().FirstOrDefault(v => v.IsShown && v.Clickable && string.Equals(v.Text, text, StringComparison.OrdinalIgnoreCase));
                 if (button != null) { Tap(button); return; }
+            }
+            // A drawn button's label (the editors' toolboxes): the button around it takes the tap.
+            foreach (var window in Windows)
+            {
+                View label = Views(window).OfType<TextView>().FirstOrDefault(v => v.IsShown && v.Text == text);
+                if (label == null) continue;
+                while (label.Width == 0 && label.Parent is View parent) label = parent;
+                Tap(label);
+                return;
             }
             throw new ArgumentException("No button " + text);
         }
@@ -382,6 +417,25 @@ namespace AndroidHost
                     DumpViews(sb, g.GetChildAt(i), id != null ? indent + "  " : indent);
         }
 
+        /// <summary>What a Forms list's row shows for an item: the labels of its template's cell, bound to it.</summary>
+        static string ItemText(Xamarin.Forms.ListView list, object item)
+        {
+            if (!(list.ItemTemplate?.CreateContent() is Xamarin.Forms.ViewCell cell)) return item.ToString();
+            cell.BindingContext = item;
+            var labels = new[] { cell.View }.Concat(cell.View.Descendants()).OfType<Xamarin.Forms.Label>().Select(l => l.Text);
+            return string.Join(" ", labels.Where(t => !string.IsNullOrEmpty(t)));
+        }
+
+        /// <summary>The elements of the front Forms page, depth first.</summary>
+        IEnumerable<Xamarin.Forms.Element> FormsElements(Xamarin.Forms.Element element = null)
+        {
+            element = element ?? (Current as Xamarin.Forms.Platform.Android.FormsAppCompatActivity)?.CurrentPage;
+            if (element == null) yield break;
+            yield return element;
+            foreach (var child in ((Xamarin.Forms.IElementController)element).LogicalChildren)
+                foreach (var e in FormsElements(child)) yield return e;
+        }
+
         static void DumpPage(StringBuilder sb, Xamarin.Forms.Element element, string indent = "  ")
         {
             if (element is Xamarin.Forms.VisualElement ve && !ve.IsVisible) return;
@@ -397,7 +451,7 @@ namespace AndroidHost
             if (element is Xamarin.Forms.ListView list && list.ItemsSource != null)
             {
                 var i = 0;
-                foreach (var item in list.ItemsSource) sb.AppendLine(indent + "  item " + i++ + " \"" + item + "\"");
+                foreach (var item in list.ItemsSource) sb.AppendLine(indent + "  item " + i++ + " \"" + ItemText(list, item) + "\"");
             }
             foreach (var child in ((Xamarin.Forms.IElementController)element).LogicalChildren)
                 DumpPage(sb, child, indent + "  ");
