@@ -57,6 +57,8 @@ namespace Zendelix.Tests
             }
             // A new process: nothing of an earlier one (or of the core tests) is registered.
             Container.Instance.Reset();
+            // Each test's device is held upright, whatever an earlier test turned.
+            Android.Content.Res.Resources.System.Configuration.Orientation = Android.Content.Res.Orientation.Portrait;
             var device = Device.Start(dataFolder, link, extras);
             device.RunUntil(() => !(device.Current is Activities.LoadingActivity) || device.TopDialog != null, 60000);
             var bank = Path.Combine(dataFolder, "external", "files", "data", "zendelix.sf2");
