@@ -148,8 +148,8 @@ namespace AndroidHost
             var id = IdOf(idName);
             foreach (var window in Windows)
             {
-                var view = window.FindViewById(id);
-                if (view != null && view.IsShown) return view;
+                var view = Views(window).FirstOrDefault(v => v.Id == id && v.IsShown);
+                if (view != null) return view;
             }
             throw new ArgumentException("No visible view " + idName + " on " + Current?.GetType().Name);
         }
@@ -175,6 +175,16 @@ namespace AndroidHost
             var view = Find(idName);
             if (!view.PerformLongClick())
                 Touch(view, view.Width / 2f, view.Height / 2f, 700);
+            Settle();
+        }
+
+        /// <summary>Row N of a list held down, as a user's long press on it.</summary>
+        public void LongPressItem(string idName, int n)
+        {
+            var list = Find<AbsListView>(idName);
+            var row = Enumerable.Range(0, list.ChildCount).Select(list.GetChildAt).FirstOrDefault(v => list.GetPositionForView(v) == n)
+                ?? throw new ArgumentException(idName + " has no row " + n);
+            Touch(row, row.Width / 2f, row.Height / 2f, 700);
             Settle();
         }
 
@@ -288,17 +298,21 @@ namespace AndroidHost
             Settle();
         }
 
-        /// <summary>A drag-sort list's row dragged to another place: the list's drop listener hears it, as the Java library tells it.</summary>
+        /// <summary>A drag-sort list's row dragged to another place: where the list drags and its controller sorts, the list's drop listener hears it, as the Java library tells it.</summary>
         public void Drop(string idName, int from, int to)
         {
-            Java.Interop.EventHelper.Listener<Com.Selvanor.Android.Dslv.DragSortListView.IDropListener>(Find(idName))?.Drop(from, to);
+            var list = Find<Com.Selvanor.Android.Dslv.DragSortListView>(idName);
+            if (list.DragEnabled && JNIEnv.Property<bool>(((Java.Lang.Object)list.TouchListener)?.Handle ?? IntPtr.Zero, "SortEnabled"))
+                Java.Interop.EventHelper.Listener<Com.Selvanor.Android.Dslv.DragSortListView.IDropListener>(list)?.Drop(from, to);
             Settle();
         }
 
-        /// <summary>A drag-sort list's row flung away: the list's remove listener hears it, as the Java library tells it.</summary>
+        /// <summary>A drag-sort list's row flung away: where the list drags and its controller removes, the list's remove listener hears it, as the Java library tells it.</summary>
         public void Fling(string idName, int n)
         {
-            Java.Interop.EventHelper.Listener<Com.Selvanor.Android.Dslv.DragSortListView.IRemoveListener>(Find(idName))?.Remove(n);
+            var list = Find<Com.Selvanor.Android.Dslv.DragSortListView>(idName);
+            if (list.DragEnabled && JNIEnv.Property<bool>(((Java.Lang.Object)list.TouchListener)?.Handle ?? IntPtr.Zero, "RemoveEnabled"))
+                Java.Interop.EventHelper.Listener<Com.Selvanor.Android.Dslv.DragSortListView.IRemoveListener>(list)?.Remove(n);
             Settle();
         }
 
@@ -367,7 +381,9 @@ namespace AndroidHost
             if (activity is Xamarin.Forms.Platform.Android.FormsAppCompatActivity forms && forms.CurrentPage != null)
                 DumpPage(sb, forms.CurrentPage);
             if (activity != null) DumpViews(sb, activity.Window.DecorView, "  ");
-            if (activity?.OptionsMenu is IMenu menu)
+            var mode = (activity as Android.Support.V7.App.AppCompatActivity)?.CurrentActionMode;
+            if (mode != null) sb.AppendLine("  action mode" + (mode.Title != null ? " \"" + mode.Title + "\"" : ""));
+            if ((mode?.Menu ?? activity?.OptionsMenu) is IMenu menu)
                 for (var i = 0; i < menu.Size(); i++)
                 {
                     var item = menu.GetItem(i);

@@ -1,7 +1,7 @@
 // The stand-in device's console: `dotnet run --project stubs/AndroidHost -- [--data DIR] [--extra KEY=VALUE] [link]`.
 // Unless ZENDELIX_SERVICE_URL and ZENDELIX_SF2_URL are set, it starts the backend replacement on
 // 127.0.0.1 and points the app at it. Then it starts the app and reads typed commands:
-// dump, tap ID, long ID, text ID TEXT, item ID N, menu ID, drop ID FROM TO, fling ID N, touch ID X Y,
+// dump, tap ID, long ID [N], text ID TEXT, item ID N, menu ID, drop ID FROM TO, fling ID N, touch ID X Y,
 // drag ID X1 Y1 X2 Y2, button TEXT, back, wait [MS], network on|off, link URL, rotate, scroll ID,
 // search TEXT, quit; and as the device's other apps: pick FILE (answers the waiting picker with the
 // file), signin facebook|google|twitter TOKEN (the account a sign-in screen hands over),
@@ -61,7 +61,7 @@ namespace AndroidHost
                             case "quit": return 0;
                             case "dump": Console.Write(device.Dump()); break;
                             case "tap": device.Tap(parts[1]); break;
-                            case "long": device.LongPress(parts[1]); break;
+                            case "long": if (parts.Length > 2) device.LongPressItem(parts[1], int.Parse(parts[2])); else device.LongPress(parts[1]); break;
                             case "text": device.Type(parts[1], parts.Length > 2 ? parts[2] : ""); break;
                             case "item": device.TapItem(parts[1], int.Parse(parts[2])); break;
                             case "menu": device.Menu(parts[1]); break;

@@ -247,6 +247,7 @@ namespace Android.App
             {
                 var existing = BackStack.Last(a => a.GetType() == type);
                 if (existing != previous) { BackStack.Remove(existing); previous?.PerformPause(); BackStack.Add(existing); existing.PerformRestart(); existing.PerformStart(); }
+                else if (existing.State == LifecycleState.Stopped) { existing.PerformRestart(); existing.PerformStart(); }
                 else existing.PerformPause();
                 existing.PerformNewIntent(intent);
                 existing.PerformResume();

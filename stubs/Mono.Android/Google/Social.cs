@@ -61,10 +61,11 @@ namespace Xamarin.Facebook.Login
         /// <summary>The access token the Facebook account hands over; null means the user cancels.</summary>
         public static string HostToken { get; set; }
 
-        readonly List<Xamarin.Facebook.IFacebookCallback> _callbacks = new List<Xamarin.Facebook.IFacebookCallback>();
+        readonly Dictionary<Xamarin.Facebook.ICallbackManager, Xamarin.Facebook.IFacebookCallback> _callbacks = new Dictionary<Xamarin.Facebook.ICallbackManager, Xamarin.Facebook.IFacebookCallback>();
 
-        public void RegisterCallback(Xamarin.Facebook.ICallbackManager manager, Xamarin.Facebook.IFacebookCallback callback) { lock (_callbacks) _callbacks.Add(callback); }
-        public void UnregisterCallback(Xamarin.Facebook.ICallbackManager manager) { lock (_callbacks) _callbacks.Clear(); }
+        /// <summary>One callback a manager: a second registration replaces the first.</summary>
+        public void RegisterCallback(Xamarin.Facebook.ICallbackManager manager, Xamarin.Facebook.IFacebookCallback callback) { lock (_callbacks) _callbacks[manager] = callback; }
+        public void UnregisterCallback(Xamarin.Facebook.ICallbackManager manager) { lock (_callbacks) _callbacks.Remove(manager); }
         public void LogInWithReadPermissions(Android.Support.V4.App.Fragment fragment, ICollection<string> permissions) => Answer();
         public void LogInWithReadPermissions(Activity activity, ICollection<string> permissions) => Answer();
         public void LogOut() => Xamarin.Facebook.AccessToken.CurrentAccessToken = null;
@@ -73,7 +74,7 @@ namespace Xamarin.Facebook.Login
         {
             var token = HostToken;
             Xamarin.Facebook.IFacebookCallback[] callbacks;
-            lock (_callbacks) callbacks = _callbacks.ToArray();
+            lock (_callbacks) callbacks = _callbacks.Values.ToArray();
             foreach (var c in callbacks)
             {
                 if (token == null) c.OnCancel();

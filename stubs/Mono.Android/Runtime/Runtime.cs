@@ -1,5 +1,6 @@
 // Stand-in for Mono.Android's Android.Runtime and Java.Interop plumbing: there is no Java VM here,
-// so JNI calls do nothing and return defaults; objects get a fake handle so bound code runs.
+// so JNI calls do nothing and return defaults, but for the values that setters store and getters
+// read back; objects get a fake handle so bound code runs.
 using System;
 using System.Collections.Generic;
 
@@ -75,11 +76,28 @@ namespace Android.Runtime
         static long _nextHandle = 0x10000;
         internal static IntPtr NewHandle() => new IntPtr(System.Threading.Interlocked.Increment(ref _nextHandle));
 
+        // A Java object keeps what its setters were given: setX(v) is what its isX() then answers.
+        static readonly List<string> Methods = new List<string>();
+        static readonly Dictionary<(IntPtr, string), object> Properties = new Dictionary<(IntPtr, string), object>();
+        static string MethodName(IntPtr method, string prefix)
+        {
+            lock (Methods) { var i = (int)method - 1; return i >= 0 && i < Methods.Count && Methods[i].StartsWith(prefix) ? Methods[i].Substring(prefix.Length) : null; }
+        }
+        static void Set(IntPtr obj, IntPtr method, JValue[] args)
+        {
+            if (args.Length == 1 && MethodName(method, "set") is string property) lock (Properties) Properties[(obj, property)] = args[0].Value;
+        }
+        /// <summary>The value the object's setter of that property was last given, else the default (for the host to read the Java side).</summary>
+        public static T Property<T>(IntPtr obj, string property)
+        {
+            lock (Properties) return property != null && Properties.TryGetValue((obj, property), out var v) && v is T t ? t : default;
+        }
+
         public static IntPtr Handle => IntPtr.Zero;
         public static IntPtr FindClass(string name) => IntPtr.Zero;
         public static IntPtr FindClass(string name, ref IntPtr cache) => cache;
         public static IntPtr FindClass(Type type) => IntPtr.Zero;
-        public static IntPtr GetMethodID(IntPtr kls, string name, string sig) => IntPtr.Zero;
+        public static IntPtr GetMethodID(IntPtr kls, string name, string sig) { lock (Methods) { var i = Methods.IndexOf(name); if (i < 0) { Methods.Add(name); i = Methods.Count - 1; } return new IntPtr(i + 1); } }
         public static IntPtr GetStaticMethodID(IntPtr kls, string name, string sig) => IntPtr.Zero;
         public static IntPtr GetFieldID(IntPtr kls, string name, string sig) => IntPtr.Zero;
         public static IntPtr StartCreateInstance(Type type, string sig, params JValue[] args) => NewHandle();
@@ -101,10 +119,10 @@ namespace Android.Runtime
         public static void SetField(IntPtr obj, IntPtr field, float value) { }
         public static void SetField(IntPtr obj, IntPtr field, IntPtr value) { }
         public static long GetLongField(IntPtr obj, IntPtr field) => 0;
-        public static void CallVoidMethod(IntPtr obj, IntPtr method, params JValue[] args) { }
-        public static void CallNonvirtualVoidMethod(IntPtr obj, IntPtr kls, IntPtr method, params JValue[] args) { }
-        public static bool CallBooleanMethod(IntPtr obj, IntPtr method, params JValue[] args) => false;
-        public static bool CallNonvirtualBooleanMethod(IntPtr obj, IntPtr kls, IntPtr method, params JValue[] args) => false;
+        public static void CallVoidMethod(IntPtr obj, IntPtr method, params JValue[] args) => Set(obj, method, args);
+        public static void CallNonvirtualVoidMethod(IntPtr obj, IntPtr kls, IntPtr method, params JValue[] args) => Set(obj, method, args);
+        public static bool CallBooleanMethod(IntPtr obj, IntPtr method, params JValue[] args) => args.Length == 0 && Property<bool>(obj, MethodName(method, "is"));
+        public static bool CallNonvirtualBooleanMethod(IntPtr obj, IntPtr kls, IntPtr method, params JValue[] args) => CallBooleanMethod(obj, method, args);
         public static int CallIntMethod(IntPtr obj, IntPtr method, params JValue[] args) => 0;
         public static int CallNonvirtualIntMethod(IntPtr obj, IntPtr kls, IntPtr method, params JValue[] args) => 0;
         public static long CallLongMethod(IntPtr obj, IntPtr method, params JValue[] args) => 0;

@@ -622,6 +622,36 @@ namespace Android.Widget
 
         public bool LongTapItem(int position) => PerformItemLongClick(GetViewFor(position), position, _adapter?.GetItemId(position) ?? position);
 
+        int _pressed = InvalidPosition;
+        float _pressX, _pressY;
+        bool? _longHandled;
+
+        /// <summary>
+        /// A press on a row that its views leave to the list: held unmoved for the long-press time it is
+        /// an item long click; released, an item click unless the long click was handled.
+        /// </summary>
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            if (!Enabled) return base.OnTouchEvent(e);
+            if (e.ActionMasked == MotionEventActions.Down)
+            {
+                _pressX = e.GetX(); _pressY = e.GetY(); _longHandled = null;
+                _pressed = ItemViews.FindIndex(v => v != null && _pressX + ScrollX >= v.Left && _pressX + ScrollX < v.Right && _pressY + ScrollY >= v.Top && _pressY + ScrollY < v.Bottom);
+                return _pressed != InvalidPosition;
+            }
+            if (_pressed == InvalidPosition) return false;
+            if (e.ActionMasked == MotionEventActions.Cancel || Math.Abs(e.GetX() - _pressX) > 16 || Math.Abs(e.GetY() - _pressY) > 16) { _pressed = InvalidPosition; return true; }
+            var position = _pressed;
+            if (_longHandled == null && e.EventTime - e.DownTime >= ViewConfiguration.LongPressTimeout)
+                _longHandled = LongTapItem(position);
+            if (e.ActionMasked == MotionEventActions.Up)
+            {
+                _pressed = InvalidPosition;
+                if (_longHandled != true) TapItem(position);
+            }
+            return true;
+        }
+
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
             var h = 0; var w = 0;

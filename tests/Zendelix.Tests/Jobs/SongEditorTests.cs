@@ -268,7 +268,7 @@ namespace Zendelix.Tests.Jobs
                 Assert.Equal(new[] { (SectionType.Outro, 3), (SectionType.Default, 4) }, shown.Select(v => (v.Section.Type, v.SectionBars.Count)));
 
                 device.Tap("sectionButton");
-                device.Find<ListView>("base_list").LongTapItem(0);
+                device.LongPressItem("base_list", 0);
                 device.Menu("menu_item_delete");
                 device.Back();
                 Assert.Equal(SectionType.Default, sections.Single().Type);
@@ -295,14 +295,14 @@ namespace Zendelix.Tests.Jobs
                 Assert.Same(style, song.PlayerSettings.Solo);
                 Assert.Equal(new[] { drums }, song.PlayerSettings.Muted);
 
-                list.LongTapItem(2);
+                device.LongPressItem("stylesMixerList", 2);
                 device.Menu("styleNameItem");
                 device.Type("styleName", "Beat");
                 device.Button("OK");
                 Assert.Equal("Beat", drums.Name);
                 Assert.Equal("Beat", ((TextView)Row(2, Resource.Id.txtTrackName)).Text);
 
-                list.LongTapItem(1);
+                device.LongPressItem("stylesMixerList", 1);
                 device.Menu("styleRemoveItem");
                 Assert.Equal(new[] { drums }, song.Accompaniment);
                 device.Back();
@@ -349,7 +349,7 @@ namespace Zendelix.Tests.Jobs
                 Assert.Contains(name, Texts(device.Find("stylesMixerList")));
 
                 var count = song.Accompaniment.Count;
-                device.Find<ListView>("stylesMixerList").LongTapItem(1);
+                device.LongPressItem("stylesMixerList", 1);
                 device.Menu("styleExchangeItem");
                 device.Tap(Card(device, name).FindViewById(Resource.Id.Select));
                 Assert.Equal(count, song.Accompaniment.Count);
@@ -365,7 +365,7 @@ namespace Zendelix.Tests.Jobs
                 var editor = NewSong(device);
                 var style = editor.Song.Accompaniment[0];
                 device.Tap("mixerButton");
-                device.Find<ListView>("stylesMixerList").LongTapItem(1);
+                device.LongPressItem("stylesMixerList", 1);
                 device.Menu("styleChangeItem");
                 Assert.IsType<SelectInstrumentActivity>(device.Current);
 
