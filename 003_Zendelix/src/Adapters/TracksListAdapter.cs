@@ -15,6 +15,7 @@ using Zendelix.Services;
 using Zendelix.UI;
 using Zendelix.Views;
 using System;
+using System.Linq;
 
 namespace Zendelix.Adapters
 {
@@ -195,10 +196,11 @@ namespace Zendelix.Adapters
 
             // Asks for the next page when the row ten from the end is bound. With 50 items that is
             // position 40; the request fires on every bind of that position until _hasNoMoreData
-            // is set.
+            // is set. It hands on the position of the last backend item among the backend items,
+            // since ad cells and local items are not in the server's pages.
             if (!_hasNoMoreData && (position == ItemCount - 10))
             {
-                ListFragment.RequestMoreData(position);
+                ListFragment.RequestMoreData(Items.Count(i => i.Id != "_AD_" && i.LocalId == null) - 1);
             }
 
             var item = this[position];

@@ -110,11 +110,13 @@ namespace Zendelix.Commands
             // Both objects share one GUID key, which the activity reads back through the
             // "activityGuid" extra.
             NavigationRepository.SetOrReplaceObject("track", track, guidString, true);
-            NavigationRepository.SetOrReplaceObject("parentSong", _parentSong, guidString, true);
+            // A melody is edited over a song's chords: without a parent song it gets one made around
+            // it, as the home list's preview does.
+            NavigationRepository.SetOrReplaceObject("parentSong", _parentSong ?? (track.Type == TrackType.Solo ? Resolve<SongService>().GenerateSongForTrack(track, Fragments.StylesEditorFragment.UserEventChord) : null), guidString, true);
             Intent trackIntent;
 
-            // Drums and CustomDrums open the same activity, told apart only by editorType 2 versus
-            // 3.
+            // Drums, CustomDrums and Solo open the same activity, told apart only by editorType 2
+            // versus 3.
             switch (track.Type)
             {
                 case TrackType.Style:
@@ -127,6 +129,7 @@ namespace Zendelix.Commands
                     break;
 
                 case TrackType.CustomDrums:
+                case TrackType.Solo:
                     trackIntent = new Intent(Context, typeof(DrumsEditorActivity));
                     trackIntent.PutExtra("editorType", 3);
                     break;

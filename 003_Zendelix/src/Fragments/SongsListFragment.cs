@@ -229,7 +229,7 @@ namespace Zendelix.Fragments
 
 		/// <summary>
 		/// Paging is skipped during a refresh and for root-song lists; the next page starts after
-		/// the given position.
+		/// the backend item at the given position (ad cells and local items not counted).
 		/// </summary>
 		public override async void RequestMoreData(int position)
 		{

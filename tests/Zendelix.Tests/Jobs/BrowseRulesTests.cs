@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xunit;
-using Zendelix.Backend;
 using Zendelix.Commands;
 using Zendelix.Dto;
 using Zendelix.Engine;
@@ -11,7 +10,7 @@ using Zendelix.Services;
 
 namespace Zendelix.Tests.Jobs
 {
-    /// <summary>The rules beneath J2 and J6-J10: the link parser's hosts and segments, paging offsets, ad placement.</summary>
+    /// <summary>The rules beneath J2 and J6-J10: the link parser's hosts and segments, ad placement.</summary>
     public class BrowseRulesTests
     {
         /// <summary>The commands a link queued for Home, by type name; the queue is emptied.</summary>
@@ -53,28 +52,6 @@ namespace Zendelix.Tests.Jobs
             {
                 Assert.True(c.TakesOver == parser.Handle(c.Link), c.Link);
                 Assert.True((c.Command == null ? new string[0] : new[] { c.Command }).SequenceEqual(Queued(workspace)), c.Link);
-            }
-        }
-
-        [Fact]
-        public void TheNextPageSkipsAsManyAsTheRowBoundTenFromTheEndPlusOne_AShortPageEndsPaging()
-        {
-            BackendServer.Stop();
-            BackendServer.Start(AppDevice.BackendPort);
-            BrowseTests.Songs(BrowseTests.User("alice12").Token, "Song", 30);
-            using (var device = BrowseTests.Start())
-            {
-                Assert.Equal(27, BrowseTests.Rows(device).Count);
-
-                // Row 17 (27 - 10) is bound: the next page starts at 18, the 19th newest song.
-                device.Scroll("listView");
-                var rows = BrowseTests.Rows(device);
-                var next = Enumerable.Range(1, 12).Reverse().Select(i => "Song " + i).ToList();
-                next.Insert(10, "AD");
-                Assert.Equal(next, rows.Skip(27));
-
-                device.Scroll("listView");
-                Assert.Equal(40, BrowseTests.Rows(device).Count);
             }
         }
 

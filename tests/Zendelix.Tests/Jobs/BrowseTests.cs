@@ -225,17 +225,20 @@ namespace Zendelix.Tests.Jobs
         }
 
         [Fact]
-        public void J6_ChartsListTheBackendsSongsInTheirModeWithAnAdAfterEvery10()
+        public void J6_ChartsListTheBackendsSongsInTheirModeWithAnAdAfterEvery10_ScrollingLoadsTheNextPage()
         {
             var alice = User("alice12");
-            var ids = Songs(alice.Token, "Song", 25);
+            var ids = Songs(alice.Token, "Song", 29);
             AppDevice.Call(HttpMethod.Post, "/api/v1/songs/voteup/" + ids[0], null, User("bob12").Token);
             AppDevice.Call(HttpMethod.Post, "/api/v1/songs/" + ids[4] + "/view");
             using (var device = Start())
             {
-                var top = new[] { "Song 1" }.Concat(Enumerable.Range(2, 24).Reverse().Select(i => "Song " + i)).ToList();
+                var top = new[] { "Song 1" }.Concat(Enumerable.Range(2, 28).Reverse().Select(i => "Song " + i)).ToList();
                 top.Insert(10, "AD");
                 top.Insert(21, "AD");
+                Assert.Equal(top.Take(27), Rows(device));
+                device.Scroll("listView");
+                device.Scroll("listView");
                 Assert.Equal(top, Rows(device));
 
                 device.TapItem("leftDrawer", 5);
@@ -243,7 +246,7 @@ namespace Zendelix.Tests.Jobs
                 device.TapItem("leftDrawer", 4);
                 Assert.Equal("Song 5", Rows(device)[0]);
                 device.TapItem("leftDrawer", 3);
-                Assert.Equal(new[] { "Song 25", "Song 24" }, Rows(device).Take(2));
+                Assert.Equal(new[] { "Song 29", "Song 28" }, Rows(device).Take(2));
             }
         }
 
@@ -252,11 +255,12 @@ namespace Zendelix.Tests.Jobs
             new { name, type = (int)type, numerator = 4, denumerator = 4, tempo = 100, sections = new[] { new { type = 0, bars = 2 } } };
 
         [Fact]
-        public void J7_TracksAndMelodiesListOnlyTheirType_PlayPlaysTheTrackOverAGeneratedSong()
+        public void J7_TracksAndMelodiesListOnlyTheirType_PlayPlaysTheTrackOverAGeneratedSong_AMelodyOpensInTheSoloEditor()
         {
             var alice = User("alice12");
             Post(alice.Token, "tracks", Track("Style A", TrackType.Style));
-            Post(alice.Token, "tracks", Track("Tune", TrackType.Melody));
+            Post(alice.Token, "tracks", new { name = "Tune", type = (int)TrackType.Melody, numerator = 4, denumerator = 4, tempo = 100,
+                sections = new[] { new { type = 0, bars = 2, items = new[] { new { bar = 0, start = 0, duration = 32, velocity = 90, note = 60 } } } } });
             Post(alice.Token, "tracks", Track("Style B", TrackType.Style));
             Post(alice.Token, "tracks", Track("Beat", TrackType.Drumset));
             using (var device = Start())
@@ -271,6 +275,21 @@ namespace Zendelix.Tests.Jobs
                 Assert.True(device.RunUntil(() => player.State == PlayerState.Playing));
                 Assert.Equal(TrackType.Melody, player.Song.Accompaniment.Single().Type);
                 Assert.Equal(2, player.Song.Main.Sections.Single().Bars);
+
+                device.Tap(Card(device, 0, "ItemInfoContainer"));
+                var editor = Assert.IsType<DrumsEditorActivity>(device.Current);
+                Assert.Equal(60, editor.Track.Sections[0].Items.Single().Note);
+                Assert.Same(editor.Track, editor.ParentSong.Accompaniment.Single());
+                device.Back();
+                Assert.Equal(new[] { "Tune" }, Rows(device));
+
+                device.Tap("fabAdd");
+                editor = Assert.IsType<DrumsEditorActivity>(device.Current);
+                Assert.Equal(TrackType.Melody, editor.Track.Type);
+                Assert.Empty(editor.Track.Sections[0].Items);
+                device.Back();
+                device.Button("Yes");
+                Assert.IsType<HomeActivity>(device.Current);
             }
         }
 
