@@ -180,10 +180,11 @@ namespace Zendelix.Dialogs
 
 				RefreshAdapterItems ();
 
-			} else if (requestCode == 9006) {
+			} else if (requestCode == 9006 && data != null) {
 
 				StylesMixerAdapter adapter = _stylesList.Adapter as StylesMixerAdapter;
-				// If the result has no extra, instrument 0 is used.
+				// A null data intent, such as after a cancel, leaves the instrument unchanged. If
+				// the result has no extra, instrument 0 is used.
 				adapter?.InstrumentChanged (data.GetIntExtra ("selectedInstrument", 0));
 			}
 		}

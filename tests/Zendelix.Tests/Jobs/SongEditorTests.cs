@@ -277,7 +277,7 @@ namespace Zendelix.Tests.Jobs
         }
 
         [Fact]
-        public void J20_MixerVolumeSoloMuteRemoveRename_AddNewOpensItsEditor()
+        public void J20_MixerVolumeSoloMuteRemoveRename_RowActionsByTrackType_AddNewOpensItsEditor()
         {
             using (var device = Start())
             {
@@ -294,6 +294,24 @@ namespace Zendelix.Tests.Jobs
                 Assert.Equal(64 / 127f, drums.Volume, 3);
                 Assert.Same(style, song.PlayerSettings.Solo);
                 Assert.Equal(new[] { drums }, song.PlayerSettings.Muted);
+
+                int[] Actions(int row)
+                {
+                    device.LongPressItem("stylesMixerList", row);
+                    var menu = ((Android.Support.V7.App.AppCompatActivity)device.Current).CurrentActionMode.Menu;
+                    var shown = Enumerable.Range(0, menu.Size()).Select(menu.GetItem).Where(i => i.IsVisible).Select(i => i.ItemId).ToArray();
+                    device.Back();
+                    return shown;
+                }
+                Assert.Equal(new[] { Resource.Id.styleNameItem, Resource.Id.styleChangeItem }, Actions(0));
+                Assert.Equal(new[] { Resource.Id.styleNameItem, Resource.Id.styleRemoveItem, Resource.Id.styleExchangeItem, Resource.Id.styleChangeItem }, Actions(1));
+                Assert.Equal(new[] { Resource.Id.styleNameItem, Resource.Id.styleRemoveItem, Resource.Id.styleExchangeItem }, Actions(2));
+                var instrument = style.Instrument;
+                device.LongPressItem("stylesMixerList", 1);
+                device.Menu("styleChangeItem");
+                device.Back();
+                Assert.IsType<Dialogs.StylesMixerDialogActivity>(device.Current);
+                Assert.Equal(instrument, style.Instrument);
 
                 device.LongPressItem("stylesMixerList", 2);
                 device.Menu("styleNameItem");
