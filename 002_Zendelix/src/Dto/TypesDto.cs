@@ -491,11 +491,7 @@ namespace Zendelix.Services
   {
     Off = 0,
     PrimaryRelated,
-    PrimaryChordType,
-    Disabled = Off,
-    Full = PrimaryRelated,
-    Root = PrimaryChordType,
-    Single = PrimaryChordType
+    PrimaryChordType
   }
 }
 namespace Zendelix.Services

@@ -73,8 +73,8 @@ namespace Zendelix.Views
 				    var mainChord = $"{_descr.Root}{(descr as ChordDescriptor).UserName}";
 				    var secondaryChord = _descr.RelativeName;
 						
-				    SuperText = this.Resolve<Settings>().RelatedChordsMode == RelatedChordsMode.Full ? mainChord : secondaryChord;
-				    Text = this.Resolve<Settings>().RelatedChordsMode == RelatedChordsMode.Full ? secondaryChord : mainChord;
+				    SuperText = this.Resolve<Settings>().RelatedChordsMode == RelatedChordsMode.PrimaryRelated ? mainChord : secondaryChord;
+				    Text = this.Resolve<Settings>().RelatedChordsMode == RelatedChordsMode.PrimaryRelated ? secondaryChord : mainChord;
 
 				    DefaultBackgroundColor = SelectedBackgroundColor = EngineColors.LightGray;
 					DefaultTextColor = SelectedColor = EngineColors.White;
@@ -90,8 +90,8 @@ namespace Zendelix.Views
 				var mainChord = $"{_descr.Root}{(descr as ChordDescriptor).UserName}";
 			    var secondaryChord = _descr.RelativeName;
 						
-			    SuperText = this.Resolve<Settings>().RelatedChordsMode == RelatedChordsMode.Full ? mainChord : secondaryChord;
-			    Text = this.Resolve<Settings>().RelatedChordsMode == RelatedChordsMode.Full ? secondaryChord : mainChord;
+			    SuperText = this.Resolve<Settings>().RelatedChordsMode == RelatedChordsMode.PrimaryRelated ? mainChord : secondaryChord;
+			    Text = this.Resolve<Settings>().RelatedChordsMode == RelatedChordsMode.PrimaryRelated ? secondaryChord : mainChord;
 				
 				DefaultBackgroundColor = SelectedBackgroundColor = EngineColors.LightGray;
 				DefaultTextColor = SelectedColor = EngineColors.White;
@@ -1454,7 +1454,7 @@ namespace Zendelix.Views
 			ButtonContainer.AddSubview(_details);
 
 			_scaleChordsButton = new ScaleChordsToggleButton(new RectangleF(0, 0, WideKeyWidth + ButtonKeyOffset, KeyHeight), this, Context);
-			_scaleChordsButton.IsDisabled = IOSEditor == null || Settings.RelatedChordsMode == RelatedChordsMode.Disabled;
+			_scaleChordsButton.IsDisabled = IOSEditor == null || Settings.RelatedChordsMode == RelatedChordsMode.Off;
 			ButtonContainer.AddSubview(_scaleChordsButton);
 
 			_done = new DoneButton(new RectangleF(0, 0, WideKeyWidth + ButtonKeyOffset, KeyHeight), this, Context);
@@ -1465,7 +1465,7 @@ namespace Zendelix.Views
 
 			// Scale mode is set last, because its setter touches the slash, inversion, relatives
 			// and container views created above.
-			ScaleChordsMode =  IOSEditor != null && Settings.RelatedChordsMode != RelatedChordsMode.Disabled && ToolboxMode == ToolboxMode.Relative;
+			ScaleChordsMode =  IOSEditor != null && Settings.RelatedChordsMode != RelatedChordsMode.Off && ToolboxMode == ToolboxMode.Relative;
 
 			_scaleChordsButton.UpdateText();
 		}

@@ -397,10 +397,10 @@ namespace Zendelix.Views
 
                     // Root mode puts the chord's own name on top and the related name below; other
                     // modes swap them.
-                    var rootTitle = RelativeMode == RelatedChordsMode.Root ? Title : RelativeTitle;
-                    var rootSuper = RelativeMode == RelatedChordsMode.Root ? SuperScript : RelativeSuper;
-                    var relativeTitle = RelativeMode == RelatedChordsMode.Root ? RelativeTitle : Title;
-                    var relativeSuper = RelativeMode == RelatedChordsMode.Root ? RelativeSuper : SuperScript;
+                    var rootTitle = RelativeMode == RelatedChordsMode.PrimaryChordType ? Title : RelativeTitle;
+                    var rootSuper = RelativeMode == RelatedChordsMode.PrimaryChordType ? SuperScript : RelativeSuper;
+                    var relativeTitle = RelativeMode == RelatedChordsMode.PrimaryChordType ? RelativeTitle : Title;
+                    var relativeSuper = RelativeMode == RelatedChordsMode.PrimaryChordType ? RelativeSuper : SuperScript;
 
                     // draw root
                     RectangleF rootRect = new RectangleF(drawableRect.X, drawableRect.Y, drawableRect.Width, drawableRect.Height * coef);

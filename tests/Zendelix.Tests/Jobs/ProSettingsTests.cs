@@ -114,6 +114,9 @@ namespace Zendelix.Tests.Jobs
                 var engine = Engine();
                 device.TapItem("leftDrawer", SettingsRow);
                 device.TapItem("spnNot", 1);
+                var related = device.Find<Spinner>("spnRelated");
+                Assert.Equal(new[] { "Off", "Related", "Chord type" }, Enumerable.Range(0, related.Count).Select(i => related.GetItemAtPosition(i).ToString()));
+                device.TapItem("spnRelated", 2);
                 device.TapItem("spnSampleRate", 1);
                 device.Find<SeekBar>("sbReverb").DragTo(70);
                 device.Find<SeekBar>("sbBufferSize").DragTo(64);
@@ -124,11 +127,12 @@ namespace Zendelix.Tests.Jobs
             using (var device = StartHome(dataFolder: folder))
             {
                 var settings = Container.Instance.Resolve<Settings>();
-                Assert.Equal((Notation.Italian, 22050, 70, 96), (settings.Notation, settings.SampleRate, settings.ReverbLevel, settings.BufferSize));
+                Assert.Equal((Notation.Italian, RelatedChordsMode.PrimaryChordType, 22050, 70, 96), (settings.Notation, settings.RelatedChordsMode, settings.SampleRate, settings.ReverbLevel, settings.BufferSize));
                 var engine = Engine();
                 device.TapItem("leftDrawer", SettingsRow);
                 Assert.StartsWith("Italian: Do, Re, Mi", device.Find<Spinner>("spnNot").SelectedItem.ToString());
                 Assert.Equal(1, device.Find<Spinner>("spnSampleRate").SelectedItemPosition);
+                Assert.Equal(2, device.Find<Spinner>("spnRelated").SelectedItemPosition);
                 Assert.Equal("70", device.Find<TextView>("tvReverbValue").Text);
                 device.Back();
                 Assert.Equal(engine, Engine());

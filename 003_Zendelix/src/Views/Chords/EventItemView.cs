@@ -113,7 +113,7 @@ namespace Zendelix.Views.Chords
         /// When a relative chord is drawn, the root line gets no vertical padding because it shares
         /// the box with the second line.
         /// </summary>
-        private float[] RootPaddings { get => ScreenHelper.DpArrayToPxArray(IsRelative && !(RelativeMode == RelatedChordsMode.Disabled) ? new float[] { 2, 0, 2, 0 } : new float[] { 2, 5, 2, 5 }); }
+        private float[] RootPaddings { get => ScreenHelper.DpArrayToPxArray(IsRelative && !(RelativeMode == RelatedChordsMode.Off) ? new float[] { 2, 0, 2, 0 } : new float[] { 2, 5, 2, 5 }); }
         private float[] RelativePaddings { get => ScreenHelper.DpArrayToPxArray(new float[] { 2, 2, 2, 5 }); }
 
 		#region Constructors
@@ -169,7 +169,7 @@ namespace Zendelix.Views.Chords
             EngineColor backgroundColor;
             // When related-chord mode is on, the background follows Event.Chord.Relative even for
             // events that have no relative.
-            if (!(RelativeMode == RelatedChordsMode.Disabled))
+            if (!(RelativeMode == RelatedChordsMode.Off))
             {
                 backgroundColor = EditorEngine.GetRelativeChordBackgroundColor(Event.Chord.Relative);
             }
@@ -199,15 +199,15 @@ namespace Zendelix.Views.Chords
 
             // The top 30% of the box holds one line and the rest holds the other. Single mode puts
             // the chord on top and the relative below; other modes swap the two.
-            if (IsRelative && !(RelativeMode == RelatedChordsMode.Disabled))
+            if (IsRelative && !(RelativeMode == RelatedChordsMode.Off))
             {
                 var isScaled = true;
                 var rootHeight = 0.3f;
 
-                var rootTitle = RelativeMode == RelatedChordsMode.Single ? Title : RelativeTitle;
-                var rootSuper = RelativeMode == RelatedChordsMode.Single ? SuperScript : RelativeSuper;
-                var chordTitle = RelativeMode == RelatedChordsMode.Single ? RelativeTitle : Title;
-                var chordSuper = RelativeMode == RelatedChordsMode.Single ? RelativeSuper : SuperScript;
+                var rootTitle = RelativeMode == RelatedChordsMode.PrimaryChordType ? Title : RelativeTitle;
+                var rootSuper = RelativeMode == RelatedChordsMode.PrimaryChordType ? SuperScript : RelativeSuper;
+                var chordTitle = RelativeMode == RelatedChordsMode.PrimaryChordType ? RelativeTitle : Title;
+                var chordSuper = RelativeMode == RelatedChordsMode.PrimaryChordType ? RelativeSuper : SuperScript;
 
                 var rootRect = new RectangleF(textFrame.X, textFrame.Y, textFrame.Width, textFrame.Height * rootHeight);
                 context.DrawChord(rootRect, rootTitle, HorizontalTextAlignment.Left, VerticalTextAlignment.Bottom, RootPaddings, 0, -1, rootSuper, isScaled, isVertical: false);
