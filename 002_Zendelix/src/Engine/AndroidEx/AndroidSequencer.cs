@@ -199,6 +199,7 @@ namespace Zendelix.Engine.AndroidEx
         private IntPtr _engine = IntPtr.Zero;
         private IntPtr _exportEngine = IntPtr.Zero;
         private IntPtr _midiPlayer = IntPtr.Zero;
+        private readonly object _midiPlayerLock = new object();
         /// <summary>
         /// Duration reported by the native player, in the same units as the ticks. Position and the
         /// ticker both take the modulo against it, so a zero duration yields NaN.
@@ -328,12 +329,13 @@ namespace Zendelix.Engine.AndroidEx
 
         /// <summary>
         /// The order matters. The MIDI player is freed first, then the engine is turned off, and
-        /// only then is the ticker stopped. This keeps the ticker from reading a freed handle for
-        /// longer than one 100 ms wait.
+        /// only then is the ticker stopped. The ticker reads the handle under the same lock as the
+        /// free, so it never reads a freed handle.
         /// </summary>
         internal void StopPlayer()
         {
             // Delete
+            lock (_midiPlayerLock)
             if (_midiPlayer != IntPtr.Zero)
             {
                 EngineDeleteMidiPlayer(_engine, _midiPlayer);
@@ -453,6 +455,7 @@ namespace Zendelix.Engine.AndroidEx
         /// </summary>
         void PlayMidi(string file, bool isLoop, double? time = null, Action prePlay = null)
         {
+            lock (_midiPlayerLock)
             if (_midiPlayer != IntPtr.Zero)
             {
                 EngineDeleteMidiPlayer(_engine, _midiPlayer);
@@ -627,13 +630,16 @@ namespace Zendelix.Engine.AndroidEx
             prevNow = -1;
             try
             {
-                _tickerCancelationTokenSource.Token.ThrowIfCancellationRequested();
+                var token = _tickerCancelationTokenSource.Token;
+                token.ThrowIfCancellationRequested();
                 var t = 100;
                 do
                 {
                     if (_midiPlayer != IntPtr.Zero)
                     {
-                        double now = MidiPlayerGetTicks(_midiPlayer);
+                        double now;
+                        lock (_midiPlayerLock)
+                            now = _midiPlayer != IntPtr.Zero ? MidiPlayerGetTicks(_midiPlayer) : double.NaN;
                         // A zero length gives NaN here, which the next check skips.
                         now = now % _maxTrackLength;
 
@@ -657,10 +663,10 @@ namespace Zendelix.Engine.AndroidEx
 
                     // WaitOne returns true as soon as cancellation is signalled, so Stop does not
                     // wait out the full 100 ms interval.
-                    if (_tickerCancelationTokenSource.Token.WaitHandle.WaitOne(t))
+                    if (token.WaitHandle.WaitOne(t))
                         break;
                 }
-                while (!_tickerCancelationTokenSource.IsCancellationRequested);
+                while (!token.IsCancellationRequested);
             }
             catch (Exception e)
             {
