@@ -323,7 +323,7 @@ namespace Zendelix.Engine
 			Token = null;
 			SocialToken = null;
 
-			_settings.SetObject("profile", this);
+			Save();
 		}
 
 		protected virtual void OnChanged(EventArgs e)
