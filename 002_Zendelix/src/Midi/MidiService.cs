@@ -510,7 +510,7 @@ namespace Zendelix.Midi
 			// When a section's bars are used up, a new random section is picked.
 			for (int k = 0; k < sectionEnd - sectionStart; k++) {
 				if (!result.ContainsKey(sectionStart + k)) {
-					result[sectionStart + k] = new Tuple<Section, int>(selectedStyle, k % bars);
+					result[sectionStart + k] = new Tuple<Section, int>(selectedStyle, bars - counter);
 					counter--;
 					if (counter == 0) {
 						selectedStyle = sections[Random(sections.Length)];
