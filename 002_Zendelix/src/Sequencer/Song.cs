@@ -87,8 +87,10 @@ namespace Zendelix.Sequencer {
                 if (track.Type == TrackType.Drumset) {
                     track.Channel = 9;
                 } else {
-                    // The counter is a byte and is never checked against 9, so with enough tracks
-                    // a melodic track can share the drumset channel.
+                    // The counter skips 9, so a melodic track does not share the drumset channel.
+                    if (channel == 9) {
+                        channel++;
+                    }
                     track.Channel = channel++;
                 }
             }

@@ -336,6 +336,10 @@ namespace Zendelix.Tests.Jobs
                 var styleEditor = Assert.IsType<StylesEditorActivity>(device.Current);
                 Assert.Equal(TrackType.Style, styleEditor.Track.Type);
                 Assert.Equal(new[] { drums, styleEditor.Track }, song.Accompaniment.OrderBy(t => t != drums));
+
+                for (int i = 0; i < 8; i++)
+                    song.AddOrReplaceAccompaniment(new Track(TrackType.Style, 4, 4));
+                Assert.DoesNotContain(song.Accompaniment, t => t.Type != TrackType.Drumset && t.Channel == 9);
             }
         }
 
