@@ -30,6 +30,7 @@ namespace Zendelix.Services
             {
                 _tuning = value;
                 TotalStrings = _tuning.Length;
+                _cache.Clear();
             }
         }
 
@@ -122,8 +123,9 @@ namespace Zendelix.Services
 
             var source = GetAllChordFingerings(formula);
             // A stored position can be past the end if the tuning changed since it was saved,
-            // which throws here.
-            _cache[tmp] = source.Count == 0 ? null : source[GetDefaultChord(formula)];
+            // in which case the easiest fingering at index 0 is used.
+            int pos = GetDefaultChord(formula);
+            _cache[tmp] = source.Count == 0 ? null : source[pos < source.Count ? pos : 0];
 
             return _cache[tmp];
         }

@@ -122,6 +122,10 @@ namespace Zendelix.Tests.Jobs
             Assert.Equal(shapes[2].Notes, guitar.GetChordFingering(formula).Notes);
             var afterRestart = new GuitarChordsService(container.Resolve<ISettingsManager>());
             Assert.Equal(shapes[2].Notes, afterRestart.GetChordFingering(formula).Notes);
+
+            guitar.Tuning = new[] { 3, 8, 13, 18, 22, 27 };
+            Assert.All(guitar.GetChordFingering(formula).Notes.Select((fret, s) => (fret, s)).Where(n => n.fret >= 0),
+                n => Assert.Contains((guitar.Tuning[n.s] + n.fret) % 12, new[] { 0, 4, 7 }));
         }
     }
 }
