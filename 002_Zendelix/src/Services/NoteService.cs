@@ -206,7 +206,7 @@ namespace Zendelix.Services
 			int[] origin = isMajor ? majorCircleOfFifths : minorCircleOfFifths;
 			int index = 0;
 			for (; index < origin.Length; index++)
-				if (majorCircleOfFifths[index] == rootPosition)
+				if (origin[index] == rootPosition)
 					break;
 
 			// If adjustment is null the whole sum is null and the index becomes 0. If rootPosition
