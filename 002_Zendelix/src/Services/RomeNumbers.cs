@@ -39,9 +39,9 @@ namespace Zendelix.Services
                 case 7: return "Ⅶ";
                 case 8: return "Ⅷ";
                 case 9: return "Ⅸ";
-                case 10: return "Ⅺ";
-                case 11: return "Ⅻ";
-                case 12: return "Ⅼ";
+                case 10: return "Ⅹ";
+                case 11: return "Ⅺ";
+                case 12: return "Ⅻ";
                 default: return i.ToString();
             }
         }
@@ -63,9 +63,9 @@ namespace Zendelix.Services
                 case "Ⅶ": return 7;
                 case "Ⅷ": return 8;
                 case "Ⅸ": return 9;
-                case "Ⅺ": return 10;
-                case "Ⅻ": return 11;
-                case "Ⅼ": return 12;
+                case "Ⅹ": return 10;
+                case "Ⅺ": return 11;
+                case "Ⅻ": return 12;
                 default: throw new ArgumentException("Invalid rome number:" + number);    
             }
         }
