@@ -762,7 +762,7 @@ namespace Zendelix.Services
                 // Index 4 is the fifth degree, so each step moves one fifth further around the
                 // circle.
                 Semitone startOffset = resScale.Formula[4];
-                resScale = FormatScale(scale, startOffset);
+                resScale = FormatScale(Major, startOffset);
                 existingSemitones[startOffset.Value] = startOffset;
             }
             _scaleSemitones[scaleId] = existingSemitones;
@@ -809,12 +809,12 @@ namespace Zendelix.Services
         public Semitone[] ScaleSemitones(int scaleId, Boolean sort = false)
         {
             Scale scale = FindById(scaleId);
-            Scale formatScale = FormatScale(scale, FindScaleStartSemitone(scaleId));
+            Scale formatScale = FormatScale(scale, FindScaleStartSemitone(scaleId) ?? Semitone.C);
 			List<Semitone> semitones = new List<Semitone>();
 			semitones.Add(formatScale.FormattedWithNote);
 			for (int i = 0; i < 11; i++)
 			{
-				Semitone startOffset = formatScale.Formula[4];
+				Semitone startOffset = FormatScale(Major, formatScale.FormattedWithNote).Formula[4];
                 formatScale = FormatScale(scale, startOffset);
 				if (startOffset.Accidental != null)
 				{
