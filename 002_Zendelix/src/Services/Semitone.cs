@@ -33,29 +33,16 @@ namespace Zendelix.Services
 
         internal static Semitone ParseValue(int value, AccidentalType? type = null)
         {
-            // A double accidental has no entry in Values. It is built by stepping a single sharp
-            // or flat one more semitone, and when that lookup fails, by stepping a natural two
-            // semitones.
+            // A double accidental has no entry in Values. It is built on the natural two
+            // semitones above (for a flat) or below (for a sharp), so the pitch stays the value.
             if (type == AccidentalType.DoubleFlat)
             {
-                var res = ParseValue(value, AccidentalType.Flat);
-                if (res != null)
-                {
-                    return res.Add(-1, AccidentalType.Flat);
-                }
-
-                return ParseValue(value).Add(-2, AccidentalType.Flat);
+                return ParseValue(value + 2)?.ReplaceAccidental(AccidentalType.DoubleFlat, false);
             }
 
             if (type == AccidentalType.DoubleSharp)
             {
-                var res = ParseValue(value, AccidentalType.Sharp);
-                if (res != null)
-                {
-                    return res.Add(1, AccidentalType.Sharp);
-                }
-
-                return ParseValue(value).Add(2, AccidentalType.Sharp);
+                return ParseValue(value + 10)?.ReplaceAccidental(AccidentalType.DoubleSharp, false);
             }
 
             // Handle from 0 to 11 internally
@@ -89,7 +76,8 @@ namespace Zendelix.Services
             var n = ParseNoteIndex(noteIndex);
             if (accidental != null && accidental != AccidentalType.Default)
             {
-                n = n.Add(NoteService.AccidentalToOffset(accidental), accidental.Value);
+                var offset = NoteService.AccidentalToOffset(accidental);
+                n = n.Add(offset, offset > 0 ? AccidentalType.Sharp : AccidentalType.Flat);
             }
             return n;
         }
