@@ -179,6 +179,12 @@ namespace Zendelix.Services
 
 			SampleRate = settings.SampleRate;
 			BufferSize = settings.BufferSize;
+
+			MetronomeLevel = settings.MetronomeLevel;
+			MetronomeCountIn = settings.MetronomeCountIn;
+			MetronomeCountInSound = settings.MetronomeCountInSound;
+			MetronomeBell = settings.MetronomeBell;
+			MetronomeTick = settings.MetronomeTick;
 		}
 
 		public string[] GetSupportedLanguages ()
