@@ -257,7 +257,7 @@ namespace Zendelix.Services
             string additionalInfo = "\r\n\r\n" + GetDiagnosticInfo (); 
             feedbackIntent.PutExtra (Intent.ExtraSubject, subject);
             feedbackIntent.PutExtra (Intent.ExtraText, additionalInfo);
-            (parentForm as Context).StartActivity (Intent.CreateChooser (feedbackIntent, "Choose an Email client:"));
+            ((parentForm as Context) ?? Context).StartActivity (Intent.CreateChooser (feedbackIntent, "Choose an Email client:"));
         }
 
 
