@@ -384,7 +384,7 @@ namespace Zendelix.Activities
                 await Player.Stop();
             }
 
-            // The handler unsubscribes itself on the first state other than Playing, so postback
+            // The handler unsubscribes itself on the first state other than Loading or Playing, so postback
             // runs once per preview. It is declared before assignment so the lambda can refer to
             // itself.
             EventHandler<EventArgs> stateChangedHandler = null;
@@ -392,7 +392,7 @@ namespace Zendelix.Activities
             {
                 // Loading to Playing transitions are ignored, and only the end or interruption of
                 // playback triggers postback.
-                if (Player.State == PlayerState.Playing) return;
+                if (Player.State == PlayerState.Playing || Player.State == PlayerState.Loading) return;
                 Player.StateChanged -= stateChangedHandler;
                 postback();
             };
