@@ -102,7 +102,7 @@ namespace Zendelix.Activities
             {
                 // Only the first result is read, so request code 0 is assumed to carry exactly one
                 // permission.
-                if (grantResults[0] == Android.Content.PM.Permission.Granted) 
+                if (grantResults.Length > 0 && grantResults[0] == Android.Content.PM.Permission.Granted) 
                 {
                     // If permission is granted but there is still no writable external cache
                     // directory, the engine cannot load. The user is asked to restart, and the
