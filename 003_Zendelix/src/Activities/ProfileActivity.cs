@@ -122,6 +122,7 @@ namespace Zendelix.Activities
             // The logout menu item is shown only when the screen was opened from the menu; see
             // OnPrepareOptionsMenu.
             _fromMenu = Intent.GetBooleanExtra("fromMenu", false);
+            InvalidateOptionsMenu();
             Title = GetProfileTitle();
 
             // The adapter's page order has to match the tabs added below (songs, followed,
@@ -344,6 +345,10 @@ namespace Zendelix.Activities
             }
 
             // Reloads the followed tab so it matches the new follow state.
+            if (_tabAdapter == null)
+            {
+                return;
+            }
             _tabAdapter.Followed.OnRefresh(null, EventArgs.Empty);
 
             button.Enabled = true;            
