@@ -124,7 +124,7 @@ namespace Zendelix.Adapters
             // AdapterPosition is read at click time rather than captured at bind time, so the
             // index stays correct after items move.
             var wrapper = (EventsListAdapterWrapper)((sender as View)?.Tag);
-            ListFragment.ListOnItemClick(this, new ItemListEventArgs(null, wrapper.AdapterPosition));
+            ListFragment?.ListOnItemClick(this, new ItemListEventArgs(null, wrapper.AdapterPosition));
         }
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
