@@ -57,10 +57,11 @@ namespace Zendelix.Adapters
             var item = this[position];
 
             wrapper.Name.Text = item.Name;
+            wrapper.Toggle.SetOnCheckedChangeListener(null);
             wrapper.Toggle.Checked = item.Toggle;
             // A new listener is set on every bind because a recycled switch moves to another
-            // position. It is set after Checked so that assigning the bound value does not call
-            // the previous row's listener.
+            // position. The previous listener is cleared before Checked and the new one set after,
+            // so that assigning the bound value does not call the previous row's listener.
             wrapper.Toggle.SetOnCheckedChangeListener(new OctaveToggleListener(this, position));
             return view;
         }
