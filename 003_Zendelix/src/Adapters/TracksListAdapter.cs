@@ -240,6 +240,8 @@ namespace Zendelix.Adapters
                 wrapper.Remixes.Visibility = ViewStates.Visible;
                 wrapper.InstrumentsLayout.InitInstruments(item.Instruments);
                 wrapper.InstrumentsLayout.Visibility = ViewStates.Visible;
+                wrapper.Likes.Visibility = ViewStates.Visible;
+                wrapper.Like.Visibility = ViewStates.Visible;
             }
             else
             {
