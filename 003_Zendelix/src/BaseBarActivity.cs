@@ -511,9 +511,8 @@ namespace Zendelix
                 catch (NoSpaceAvailableException ex)
                 {
                     Zendelix.Helper.Analytics.TrackEvent("Loading", "Error: No Space");
-                    // This runs on the worker thread, so overrides of ShowFatalError must not
-                    // assume the UI thread.
-                    ShowFatalError(Resource.String.player_init_no_space);
+                    // This runs on the worker thread, so the error is shown on the UI thread.
+                    RunOnUiThread(() => ShowFatalError(Resource.String.player_init_no_space));
                 }
                 catch (WebException ex)
                 {
