@@ -136,6 +136,7 @@ namespace Zendelix
                         this.EditorContainer.ParentScroller.SetPinchRecognizerScale(this.EditorContainer.HorizontalZoom);
                         break;
                     case PinchAxis.Vertical:
+                        this.EditorContainer.ParentScroller.SetPinchRecognizerScale(this.EditorContainer.VerticalZoom);
                         break;
                     default:
                         break;
