@@ -47,6 +47,10 @@ namespace Zendelix.Dialogs
             }
         }
 
+        public DrumItemEditorDialog()
+        {
+        }
+
         public DrumItemEditorDialog(DrumsGrid parent)
         {
             this.wParent = new WeakReference(parent);
@@ -54,6 +58,12 @@ namespace Zendelix.Dialogs
 
         public override Dialog OnCreateDialog(Bundle savedInstanceState)
         {
+            if (this.Parent == null || _event == null)
+            {
+                DismissAllowingStateLoss();
+                return base.OnCreateDialog(savedInstanceState);
+            }
+
             var builder = new AlertDialog.Builder(Activity);
 
             View view = Activity.LayoutInflater.Inflate(Resource.Layout.drum_item, null);
