@@ -104,6 +104,11 @@ namespace Zendelix.Dialogs
 
             SetContentView(Resource.Layout.profile_settings);
             _user = GetObjectOnce<UserDto>("userForProfileSettings");
+            var capturePath = bundle?.GetString("avatarCaptureFilePath");
+            if (capturePath != null)
+            {
+                _file = new File(capturePath);
+            }
             
             _avatarContainer = FindViewById<LinearLayout>(Resource.Id.avatar_container);
             _avatarContainer.Click += ChangeAvatarClick;
@@ -136,6 +141,11 @@ namespace Zendelix.Dialogs
         protected override void OnSaveInstanceState(Bundle outState)
         {
             SetOrReplaceObject("userForProfileSettings", _user, true);
+            if (_file != null)
+            {
+                outState.PutString("avatarCaptureFilePath", _file.Path);
+            }
+            base.OnSaveInstanceState(outState);
         }
 
         /// <summary>
@@ -195,9 +205,9 @@ namespace Zendelix.Dialogs
                     }
                     break;
                 case RequestReadStorageId:
-                    // Only one permission was asked for on this path, so the first result decides.
-                    // An empty result array would throw here.
-                    if (grantResults[0] == Permission.Granted)
+                    // Only one permission was asked for on this path, so the first result decides;
+                    // an empty result array, from an interrupted request, counts as denied.
+                    if (grantResults.Length > 0 && grantResults[0] == Permission.Granted)
                     {
                         Snackbar.Make(_avatar, Resource.String.permission_read_storage_grant, Snackbar.LengthShort).Show();
                         ShowGallery();
