@@ -221,12 +221,13 @@ namespace Zendelix.Dialogs
                 {
                     _song.HasLyrics = _lyricsSwitch.Checked;
                     var newRoot = Semitone.Values[_rootSpinner.SelectedItemPosition];
-                    var newScale = Resolve<ScaleService>().CommonScales[_scaleSpinner.SelectedItemPosition];
+                    var scalePosition = _scaleSpinner.SelectedItemPosition;
+                    var newScaleId = scalePosition < 0 ? _song.KeyTypeId : Resolve<ScaleService>().CommonScales[scalePosition].Id;
                     // "relativeChanged" is true only when the key root or scale differs from
                     // before; tempo, signature and lyrics changes leave it false.
-                    changed = _song.KeyTone != newRoot || _song.KeyTypeId != newScale.Id;
+                    changed = _song.KeyTone != newRoot || _song.KeyTypeId != newScaleId;
                     _song.KeyTone = newRoot;
-                    _song.KeyTypeId = newScale.Id;
+                    _song.KeyTypeId = newScaleId;
                 }
                 _track.Tempo = _tempoPicker.getValue();
                 // For example, "6/8" gives Numerator 6 and Denumerator 8.
