@@ -77,6 +77,21 @@ namespace Zendelix.Dialogs
             this.wParent = new WeakReference(parent);
         }
 
+        public StyleItemEditorDialog()
+        {
+        }
+
+        public override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            // A dialog recreated by the system has no grid or event to edit, so it closes itself.
+            if (this.Parent == null || _event == null)
+            {
+                this.ShowsDialog = false;
+                this.DismissAllowingStateLoss();
+            }
+        }
+
         public override Dialog OnCreateDialog(Bundle savedInstanceState)
         {
             var builder = new AlertDialog.Builder(Activity);
