@@ -16,12 +16,19 @@ namespace Zendelix.Dialogs
 		public Action<string> NameChanged { get; set; }
 
 		/// <summary>
-		/// The name is kept only in a field, not in arguments. If Android recreates the fragment,
-		/// the constructor is not called again.
+		/// The name is kept in a field and in arguments. If Android recreates the fragment,
+		/// the parameterless constructor is used and the name is read back from arguments.
 		/// </summary>
 		public TrackNameDialog(string name)
 		{
 			_name = name;
+			var args = new Bundle();
+			args.PutString("name", name);
+			Arguments = args;
+		}
+
+		public TrackNameDialog()
+		{
 		}
 
 		public override Dialog OnCreateDialog(Bundle savedInstanceState)
@@ -31,6 +38,8 @@ namespace Zendelix.Dialogs
 			var view = Activity.LayoutInflater.Inflate(Resource.Layout.dialog_track_rename, null);
 			_styleName = view.FindViewById<EditText>(Resource.Id.styleName);
 
+			if (_name == null && Arguments != null)
+				_name = Arguments.GetString("name");
 			_styleName.Text = _name;
 			builder.SetView(view)
 				.SetPositiveButton(Resource.String.action_ok, StyleNameChanged)
