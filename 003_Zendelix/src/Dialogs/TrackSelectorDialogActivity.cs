@@ -90,9 +90,16 @@ namespace Zendelix.Dialogs
 
         public async void NeedStopTrackHandler(object sender, EventArgs args)
         {
-            if (Player.State == PlayerState.Playing || Player.State == PlayerState.Paused)
+            try
             {
-                await Player.Stop();
+                if (Player.State == PlayerState.Playing || Player.State == PlayerState.Paused)
+                {
+                    await Player.Stop();
+                }
+            }
+            catch (Exception ex)
+            {
+                Helper.Analytics.TrackException("TrackSelector-NeedStopTrackHandler-Stop", ex);
             }
         }
 
