@@ -55,7 +55,7 @@ namespace Zendelix.Engine
 
             // Segments[0] is "/", so at least two segments are needed before Segments[1] can be
             // read.
-            if (uri.Segments.Length < 2)
+            if (uri.Segments.Length < 2 && uri.Host != "login")
             {
                 return false;
             }

@@ -42,7 +42,7 @@ namespace Zendelix.Tests.Jobs
                 ("zendelix://user/abcdef", true, "OpenUserProfileCommand"),
                 ("zendelix://user/alice", false, null),
                 ("zendelix://login/x", false, "OpenLoginCommand"),
-                ("zendelix://login", false, null),
+                ("zendelix://login", false, "OpenLoginCommand"),
                 ("zendelix://chord/abcdef", false, null),
                 ("http://song/abcdef", false, null),
                 ("not a link", false, null),
