@@ -76,6 +76,7 @@ namespace Zendelix.Fragments
 
             _song = song;
             _track = track;
+            _section = section;
         }
 
         public async void Play()
