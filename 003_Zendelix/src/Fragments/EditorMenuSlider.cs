@@ -122,7 +122,7 @@ namespace Zendelix.Fragments
                 boundsDif = TrackMaxValue - TrackMinValue;
             }
 
-            actualProgress = (int)((boundsDif / 1000f) * sliderValue);
+            actualProgress = (int)Math.Round((boundsDif / 1000f) * sliderValue);
 
             return leftBound + actualProgress;
         }
@@ -144,7 +144,7 @@ namespace Zendelix.Fragments
                 boundsDif = TrackMaxValue - TrackMinValue;
             }
 
-            sliderProgress = (int)((1000f / boundsDif) * leftBound);
+            sliderProgress = (int)Math.Round((1000f / boundsDif) * leftBound);
 
             return sliderProgress;
         }
