@@ -53,8 +53,8 @@ namespace Zendelix.Fragments
         /// </summary>
         public FollowersFragment (string userId, string songId, FollowMode mode) : base(userId)
         {
-            // Mode and song id are not saved in any bundle, so an instance made by the
-            // parameterless or JNI constructor keeps the default mode.
+            // Mode and song id are saved in the instance state and restored in OnCreate when
+            // the system recreates the fragment.
             _mode = mode;
             _songId = songId;
         }
@@ -62,6 +62,22 @@ namespace Zendelix.Fragments
         public FollowersFragment(IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer)
         {
 
+        }
+
+        public override void OnCreate (Bundle savedInstanceState)
+        {
+            if (savedInstanceState != null && savedInstanceState.ContainsKey ("FollowersFragment.mode")) {
+                _mode = (FollowMode)savedInstanceState.GetInt ("FollowersFragment.mode");
+                _songId = savedInstanceState.GetString ("FollowersFragment.songId");
+            }
+            base.OnCreate (savedInstanceState);
+        }
+
+        public override void OnSaveInstanceState (Bundle outState)
+        {
+            base.OnSaveInstanceState (outState);
+            outState.PutInt ("FollowersFragment.mode", (int)_mode);
+            outState.PutString ("FollowersFragment.songId", _songId);
         }
 
         public override void TrackView ()
