@@ -59,11 +59,20 @@ namespace Zendelix.Helpers
                 else if (IsDownloadsDocument(uri))
                 {
 
-                    // The downloads id is parsed as a numeric row id; long.Parse throws on
-                    // anything else.
+                    // The downloads id is parsed as a numeric row id; a "raw:" id carries the path
+                    // itself, and any other id resolves to null.
                     string id = DocumentsContract.GetDocumentId(uri);
+                    if (id.StartsWith("raw:"))
+                    {
+                        return id.Substring(4);
+                    }
+                    long rowId;
+                    if (!long.TryParse(id, out rowId))
+                    {
+                        return null;
+                    }
                     Android.Net.Uri contentUri = ContentUris.WithAppendedId
-                        (Android.Net.Uri.Parse("content://downloads/public_downloads"), long.Parse(id));
+                        (Android.Net.Uri.Parse("content://downloads/public_downloads"), rowId);
 
                     return GetDataColumn(context, contentUri, null, null);
                 }
