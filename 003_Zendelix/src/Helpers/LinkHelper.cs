@@ -85,7 +85,7 @@ namespace Zendelix.Helpers
 
 					else
 					{
-						replace = word;
+						replace = System.Net.WebUtility.HtmlEncode(word);
 
 						tagsList.Add(new HtmlMapping
 						{
