@@ -117,10 +117,9 @@ namespace Zendelix.Helpers
                 args.AddRange(ids);
                 // Only Song is selected, so the returned LocalVote objects carry just the song id;
                 // callers should use the dictionary keys, not the other fields. An empty songIds
-                // gives "IN ()", and ToDictionary throws if the same song has two toggled votes
-                // for the user.
+                // gives "IN ()", and a song with several toggled votes for the user is kept once.
                 var query = $"SELECT Song FROM LocalVote WHERE UserId=? AND Toggle=1 AND Song IN ({placeholders})";
-                return _conn.Query<LocalVote>(query, args.ToArray()).ToDictionary(arg => arg.Song);
+                return _conn.Query<LocalVote>(query, args.ToArray()).GroupBy(arg => arg.Song).ToDictionary(g => g.Key, g => g.First());
             }
         }
 
