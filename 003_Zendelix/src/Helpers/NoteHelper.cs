@@ -36,7 +36,7 @@ namespace Zendelix.Helpers
 
             // Just in case some chord demands more notes than 4,
             // which is the standard number we are using UI-wise.
-            min -= 4 - count;
+            min -= System.Math.Max(0, 4 - count);
 
             // Frets cannot be negative and cannot be zero since 0 represents open string.
             if (min < 1)
