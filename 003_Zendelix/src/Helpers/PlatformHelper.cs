@@ -82,6 +82,7 @@ namespace Zendelix.Helpers
 
 
             var permissionsList = permissions.ToList();
+            var rationalesList = rationales.ToList();
             var requestPermission = false;
 
             for (var i = 0; i < permissionsList.Count; i++)
@@ -98,12 +99,14 @@ namespace Zendelix.Helpers
                     // Granted entries are removed in place; i-- rechecks the index that the next
                     // item shifted into.
                     permissionsList.Remove(permission);
+                    rationalesList.RemoveAt(i);
                     i--; //need to decrement because of index offset overwise a List next item would be skipped
                 }
 
             }
 
             permissions = permissionsList.ToArray();
+            rationales = rationalesList.ToArray();
 
             if (!requestPermission)
             {
