@@ -49,9 +49,9 @@ namespace Zendelix
       {
         int end = (int)(_player.Position * (_track.Denumerator.To128th()));
         int start = _notes[note];
-        // Bar length in 128ths. Example for 4/4 read as Denumerator 4 times Numerator 4 in 128ths,
+        // Bar length in 128ths. Example for 4/4 read as Numerator 4 times Denumerator 4 in 128ths,
         // 4 * 32 = 128.
-        int barDen = _track.Denumerator * (_track.Numerator.To128th());
+        int barDen = _track.Numerator * (_track.Denumerator.To128th());
         int bar = start / barDen;
         int duration = end - start;
         if (duration < 0)
