@@ -109,6 +109,8 @@ namespace Zendelix.Renderers
 					int width = (x + (int)scrollSize.Width <= Width) ? (int)scrollSize.Width : Width - x; 
 					int height = (y + (int)scrollSize.Height <= Height) ? (int)scrollSize.Height : Height - y;
 
+					if (_cachedBitmap != null && (_cachedBitmap.Width != width || _cachedBitmap.Height != height)) _isDirty = true;
+
 					// Recording covers the whole view; only the hardware bitmap is viewport-sized,
 					// and it is rebuilt whenever the view is dirty.
 					if (_isDirty && Width > 0 && Height > 0)
@@ -194,7 +196,8 @@ namespace Zendelix.Renderers
 		{
 			if (disposing)
 			{
-				ParentScrollView.ScrollChanged -= HandleScrollChanged;
+				var parentScrollView = ParentScrollView;
+				if (parentScrollView != null) parentScrollView.ScrollChanged -= HandleScrollChanged;
 
 				wParentScrollView = null;
 
