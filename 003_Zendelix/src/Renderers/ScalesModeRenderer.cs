@@ -102,9 +102,9 @@ namespace Zendelix.Renderers
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
             base.OnLayout(changed, l, t, r, b);
-            // Uses MaxX/MaxY, the frame's far edges, unlike the other renderers that use Width and
-            // Height; the two agree only when the frame origin is zero.
-            this.container.Layout(0, 0, (int) this._frame.MaxX(), (int) this._frame.MaxY());
+            // Uses the frame's Width and Height, like the other renderers, since the container is
+            // laid out in the renderer's own coordinates.
+            this.container.Layout(0, 0, (int) this._frame.Width, (int) this._frame.Height);
         }
 
         private void SwitchCheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
