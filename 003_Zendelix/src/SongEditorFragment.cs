@@ -126,8 +126,8 @@ namespace Zendelix
 		}
 
 		/// <summary>
-		/// Runs on every layout pass of the scroller. Each pass that passes the handle checks
-		/// builds a new container and new fingering panels and adds them again.
+		/// Runs on the scroller's first layout pass only, as the scroller raises the event once;
+		/// that pass builds the container and fingering panels.
 		/// </summary>
 		private void HandleOnLayoutTriggered(bool changed, int left, int top, int right, int bottom)
 		{
