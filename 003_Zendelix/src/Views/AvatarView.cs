@@ -331,10 +331,6 @@ namespace Zendelix.Views
                     {
                         SetImage(bm, IsPro);
                     }
-                    else
-                    {
-                        bm?.Dispose();
-                    }
                 }
 
                 // Waiters are woken only after a successful download; on failure they stay queued
@@ -349,7 +345,7 @@ namespace Zendelix.Views
                     {
                         if (value.TryPop(out var existingWeakReference) && existingWeakReference.TryGetTarget(out var existingAvatarView))
                         {
-                            if (existingAvatarView.Handle != IntPtr.Zero)
+                            if (existingAvatarView.Handle != IntPtr.Zero && existingAvatarView.AvatarUrl == url)
                             {
                                 existingAvatarView.AvatarUrl = url;
                             }
@@ -396,16 +392,15 @@ namespace Zendelix.Views
             if (lb == null) {
                 try {
                     
-                    // A pending download for this view is cancelled before a new one starts; the
-                    // source is replaced only when one already existed, so the first download runs
-                    // with a null token.
+                    // A pending download for this view is cancelled before a new one starts; each
+                    // download gets a new source.
                     if (_cancellationToken != null) {
                         try {
                             _cancellationToken.Cancel ();
                         } catch (ObjectDisposedException) {
                         }
-                        _cancellationToken = new CancellationTokenSource();
                     }
+                    _cancellationToken = new CancellationTokenSource();
 
                     var imageBitmap = await _imageDownloader.GetImageAsync (new Uri (url), ForceDownload,
                                           () => {
