@@ -599,6 +599,8 @@ namespace Zendelix.Views
             FullscreenToggled = null;
             CopyCancelled = null;
             ToolboxSettingsTouched = null;
+            if (Song != null)
+                Song.StateChanged -= Song_StateChanged;
 
             base.Dispose();
         }
