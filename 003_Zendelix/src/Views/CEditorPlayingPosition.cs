@@ -280,6 +280,8 @@ namespace Zendelix.Views
 
             // Segment is half a beat: bar length / numerator / 2. With 4 beats and numerator 4,
             // time 1.2 gives segment 2.
+            if (ParentEditor.Song == null)
+                return;
             var newSegment = (int)(_currTimeInBar / (GetBarWidthInTicks() / ((BaseTrack)ParentEditor.Song.Main).Numerator / 2f));
 
             // Tabs update only when moving forward or wrapping back to segment 0, so a repeated
