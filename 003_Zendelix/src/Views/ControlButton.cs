@@ -92,14 +92,14 @@ namespace Zendelix.Views
                             }
                             break;
                         case MotionEventActions.Up:
-                        // Cancel also triggers the action, so a gesture cancelled by the parent
-                        // still runs Action.
+                        // Cancel restores the icon too, but only Up runs Action, so a gesture
+                        // cancelled by the parent does not run it.
                         case MotionEventActions.Cancel:
                             using (var drawable = GetIcon(Size, ColorEnabled))
                             {
                                 _btn.SetImageDrawable(drawable);
                             }
-                            doAction = true;
+                            doAction = e.Event.Action == MotionEventActions.Up;
                             break;
                     }
 
