@@ -41,7 +41,7 @@ namespace Zendelix.Views
                 string layoutName = string.Empty;
                 using (var a = Context.Theme.ObtainStyledAttributes(atr, Resource.Styleable.CustomViewButton, defStyleAttr: 0, defStyleRes: 0))
                 {
-                    layoutName = a.GetString(Resource.Styleable.CustomViewButton_layoutName);
+                    layoutName = a.GetString(Resource.Styleable.CustomViewButton_layoutName) ?? string.Empty;
                 }
 
                 // An unknown name gives id 0, and then no view is inflated.
