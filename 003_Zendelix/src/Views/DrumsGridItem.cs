@@ -45,7 +45,7 @@ namespace Zendelix.Views
 				}
 				else
 				{
-					_editMode = ItemEditMode.Start;
+					_editMode = ItemEditMode.Position;
 					_innerOffset = position.X;
 
 				}
