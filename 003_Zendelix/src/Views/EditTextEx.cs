@@ -83,7 +83,7 @@ namespace Zendelix.Views
             {
                 // Top inset h minus inset leaves layer 1 as a strip at the bottom; layer 2
                 // likewise becomes a strip on the right edge.
-                _layerDrawable.SetLayerInset(1, 0, 0, 0, h - inset);
+                _layerDrawable.SetLayerInset(1, 0, h - inset, 0, 0);
                 _layerDrawable.SetLayerInset(2, w - inset, 0, 0, 0);
             }
         }
