@@ -557,6 +557,11 @@ namespace Zendelix.Views
 			// being torn down.
 			SignatureTapped = null;
 
+			if (Track != null)
+			{
+				Track.TempoChanged -= TempoChanged;
+			}
+
 			if (mainListBase != null)
 			{
 				mainListBase.Dispose();
