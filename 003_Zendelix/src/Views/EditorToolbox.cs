@@ -204,6 +204,9 @@ namespace Zendelix.Views
 
 			public override void PopoverViewDidSelectItemAtIndex(PopoverKeys popoverView, int index)
 			{
+				if (index < 0)
+					return;
+
 				Descriptor.UserName = Descriptor.Names[index];
 			}
 
@@ -532,23 +535,17 @@ namespace Zendelix.Views
 			{
 				base.UpdateState();
 
-				// This only ever sets Selected to true. Deselecting the other root buttons is left
-				// to the base UpdateState or to the toggle logic.
+				// Each root button selects itself when it matches the active root and deselects
+				// itself otherwise.
 				if (!Parent.ScaleChordsMode)
 				{
-					if (Parent.Root != null && Parent.Root.Note == semitone.Note)
-					{
-						Selected = true;
-					}
+					Selected = Parent.Root != null && Parent.Root.Note == semitone.Note;
 				}
 				else
 				{
 					// In scale mode CurrentScaleRoot must be non-null. It is set to C in
 					// CreateScaleChordsUI before any button exists.
-					if (Parent.CurrentScaleRoot.Note == semitone.Note)
-					{
-						Selected = true;
-					}
+					Selected = Parent.CurrentScaleRoot.Note == semitone.Note;
 				}
 			}
 
@@ -984,7 +981,7 @@ namespace Zendelix.Views
 							Parent.CEditorEvent.IsSelected = false;
 							Parent.IOSEditor.PlatformEditorEngine.EditEventItemView(nextEventItem);
 						}
-						else if (currTime < Parent.IOSEditor.Song.Main.LengthInBeats)
+						else if (currTime < Parent.IOSEditor.Song.Main.Bars * barW)
 						{
 							Parent.CEditorEvent.IsSelected = false;
 							Parent.CEditorEvent = null;
@@ -1662,12 +1659,12 @@ namespace Zendelix.Views
 			var offsetX = ScreenHelper.DpToPx(PlatformHelper.IsPhone ? 0 : 60);
 			ScaleChordsContainer.Frame = new RectangleF(
 				offsetX,
-				KeyHeight + KeyOffset + (IOSEditor != null && IOSEditor.Song.HasLyrics ? LyricsHeight : 0),
+				KeyHeight + KeyOffset + (IOSEditor?.Song != null && IOSEditor.Song.HasLyrics ? LyricsHeight : 0),
 				Frame.Width - offsetX * 2,
 				ButtonContainer.Frame.Top
 			);
 
-			if (IOSEditor != null && IOSEditor.Song.HasLyrics)
+			if (IOSEditor?.Song != null && IOSEditor.Song.HasLyrics)
 			{
 				RelativesInput.Frame = new RectangleF(LyricsHeight, LyricsHeight, Frame.Width - (LyricsHeight * 3), LyricsHeight);
 			}
