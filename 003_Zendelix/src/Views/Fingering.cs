@@ -160,6 +160,7 @@ namespace Zendelix.Views
 
 
 
+            var shownEvents = _currEvents;
             (Context as Activity).RunOnUiThread(() => {
                 _currTabs.ForEach(t =>
                 {
@@ -167,7 +168,7 @@ namespace Zendelix.Views
                     t.Redraw(true, false);
                     // Tabs beyond the number of events are hidden, so fewer chords than slots
                     // leaves the rest blank.
-                    t.Hidden = _currTabs.IndexOf(t) >= _currEvents.Count;
+                    t.Hidden = _currTabs.IndexOf(t) >= shownEvents.Count;
                 });
             });
         }
