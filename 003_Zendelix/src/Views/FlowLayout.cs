@@ -70,6 +70,7 @@ namespace Zendelix.Views
 		float CalculateMaxItemsPerLine(float maxWidth, ref int index)
 		{
 			var currWidth = maxWidth;
+			var placed = false;
 
 			while (index < Children.Length)
 			{
@@ -80,13 +81,15 @@ namespace Zendelix.Views
 					continue;
 				}
 				currWidth -= element.Frame.Width + Padding;
-				// The child that overflows is given back to the budget and left for the next row.
-				if (currWidth < 0)
+				// The child that overflows a row already holding a child is given back to the budget
+				// and left for the next row.
+				if (currWidth < 0 && placed)
 				{
 					currWidth += element.Frame.Width + Padding;
 					break;
 				}
 				index++;
+				placed = true;
 			}
 			return maxWidth - currWidth - Padding;
 		}
