@@ -322,10 +322,10 @@ namespace Zendelix.Views
                 while (k < minNote + 5)
                 {
                     // Walks up to five frets from minNote and draws an inlay dot on marked frets;
-                    // semitonesMapper is indexed by fret - 1.
-                    for (int j = minNote; j < semitonesMapper.Length && k < minNote + 5; j++, k++)
+                    // semitonesMapper is indexed by fret - 1, repeating every octave.
+                    for (int j = minNote; k < minNote + 5; j++, k++)
                     {
-                        if (semitonesMapper[j - 1])
+                        if (semitonesMapper[(j - 1) % semitonesMapper.Length])
                         {
                             adapter.AddArc(widthPart * 1.5f + widthPart * _tune.Length / 2f,
                                 heightPart + heightPart * (k + 1 - minNote) - heightPart / 2 + HOffset, widthPart * 0.2f, 0, (float)Math.PI * 2, true);
