@@ -183,10 +183,14 @@ namespace Zendelix.Views
             // picture in a bitmap (initialized once). The process is quite CPU intensive...
             if (this.IsHardwareAccelerated)
             {
-                // The bitmap is created once at the current size and reused while the picture
-                // stays cached.
-                if (this._cachedBitmap == null)
+                // The bitmap is created at the current size and reused while its size matches
+                // the view.
+                if (this._cachedBitmap == null || this._cachedBitmap.Width != this.Width || this._cachedBitmap.Height != this.Height)
                 {
+                    if (this._cachedBitmap != null)
+                    {
+                        ImageHelper.DestroyBitmap(ref this._cachedBitmap);
+                    }
                     this._cachedBitmap = ImageHelper.CreateBitmap(this.Width, this.Height, base.Context, null);
                     this._cacheCanvas.SetBitmap(this._cachedBitmap);
                 }
@@ -271,7 +275,7 @@ namespace Zendelix.Views
 
             // Walks the five visible frets from minNote; the inner loop stops at the end of
             // marksArr, so frets above 12 get no marker.
-            for (int i = minNote; i < minNote + 5;)
+            for (int i = minNote; i < minNote + 5 && i < marksArr.Length;)
             {
                 for (int j = minNote; j < marksArr.Length && i < minNote + 5; j++, i++)
                 {
