@@ -485,6 +485,12 @@ namespace Zendelix.Views
 
             // Each fling creates a new timer. The timer fires on a worker thread, so scrolling is
             // posted back to the UI thread.
+            if (this._flingTimer != null)
+            {
+                this._flingTimer.Elapsed -= HandleElapsed;
+                this._flingTimer.Stop();
+                this._flingTimer.Dispose();
+            }
             this._flingTimer = new global::System.Timers.Timer(10);
             this._flingTimer.Elapsed += HandleElapsed;
             this._flingTimer.Start();
