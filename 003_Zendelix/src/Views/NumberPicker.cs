@@ -127,8 +127,8 @@ namespace Zendelix.Views
 			RelativeLayout.LayoutParams lp = new RelativeLayout.LayoutParams(txtW, txtH);
 			if (vertical)
 			{
-				lp.AddRule(LayoutRules.Above, mIdDec);
-				lp.AddRule(LayoutRules.Below, mIdInc);
+				lp.AddRule(LayoutRules.Below, mIdDec);
+				lp.AddRule(LayoutRules.Above, mIdInc);
 				lp.AddRule(LayoutRules.CenterHorizontal);
 			}
 			else
