@@ -129,10 +129,10 @@ namespace Zendelix.Views
 
             if (events.Count == 0)
             {
+                _currEvents = null;
                 (Context as Activity).RunOnUiThread(() =>
                 {
                     _currChords.ForEach(t => t.Hidden = true);
-                    _currEvents = null;
                 });
 
                 return;
@@ -150,13 +150,14 @@ namespace Zendelix.Views
         void RefreshChords()
         {
 
+            var events = _currEvents;
             (Context as Activity).RunOnUiThread(() => {
                 _currChords.ForEach(t =>
                 {
                     // Chords beyond the slot count are never shown; empty slots are hidden.
-                    if (_currChords.IndexOf(t) < _currEvents.Count)
+                    if (_currChords.IndexOf(t) < events.Count)
                     {
-                        t.ShowChord(_currEvents[_currChords.IndexOf(t)].Chord);
+                        t.ShowChord(events[_currChords.IndexOf(t)].Chord);
                         t.Hidden = false;
                     }
                     else {
