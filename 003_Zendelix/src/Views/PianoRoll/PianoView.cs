@@ -612,11 +612,13 @@ namespace Zendelix.Views.PianoRoll
 
                 if (_noteMap != null)
                 {
-                    // Keys are removed from their parent before disposal. By this point the
-                    // container has already been disposed above.
+                    // Keys not yet disposed are removed from their parent before disposal. By this
+                    // point the container has already been disposed above.
                     foreach (var key in _noteMap.Values)
                     {
-                        (key.Parent as ViewGroup).RemoveView(key);
+                        if (key.Handle == IntPtr.Zero) continue;
+
+                        (key.Parent as ViewGroup)?.RemoveView(key);
 
                         key.Dispose();
                     }
