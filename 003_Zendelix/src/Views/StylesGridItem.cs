@@ -41,7 +41,7 @@ namespace Zendelix.Views
 				}
 				else
 				{
-					_editMode = ItemEditMode.Start;
+					_editMode = ItemEditMode.Position;
 					_innerOffset = position.X;
 
 				}
