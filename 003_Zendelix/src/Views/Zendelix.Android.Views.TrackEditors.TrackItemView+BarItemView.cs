@@ -71,9 +71,10 @@ namespace Zendelix.Views
         /// <param name="isFirstBar">Whether the bar is drawn after the signature.</param>
         public void CalculateBarRendering(EditorEngine context, float zoom, bool isFirstBar)
         {
-            // The shortest event sets the scale so it gets at least MinChordWidth * zoom; with no
-            // events the whole bar is used instead, giving exactly MinChordWidth * zoom.
-            Event minDurationEvent = Events.Where(evt => evt.Duration == Events.Min(e => e.Duration)).FirstOrDefault();
+            // The shortest event with a non-zero duration sets the scale so it gets at least
+            // MinChordWidth * zoom; with no such events the whole bar is used instead, giving
+            // exactly MinChordWidth * zoom.
+            Event minDurationEvent = Events.Where(evt => evt.Duration > 0).OrderBy(evt => evt.Duration).FirstOrDefault();
             // Bar length in 128th notes, e.g. 4/4 gives 32 * 4 = 128.
             int widthIn128th = _track.Denumerator.To128th() * _track.Numerator;
 
