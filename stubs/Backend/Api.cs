@@ -1,5 +1,5 @@
 // Stand-in for the backend's /api/v1 routes: the ones that the app's jobs call through
-// 002_Zendelix/src/Services/ServiceClient.cs, doing their real work on the in-memory Store.
+// Zendelix/src/Services/ServiceClient.cs, doing their real work on the in-memory Store.
 // Sessions come from the header "authorization: SNGTV <token>"; errors answer an ErrorReply.
 using System;
 using System.IO;

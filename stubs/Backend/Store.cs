@@ -1,6 +1,6 @@
 // Stand-in for the backend's database: users, sessions, songs and tracks (kept as the JSON the
 // app sends), votes, comments, follow links, events and avatar images, all in memory. Replies are
-// shaped as the DTOs of 002_Zendelix/src/Dto (camelCase names, enums as numbers, ISO dates).
+// shaped as the DTOs of Zendelix/src/Dto (camelCase names, enums as numbers, ISO dates).
 using System;
 using System.Collections.Generic;
 using System.Linq;
