@@ -75,7 +75,7 @@ namespace Zendelix.Fragments
             {
                 if (_editorType == EditorUIMode.Song)
                 {
-                    _slider.Value = 50;
+                    _slider.Value = EditorMenuSlider.SongDefaultValue;
                     _options.CurrentSong.PlayerSettings.Tempo = value;
                     _slider.TextValue = value.ToString();
                 }
@@ -169,7 +169,7 @@ namespace Zendelix.Fragments
             // tempo. Other modes show the track tempo directly, defaulting to 120 BPM.
             if (_editorType == EditorUIMode.Song)
             {
-                _slider.Value = 50;
+                _slider.Value = EditorMenuSlider.SongDefaultValue;
                 _slider.TextValue = _song.Main.Tempo.ToString();
             }
             else
@@ -265,7 +265,7 @@ namespace Zendelix.Fragments
             {
                 // Resets the slider to the neutral 50 and shows the song's base tempo. PassSong
                 // skips this.
-                _slider.Value = 50;
+                _slider.Value = EditorMenuSlider.SongDefaultValue;
                 _slider.TextValue = song.Main.Tempo.ToString();
             }
         }
@@ -297,7 +297,7 @@ namespace Zendelix.Fragments
         /// </summary>
         private int GetActualTempo(int tempo, int sliderPos)
         {
-            return (int)Math.Round((sliderPos * 0.02f) * tempo);
+            return (int)Math.Round((sliderPos * EditorMenuSlider.SongValueMultiplier) * tempo);
         }
 
         public void SetMiddleButtonTitle(string title)

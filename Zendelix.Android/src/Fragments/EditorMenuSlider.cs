@@ -113,8 +113,8 @@ namespace Zendelix.Fragments
 
             if(EditorType == EditorUIMode.Song)
             {
-                leftBound = 5;
-                boundsDif = 95;
+                leftBound = SongMinValue;
+                boundsDif = SongMaxValue - SongMinValue;
             }
             else
             {
@@ -135,8 +135,8 @@ namespace Zendelix.Fragments
 
             if (EditorType == EditorUIMode.Song)
             {
-                leftBound = actualProgress - 5;
-                boundsDif = 95;
+                leftBound = actualProgress - SongMinValue;
+                boundsDif = SongMaxValue - SongMinValue;
             }
             else
             {
