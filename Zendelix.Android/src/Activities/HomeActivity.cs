@@ -384,9 +384,9 @@ namespace Zendelix.Activities
                 await Player.Stop();
             }
 
-            // The handler unsubscribes itself on the first state other than Loading or Playing, so postback
-            // runs once per preview. It is declared before assignment so the lambda can refer to
-            // itself.
+            // The handler unsubscribes itself on the first state other than Loading or Playing, so
+            // postback runs once per preview. It is declared before assignment so the lambda can
+            // refer to itself.
             EventHandler<EventArgs> stateChangedHandler = null;
             stateChangedHandler = (sender, e) =>
             {
