@@ -263,6 +263,10 @@ namespace Zendelix.Sequencer {
         public virtual Track Copy() {
             var copy = new Track();
             copy.UnbindEvents();
+            copy.Numerator = Numerator;
+            copy.Denumerator = Denumerator;
+            copy.Channel = Channel;
+            copy.Volume = Volume;
             copy.Tempo = Tempo;
             copy.Name = Name;
             copy.Url = Url;

@@ -350,6 +350,8 @@ namespace Zendelix.Tests.Jobs
             {
                 var editor = NewSong(device);
                 var song = editor.Song;
+                song.Main.Numerator = 3;
+                song.Solo.Volume = 0.5f;
                 var name = NewName("Groove ");
                 var style = new Track(TrackType.Style, 4, 4) { Name = name, Tempo = 100 };
                 style.Sections.Add(new Section { Bars = 1 });
@@ -363,6 +365,8 @@ namespace Zendelix.Tests.Jobs
                 device.Tap(Card(device, name).FindViewById(Resource.Id.PlayPreview));
                 Assert.True(device.RunUntil(() => player.State == PlayerState.Playing));
                 Assert.Contains(player.Song.Accompaniment, t => t.Name == name);
+                Assert.Equal(3, player.Song.Main.Numerator);
+                Assert.Equal(0.5f, player.Song.Solo.Volume, 0.01f);
                 Assert.DoesNotContain(song.Accompaniment, t => t.Name == name);
 
                 device.Tap(Card(device, name).FindViewById(Resource.Id.Select));
