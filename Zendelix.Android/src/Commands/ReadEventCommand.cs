@@ -42,9 +42,9 @@ namespace Zendelix.Commands
                 {
                     var userId = _event.CreatedBy.Id;
 
-                    // The profile opens only when the event's creator is the current user;
-                    // otherwise no command runs.
-                    if (IsCurrentUserOwner(userId))
+                    // The profile of the follower or viewer opens; an event that the current
+                    // user created runs no command.
+                    if (!IsCurrentUserOwner(userId))
                     {
                         command = new OpenUserProfileCommand(userId, null, true);
                     }

@@ -371,7 +371,10 @@ namespace Zendelix.Tests.Jobs
                 WaitForRow(device, follow);
                 var rows = device.Find<Android.Support.V7.Widget.RecyclerView>("listView").Holders.Select(h => h.ItemView).ToList();
                 device.TapItem("listView", rows.FindIndex(v => Shows(v, follow)));
-                Assert.True(device.RunUntil(() => Unread() == 2 && Row(device, follow).Alpha == 0.5f));
+                Assert.True(device.RunUntil(() => Unread() == 2 && device.Current is ProfileActivity));
+                Assert.Equal(alice.Name, device.Current.Title);
+                device.Back();
+                Assert.True(device.RunUntil(() => Row(device, follow).Alpha == 0.5f));
 
                 device.Back();
                 Assert.True(device.RunUntil(() => Bell(device) == 2));
