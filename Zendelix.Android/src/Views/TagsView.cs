@@ -66,6 +66,7 @@ namespace Zendelix.Views
         private void ClearTags()
         {
            _deadpool.ReleaseAll();
+           RemoveAllViews();
         }
 
 
@@ -198,8 +199,7 @@ namespace Zendelix.Views
                 if (i < list.Count)
                 {
                     var tv = list[i].FindViewById<TextView>(Resource.Id.tv);
-                    // tv.TextSize is in pixels, while the TextSize setter used by InvalidateTag
-                    // takes scaled pixels, so writing the value back unchanged can resize the tag.
+                    // tv.TextSize is in pixels, and InvalidateTag sets the size in pixels too.
                     return new TagWrapper(this, tv.Text, tv.TextSize, i);
                 }
 
@@ -218,7 +218,7 @@ namespace Zendelix.Views
             if (tv != null)
             {
                 if (text != null) tv.Text = text;
-                if (textSize != -1.0f)  tv.TextSize = textSize;
+                if (textSize != -1.0f)  tv.SetTextSize(global::Android.Util.ComplexUnitType.Px, textSize);
             }
         }
 

@@ -86,6 +86,7 @@ namespace Zendelix.Tests.Jobs
                 device.Button("OK");
 
                 device.Type("song_name_value", "My song");
+                device.Type("song_tags_value", "rock jazz pop");
                 Save(device);
 
                 Assert.Equal("My song", (string)MySongs(bob).Single()["name"]);
@@ -99,6 +100,8 @@ namespace Zendelix.Tests.Jobs
                 var saved = MySongs(bob).Single();
                 Assert.Equal("My song v2", (string)saved["name"]);
                 Assert.Equal(2, (int)saved["version"]);
+                device.TapItem("tabs", 1);
+                Assert.Equal(2, device.Find<Android.Views.ViewGroup>("tagsLayout").ChildCount);
             }
         }
 
