@@ -381,6 +381,8 @@ namespace AndroidHost
             if (activity is Xamarin.Forms.Platform.Android.FormsAppCompatActivity forms && forms.CurrentPage != null)
                 DumpPage(sb, forms.CurrentPage);
             if (activity != null) DumpViews(sb, activity.Window.DecorView, "  ");
+            var bar = (activity as Android.Support.V7.App.AppCompatActivity)?.SupportActionBar;
+            for (var i = 0; i < (bar?.TabCount ?? 0); i++) sb.AppendLine("  tab " + i + " \"" + bar.GetTabAt(i).Text + "\"");
             var mode = (activity as Android.Support.V7.App.AppCompatActivity)?.CurrentActionMode;
             if (mode != null) sb.AppendLine("  action mode" + (mode.Title != null ? " \"" + mode.Title + "\"" : ""));
             if ((mode?.Menu ?? activity?.OptionsMenu) is IMenu menu)

@@ -278,11 +278,11 @@ namespace Zendelix.Activities
 			{
 				if (trackType2 != TrackType.Guitar)
 				{
-					return base.GetString(Resource.String.track_type_drums);
+					return base.GetString(Resource.String.track_type_instrument);
 				}
 				return base.GetString(Resource.String.track_type_guitar);
 			}
-			return base.GetString(Resource.String.track_type_instrument);
+			return base.GetString(Resource.String.track_type_drums);
 		}
 
 		protected override void PreOnCreate(Android.OS.Bundle savedInstanceState)

@@ -130,6 +130,7 @@ namespace Zendelix.Tests.Jobs
             {
                 device.Tap("btnTrackDetailsItem");
                 var editor = (DrumsEditorActivity)device.Current;
+                Assert.Equal("Instrument", editor.SupportActionBar.GetTabAt(0).Text);
                 device.Tap("ems_play_left");
                 foreach (var note in new[] { 1, 3, 6, 8, 10 })
                     device.Touch("notes_layout", 177 + note * 63, 47);
