@@ -359,9 +359,9 @@ namespace Zendelix.Services
 			int ret = 0;
 			for (int i = 0; i < a.Length; i++)
 			{
-				// The sum adds the matched values from b, not the distances.
+				// The sum adds the pitch-class distance of each value to its closest match in b.
 				int closeVal = FindCloseValueInFormula(a[i], b);
-				ret += closeVal;
+				ret += System.Math.Abs((12 + closeVal) % 12 - (12 + a[i]) % 12);
 			}
 			return ret;
 		}
