@@ -54,12 +54,12 @@ namespace Zendelix.Services
             get { return _profile; }
         }
         /// <summary>
-        /// Returns false and raises AuthenticationRequired when the profile is not authenticated;
-        /// _profile must be non-null, which the two-argument constructor does not ensure.
+        /// Returns false and raises AuthenticationRequired when there is no profile, as after the
+        /// two-argument constructor, or when it is not authenticated.
         /// </summary>
         public bool EnsureUserId (bool withRequstToServer = false)
         {
-            if (!_profile.IsAuthenticated) {
+            if (_profile == null || !_profile.IsAuthenticated) {
                 OnAuthenticationRequired (EventArgs.Empty);
                 return false; 
             }
