@@ -26,7 +26,7 @@ namespace Zendelix.Helper
         static List<AbstractTrackerHandler> _handlers =
             new List<AbstractTrackerHandler>();
 
-        private static readonly Regex cleanUp1 = new Regex(@"^md5[^\.]*.", RegexOptions.IgnoreCase);
+        private static readonly Regex cleanUp1 = new Regex(@"^md5[^_]*_", RegexOptions.IgnoreCase);
         private static readonly Regex cleanUp2 = new Regex(@"@.*$", RegexOptions.IgnoreCase);
 
         private static string SanitizeName(object name)
@@ -42,8 +42,8 @@ namespace Zendelix.Helper
                 .Replace(':', '_');
             
             // For example, "md5abc123.mainactivity@4f2" becomes "mainactivity". The leading
-            // "md5..." segment up to the first dot is removed, then everything from "@" onward is
-            // removed.
+            // "md5..." segment up to the first dot, an underscore by now, is removed, then
+            // everything from "@" onward is removed.
             str = cleanUp1.Replace(str, "");
             str = cleanUp2.Replace(str, "");
 
